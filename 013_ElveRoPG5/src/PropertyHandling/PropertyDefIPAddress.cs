@@ -1,0 +1,76 @@
+using System.Diagnostics;
+
+namespace ElveRo.PG5.PropertyHandling
+{
+	/// <summary>
+	/// Summary description for PropertyDefIPAddress.
+	/// </summary>
+	public class PropertyDefIPAddress : PropertyDef
+	{
+		#region local Members
+		private string sValue;
+		private string sDefaultValue;
+		#endregion
+
+		#region Access Properties
+		public string Value
+		{
+			get
+			{
+				return sValue;
+			}
+		}
+		
+		public string DefaultValue
+		{
+			get
+			{
+				return sDefaultValue;
+			}
+		}
+		#endregion
+
+		#region Static Methods
+		/// <summary>
+		/// Create a PropertyDefIPAddress object
+		/// </summary>
+		/// <param name="xProperty"></param>
+		/// <returns></returns>
+		public static PropertyDefIPAddress Parse (System.Xml.XmlElement xProperty, PropertyCategoryDef category)
+		{
+			PropertyDefIPAddress prop = new PropertyDefIPAddress ();
+
+			prop.CategoryDefinition = category;
+			
+			// parse common attributes and elements
+			if (!prop.ParseCommon (xProperty))
+			{
+				return null;
+			}
+
+			// get default value
+			try
+			{
+				prop.sDefaultValue = xProperty.SelectSingleNode ("Default").InnerText;
+			}
+			catch
+			{
+				Trace.WriteLineIf (PropertyList.PropListSwitch.TraceInfo, string.Format ("Info: Default value not found for property '{0}'.", prop.Name));
+			}
+
+			// get value
+			try
+			{
+				prop.sValue = xProperty.SelectSingleNode ("Value").InnerText;
+			}
+			catch
+			{
+				Trace.WriteLineIf (PropertyList.PropListSwitch.TraceInfo, string.Format ("Info: value not found for property '{0}' (set default).", prop.Name));
+				prop.sValue = prop.sDefaultValue;
+			}
+			
+			return prop;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,40 @@
+using System;
+using System.ComponentModel;
+using System.Xml;
+
+namespace ElveRo.PG5.XmlPropertyGrid
+{
+	/// <summary>
+	/// Handle specific elements in the Xml PropertyGrid.
+	/// </summary>
+	public class PropertySpecPassword : PropertySpec
+	{
+        /// <summary>
+		/// Constructor
+		/// </summary>
+		public PropertySpecPassword()
+		{
+		}
+
+		public override void RegisterProperty()
+		{
+			sDotNetType=typeof(string).AssemblyQualifiedName;
+			SetDefaultValue(string.Empty);
+			if(GetValue()=="00000000" || string.IsNullOrEmpty(GetValue()))
+				SetValue(string.Empty);
+			else
+				SetValue("*****");
+			
+			// handles the display format
+			ConverterTypeName=typeof(PasswordConverter).AssemblyQualifiedName;
+
+			if(!bVisible)
+				attributes=new Attribute[]{BrowsableAttribute.No};
+			else
+			{
+				if(bReadOnly)
+					attributes=new Attribute[]{ReadOnlyAttribute.Yes};
+			}
+		}
+	}
+}

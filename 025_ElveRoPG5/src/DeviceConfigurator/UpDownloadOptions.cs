@@ -1,0 +1,4 @@
+namespace ElveRo.PG5.DeviceConfigurator
+{
+    public enum UpDownloadOptions { UploadAndDownload, UploadOnly, DownloadOnly, NoAccess };
+}

@@ -1,0 +1,8 @@
+using ElveRo.PG5.IntegerTextbox;
+using ElveRo.PG5.DynamicMediaAllocation;
+
+namespace ElveRo.PG5.DynamicMediaAllocationDialog
+{
+	public delegate void BoolChangeEventDelegate( object sender, System.EventArgs e );
+
+}

@@ -1,0 +1,17 @@
+using System;
+using ElveRo.PG5.VisualControls.MiniTable;
+
+namespace ElveRo.PG5.FtpServerUserNameDialog {
+	/// <summary>
+	/// Summary description for EventArgsData.
+	/// </summary>
+	public class EventArgsData: EventArgs
+	{
+		public object oldValue;
+
+		public EventArgsData(object oldValue)
+		{
+			this.oldValue = oldValue;
+		}
+	}
+}
