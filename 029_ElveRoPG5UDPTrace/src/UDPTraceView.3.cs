@@ -128,6 +128,7 @@ namespace ElveRo.PG5.UDPTrace
 
 
 		#region OnMain
+		[STAThread]
 		static void Main()
 		{
 			try

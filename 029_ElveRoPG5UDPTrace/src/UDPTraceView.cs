@@ -102,9 +102,15 @@ namespace ElveRo.PG5.UDPTrace
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
-			if (udpSocket != null && udpSocket.Connected)
+			if (udpSocket != null)
 			{
+				bSocketClosed = true;
 				udpSocket.Close();
+			}
+			if (swLogFile != null)
+			{
+				swLogFile.Close();
+				swLogFile = null;
 			}
 			base.Dispose (disposing);
 		}
