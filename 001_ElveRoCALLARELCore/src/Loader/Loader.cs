@@ -431,7 +431,7 @@ namespace ElveRo.CALLAREL.Core.Loader
 		private void InvalidArgument(string arg)
 		{
 			Console.WriteLine("Invalid argument: " + arg);
-			Thread.CurrentThread.Abort();
+			System.Environment.Exit(1);
 		}
 
 		private void LoadAndStartComponents()

@@ -79,8 +79,9 @@ namespace ElveRo.CALLAREL.Core.WebServer
 
             this.settings = new WebServerMemento(loader, this, this); ;
             
-            // subscribe to ComponentStarted, will fill contentProviders (cp)
+            // subscribe to ComponentStarted and ComponentStopped, will fill contentProviders (cp)
             loader.ComponentStarted += OnComponentListChanged;
+            loader.ComponentStopped += OnComponentListChanged;
             OnComponentListChanged(null, null); // fill ContentProviders (they may be saved before components were loaded)
 
             int i = 0;
@@ -175,7 +176,7 @@ namespace ElveRo.CALLAREL.Core.WebServer
                 }
                 catch (Exception e)                
                 {
-                    loader.Logger.Log(this, LogMessageType.Error, "Unable to switch port to {0}: {1}", value, settings.Port, e.Message);
+                    loader.Logger.Log(this, LogMessageType.Error, "Unable to switch port to {0}: {1}", value, e.Message);
                     if (newServer != null)
                     {
                         try
@@ -545,7 +546,7 @@ namespace ElveRo.CALLAREL.Core.WebServer
                                 catch (HttpRequestException ex)
                                 {
                                     loader.Logger.Log(this, LogMessageType.Trace,"ContentProvider '{0}' failed: {1}",provider,ex.Message);
-                                    if (ex.ResponseCode == "404")
+                                    if (ex.ErrorCode == "404")
                                     {
                                         // if the request handler said file not found, we may try in ROOT folder
                                         // this happens if url is net-address/path/page.html will first be checked in docs/path/page.html 
@@ -708,7 +709,7 @@ namespace ElveRo.CALLAREL.Core.WebServer
         }
 
 
-        // Called, if list of components has somehow changed, which means on each ComponentStarted event.
+        // Called, if list of components has somehow changed, which means on each ComponentStarted or ComponentStopped event.
         // Will sort all web content provider per priority and fill ContentProviders array with it
         private void OnComponentListChanged(ILoader ldr, IComponent arg) 
         {              

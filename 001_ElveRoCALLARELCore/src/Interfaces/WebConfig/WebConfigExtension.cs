@@ -148,6 +148,28 @@ namespace ElveRo.CALLAREL.Core.Interfaces.WebConfig
             }
         }
 
+        /// <summary>
+        /// Gets ID (the name the other version of this class gave Id).
+        /// </summary>
+        public string ID
+        {
+            get
+            {
+                return this.id;
+            }
+        }
+
+        /// <summary>
+        /// Gets AdvOnly (the name the other version of this class gave IsAdvancedExtension).
+        /// </summary>
+        public bool AdvOnly
+        {
+            get
+            {
+                return this.advOnly;
+            }
+        }
+
         #endregion
     }
 }
