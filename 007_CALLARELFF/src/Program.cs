@@ -7,7 +7,6 @@ using System.Threading;
 using System.Runtime.Remoting;
 using Microsoft.Win32;
 using System.Windows.Forms;
-using ElveRo.CALLAREL.AlarmHandler;
 using ElveRo.CALLAREL.Core.Interfaces.Loader;
 using ElveRo.CALLAREL.Core.Loader;
 
