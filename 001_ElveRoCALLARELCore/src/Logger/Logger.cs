@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Threading;
 using ElveRo.CALLAREL.Core.Interfaces.Component;
 using ElveRo.CALLAREL.Core.Interfaces.Loader;
@@ -22,15 +21,6 @@ namespace ElveRo.CALLAREL.Core.Logger
         private const bool DISABLABLE = false;
         private const string SHORT_LOG_NAME = "LOG";
         private const int KEPT_MESSAGES = 200;
-
-        private static readonly LogMessageType[] TYPES = {
-            LogMessageType.Fatal, LogMessageType.Error, LogMessageType.Warning, LogMessageType.Info,
-            LogMessageType.Debug, LogMessageType.Entry, LogMessageType.IPC, LogMessageType.Comm,
-            LogMessageType.Timing, LogMessageType.Trace };
-
-        // the canonical names (the enum's aliases share these values)
-        private static readonly string[] TYPE_NAMES = {
-            "Fatal", "Error", "Warning", "Info", "Debug", "Entry", "IPC", "Comm", "Timing", "Trace" };
 
         private readonly object syncRoot = new object();
         private readonly Queue<string> latest = new Queue<string>();
@@ -61,7 +51,7 @@ namespace ElveRo.CALLAREL.Core.Logger
             }
             string srcName = src == null ? "---" : src.ShortLogName;
             string line = string.Format("{0:HH:mm:ss.fff} {1} [{2}] {3}: {4}",
-                DateTime.Now, srcName, Thread.CurrentThread.ManagedThreadId, TypeName(type), msg);
+                DateTime.Now, srcName, Thread.CurrentThread.ManagedThreadId, LogMessageTypeNames.ToCanonicalString(type), msg);
 
             lock (syncRoot)
             {
@@ -143,15 +133,6 @@ namespace ElveRo.CALLAREL.Core.Logger
                 {
                 }
             }
-        }
-
-        private static string TypeName(LogMessageType type)
-        {
-            StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < TYPES.Length; i++)
-                if ((type & TYPES[i]) != 0)
-                    sb.Append(sb.Length == 0 ? "" : "|").Append(TYPE_NAMES[i]);
-            return sb.Length == 0 ? ((int)type).ToString() : sb.ToString();
         }
     }
 }

@@ -128,4 +128,27 @@ namespace ElveRo.CALLAREL.Core.Interfaces.Logging
         NetworkDetail = Trace,
         // end of 022
     }
+
+    /// <summary>
+    /// Writes a LogMessageType with the canonical names ("Debug|Entry"); ToString may pick an alias.
+    /// </summary>
+    public static class LogMessageTypeNames
+    {
+        private static readonly LogMessageType[] TYPES = {
+            LogMessageType.Fatal, LogMessageType.Error, LogMessageType.Warning, LogMessageType.Info,
+            LogMessageType.Debug, LogMessageType.Entry, LogMessageType.IPC, LogMessageType.Comm,
+            LogMessageType.Timing, LogMessageType.Trace };
+
+        private static readonly string[] NAMES = {
+            "Fatal", "Error", "Warning", "Info", "Debug", "Entry", "IPC", "Comm", "Timing", "Trace" };
+
+        public static string ToCanonicalString(LogMessageType type)
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            for (int i = 0; i < TYPES.Length; i++)
+                if ((type & TYPES[i]) != 0)
+                    sb.Append(sb.Length == 0 ? "" : "|").Append(NAMES[i]);
+            return sb.Length == 0 ? ((int)type).ToString() : sb.ToString();
+        }
+    }
 }

@@ -132,7 +132,7 @@ namespace ElveRo.CALLAREL.Core.Logger.RemoteLog
                 }
 
                 // Prepend message with level
-                msg = type.ToString() + '|' + msg;
+                msg = LogMessageTypeNames.ToCanonicalString(type) + '|' + msg;
                 byte[] sendbuff = Encoding.ASCII.GetBytes(msg);
 
                 // convert host and port to ipendpoint
