@@ -53,6 +53,7 @@ namespace ElveRo.CALLAREL.Core.Logger
             string line = string.Format("{0:HH:mm:ss.fff} {1} [{2}] {3}: {4}",
                 DateTime.Now, srcName, Thread.CurrentThread.ManagedThreadId, LogMessageTypeNames.ToCanonicalString(type), msg);
 
+            // each message a line of its own (UDP Trace shows the datagrams one after the other)
             lock (syncRoot)
             {
                 latest.Enqueue(line);
@@ -65,7 +66,7 @@ namespace ElveRo.CALLAREL.Core.Logger
                     try
                     {
                         if (src == null || settings.IsEnabled(sink, src, type))
-                            sink.ProcessMessage(line);
+                            sink.ProcessMessage(line + "\n");
                     }
                     catch (Exception)
                     {
