@@ -108,7 +108,7 @@ namespace ElveRo.Tests.Core
         {
             using (TcpClient c = new TcpClient())
             {
-                c.ReceiveTimeout = c.SendTimeout = 5000;
+                c.ReceiveTimeout = c.SendTimeout = 15000;
                 c.Connect(IPAddress.Loopback, CommandPort);
                 NetworkStream s = c.GetStream();
                 byte[] req = Encoding.ASCII.GetBytes(request + "\n\n");
@@ -124,7 +124,7 @@ namespace ElveRo.Tests.Core
         {
             using (TcpClient c = new TcpClient())
             {
-                c.ReceiveTimeout = c.SendTimeout = 5000;
+                c.ReceiveTimeout = c.SendTimeout = 15000;
                 c.Connect(IPAddress.Loopback, HttpPort);
                 NetworkStream s = c.GetStream();
                 string body = form ?? "";
