@@ -2,8 +2,6 @@ using System.Diagnostics;
 
 using ElveRo.PG5.IniHandler;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.AppLogTools;
-using ElveRo.PG5.DStringTools;
 using ElveRo.PG5.XmlTemplateManager;
 
 namespace ElveRo.PG5.DeviceConfigurationConversion

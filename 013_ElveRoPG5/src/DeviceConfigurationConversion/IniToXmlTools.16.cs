@@ -4,7 +4,7 @@ using System.Xml;
 using ElveRo.PG5.IniHandler;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.XMLTools;
-using DCC_Global;
+using static ElveRo.PG5.DeviceConfigurationConversion.DCC_Global;
 
 namespace ElveRo.PG5.DeviceConfigurationConversion
 {

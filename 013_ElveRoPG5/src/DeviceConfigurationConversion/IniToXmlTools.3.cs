@@ -7,12 +7,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 
 using ElveRo.PG5;
-using ElveRo.PG5.SBC_Profiles;
-using ElveRo.PG5.TextEditorControl;
-using ElveRo.PG5.XSLT;
 using ElveRo.PG5.XmlTemplateManager;
-using ElveRo.PG5.XMLMaskLib;
-using ElveRo.PG5.XML_Mask_Update;
 using ElveRo.PG5.XMLTools;
 #endregion
 

@@ -42,23 +42,23 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
                             // set Modem interface module on Socket A1 (T8 modems only)
-                            object obj3 = DevTool.GetSlotObject("onboardcomms", "socketA1");
+                            var obj3 = DevTool.GetSlotObject("onboardcomms", "socketA1");
                             objectManager.SetObjectInSlotNode(obj3, "pcd2.commsmodule.modeminterface");
 
                         }
                         else
                         {
                             // set F121 Modem module on Socket A1
-                            object obj = DevTool.GetSlotObject("onboardcomms", "socketA1");
+                            var obj = DevTool.GetSlotObject("onboardcomms", "socketA1");
                             objectManager.SetObjectInSlotNode(obj, "pcd7.commsmodule.pcd7f121");
                         }
                         // Modem on Comms. module A1
@@ -73,18 +73,18 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
 
                         }
                         // set F121 Modem module on Socket A2
-                        object obj4 = DevTool.GetSlotObject("onboardcomms", "socketA2");
+                        var obj4 = DevTool.GetSlotObject("onboardcomms", "socketA2");
                         objectManager.SetObjectInSlotNode(obj4, "pcd7.commsmodule.pcd7f121");
                         // Modem on Comms. module A2
                         bResult &= SetModem("onboardcomms", "socketA2", modemParam);
@@ -98,12 +98,12 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
                         }
@@ -111,13 +111,13 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                         if (IsBluetoothUsedOnPort(BluetoothParam, 101))
                         {
                             // set F160 Bluetooth module on Slot0
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f160");
                         }
                         else if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 101)
                         {
                             // set F121 PPP module on Slot0
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f121");
                             // set PPP Port for Slot0 port 0
                             bResult &= DevTool.SetStringProperty("onboardslots", "slot0", "modem2", "portmodem2", "101");
@@ -125,7 +125,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                         else
                         {
                             // set F110 Serial module on Slot0
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                         }
                         // S-Bus port for Slot0
@@ -151,19 +151,19 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
                         }
                         if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 100)
                         {
                             // set F121 PPP module on Slot0
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f121");
                             // set PPP dial Port for Slot0 port0 on Slot0 port2
                             bResult &= DevTool.SetStringProperty("onboardslots", "slot0", "modem", "portmodem", "100");
@@ -171,7 +171,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                         else
                         {
                             // set F121 module on Slot0
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f121");
                         }
                         // S-Bus port for Slot0 port2
@@ -198,19 +198,19 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
                         }
                         if (IsBluetoothUsedOnPort(BluetoothParam, 111))
                         {
                             // set F160 Bluetooth module on Slot1
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f160");
                         }
                         else
@@ -218,7 +218,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 111)
                             {
                                 // set F121 PPP module on Slot1
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f121");
 
                                 //Modem 2 setting for port 111
@@ -227,7 +227,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             else
                             {
                                 // set F110 Serial module on Slot1
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                             }
                         }
@@ -254,19 +254,19 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
                         }
                         if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 110)
                         {
                             // set F121 PPP module on Slot1
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f121");
                             // set PPP dial Port for Slot1
                             bResult &= DevTool.SetStringProperty("onboardslots", "slot1", "modem", "portmodem", "110");
@@ -274,7 +274,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                         else
                         {
                             // set F121 module on Slot1
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f121");
                         }
                         // S-Bus port for Slot1 second port
@@ -301,19 +301,19 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
                         }
                         if (IsBluetoothUsedOnPort(BluetoothParam, 121))
                         {
                             // set F160 Bluetooth module on Slot2
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f160");
                         }
                         else
@@ -321,7 +321,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 121)
                             {
                                 // set F121 PPP module on Slot2
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f121");
 
                                 //Modem 2 setting for port 121
@@ -330,7 +330,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             else
                             {
                                 // set F110 Serial module on Slot2
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                             }
                         }
@@ -357,19 +357,19 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
                         }
                         if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 120)
                         {
                             // set F121 PPP module on Slot2
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f121");
                             // set PPP Port for Slot2
                             bResult &= DevTool.SetStringProperty("onboardslots", "slot2", "modem", "portmodem", "120");
@@ -377,7 +377,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                         else
                         {
                             // set F121 module on Slot2
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f121");
                         }
                         // S-Bus port for Slot2
@@ -402,19 +402,19 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
                         }
                         if (IsBluetoothUsedOnPort(BluetoothParam, 131))
                         {
                             // set F160 Bluetooth module on Slot3
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f160");
                         }
                         else
@@ -422,7 +422,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 131)
                             {
                                 // set F121 PPP module on Slot3
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f121");
 
                                 //Modem 2 setting for port 131
@@ -431,7 +431,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             else
                             {
                                 // set F110 Serial module on Slot3
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                             }
                         }
@@ -458,19 +458,19 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             // set T8 Modem interface module on Slot4
                             if (modemParam.sModemName == "T813/T814")
                             {
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2t813");
                             }
                             else
                             {
-                                object obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
+                                var obj2 = DevTool.GetSlotObject("onboardslots", "slot4");
                                 objectManager.SetObjectInSlotNode(obj2, "pcd2.commsmodule.pcd2t850");
                             }
                         }
                         if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 130)
                         {
                             // set F121 PPP module on Slot3
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f121");
                             // set PPP dial Port for Slot3
                             bResult &= DevTool.SetStringProperty("onboardslots", "slot3", "modem", "portmodem", "130");
@@ -478,7 +478,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                         else
                         {
                             // set F121 module on Slot3
-                            object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                            var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                             objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f121");
                         }
                         // S-Bus port for Slot3
@@ -538,13 +538,13 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                         if (IsBluetoothUsedOnPort(BluetoothParam, 1))
                         {
                             // set F160 Bluetooth module on Socket A1
-                            object obj = DevTool.GetSlotObject("onboardcomms", "socketA1");
+                            var obj = DevTool.GetSlotObject("onboardcomms", "socketA1");
                             objectManager.SetObjectInSlotNode(obj, "pcd7.commsmodule.pcd7f160");
                         }
                         else
                         {
                             // set F110 Serial module on Socket A1
-                            object obj = DevTool.GetSlotObject("onboardcomms", "socketA1");
+                            var obj = DevTool.GetSlotObject("onboardcomms", "socketA1");
                             objectManager.SetObjectInSlotNode(obj, "pcd7.commsmodule.pcd7f110");
                         }
                         bResult &= DevTool.SetStringProperty("onboardcomms", "socketA1", "serialsbus", "enabledserialsbus", "1");
@@ -556,13 +556,13 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                         if (IsBluetoothUsedOnPort(BluetoothParam, 2))
                         {
                             // set F160 Bluetooth module on Socket A2
-                            object obj = DevTool.GetSlotObject("onboardcomms", "socketA2");
+                            var obj = DevTool.GetSlotObject("onboardcomms", "socketA2");
                             objectManager.SetObjectInSlotNode(obj, "pcd7.commsmodule.pcd7f160");
                         }
                         else
                         {
                             // set F110 Serial module on Socket A2
-                            object obj = DevTool.GetSlotObject("onboardcomms", "socketA2");
+                            var obj = DevTool.GetSlotObject("onboardcomms", "socketA2");
                             objectManager.SetObjectInSlotNode(obj, "pcd7.commsmodule.pcd7f110");
                         }
                         bResult &= DevTool.SetStringProperty("onboardcomms", "socketA2", "serialsbus", "enabledserialsbus", "1");
@@ -582,7 +582,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (IsBluetoothUsedOnPort(BluetoothParam, 101))
                             {
                                 // set F160 Bluetooth module on port 0 of Slot0
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f160");
 
                                 // S-Bus port for Slot0
@@ -595,7 +595,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                 if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 101)
                                 {
                                     // set F121 PPP module on Slot0
-                                    object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                                    var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                                     objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f121");
                                     // S-Bus port for Slot0
                                     bResult &= DevTool.SetStringProperty("onboardslots", "slot0", "serialsbus2", "port2", "101");
@@ -609,7 +609,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     if (bGatewayUsed && iGatewayPort == 101)
                                     {
                                         // set F110 Serial module on Slot0
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f110");
                                         // S-Bus port for Slot0
                                         bResult &= DevTool.SetStringProperty("onboardslots", "slot0", "serialsbus2", "port2", "101");
@@ -619,7 +619,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     else
                                     {
                                         // set F110 Serial module on Slot0
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100");
                                     }
                                 }
@@ -643,7 +643,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (IsBluetoothUsedOnPort(BluetoothParam, 101))
                             {
                                 // set F160 Bluetooth module on port 0 of Slot0
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f160");
                             }
                             else
@@ -651,7 +651,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                 if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 100)
                                 {
                                     // set F121 PPP module on Slot0
-                                    object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                                    var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                                     objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                                     bResult &= DevTool.SetStringProperty("onboardslots", "slot0", "modem", "portmodem", "100");
                                 }
@@ -660,13 +660,13 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     if (bGatewayUsed && iGatewayPort == 100)
                                     {
                                         // set F110 Serial module on Slot0
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f110");
                                     }
                                     else
                                     {
                                         // set F110 Serial module on Slot0
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot0");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot0");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                                         bResult &= DevTool.SetStringProperty("onboardslots", "slot0", "modem", "portmodem", "100");
                                     }
@@ -695,7 +695,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (IsBluetoothUsedOnPort(BluetoothParam, 111))
                             {
                                 // set F160 Bluetooth module on port 1 of Slot1
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f160");
 
                                 // S-Bus port for Slot1
@@ -708,7 +708,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                 if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 111)
                                 {
                                     // F121 PPP module on Slot1
-                                    object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                    var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                     objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f121");
                                     // S-Bus port for Slot1
                                     bResult &= DevTool.SetStringProperty("onboardslots", "slot1", "serialsbus2", "port2", "111");
@@ -722,7 +722,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     if (bGatewayUsed && iGatewayPort == 111)
                                     {
                                         // F110 Serial module on Slot1
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f110");
                                         // S-Bus port for Slot1
                                         bResult &= DevTool.SetStringProperty("onboardslots", "slot1", "serialsbus2", "port2", "111");
@@ -732,7 +732,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     else
                                     {
                                         // F110 Serial module on Slot1
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100");
                                     }
                                 }
@@ -756,7 +756,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (IsBluetoothUsedOnPort(BluetoothParam, 111))
                             {
                                 // set F160 Bluetooth module on port 1 of Slot1
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f160");
                             }
                             else
@@ -764,7 +764,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                 if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 110)
                                 {
                                     // F121 PPP module on Slot1
-                                    object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                    var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                     objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                                     bResult &= DevTool.SetStringProperty("onboardslots", "slot1", "modem", "portmodem", "110");
                                 }
@@ -773,13 +773,13 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     if (bGatewayUsed && iGatewayPort == 110)
                                     {
                                         // F110 Serial module on Slot1
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f110");
                                     }
                                     else
                                     {
                                         // F110 Serial module on Slot1
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot1");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot1");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                                         bResult &= DevTool.SetStringProperty("onboardslots", "slot1", "modem", "portmodem", "110");
                                     }
@@ -808,7 +808,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (IsBluetoothUsedOnPort(BluetoothParam, 121))
                             {
                                 // set F160 Bluetooth module on port 1 of Slot2
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f160");
 
                                 // S-Bus port for Slot2
@@ -821,7 +821,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                 if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 121)
                                 {
                                     // set F121 PPP module on Slot2
-                                    object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                    var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                     objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f121");
                                     // S-Bus port for Slot2
                                     bResult &= DevTool.SetStringProperty("onboardslots", "slot2", "serialsbus2", "port2", "121");
@@ -835,7 +835,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     if (bGatewayUsed && iGatewayPort == 121)
                                     {
                                         // set F110 Serial module on Slot2
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f110");
                                         // S-Bus port for Slot2
                                         bResult &= DevTool.SetStringProperty("onboardslots", "slot2", "serialsbus2", "port2", "121");
@@ -845,7 +845,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     else
                                     {
                                         // set F110 Serial module on Slot2
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100");
                                     }
                                 }
@@ -869,7 +869,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (IsBluetoothUsedOnPort(BluetoothParam, 121))
                             {
                                 // set F160 Bluetooth module on port 1 of Slot2
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f160");
                             }
                             else
@@ -877,7 +877,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                 if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 120)
                                 {
                                     // set F121 PPP module on Slot2
-                                    object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                    var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                     objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                                     bResult &= DevTool.SetStringProperty("onboardslots", "slot2", "modem", "portmodem", "120");
                                 }
@@ -886,13 +886,13 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     if (bGatewayUsed && iGatewayPort == 120)
                                     {
                                         // set F110 Serial module on Slot2
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f110");
                                     }
                                     else
                                     {
                                         // set F110 Serial module on Slot2
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot2");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot2");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                                         bResult &= DevTool.SetStringProperty("onboardslots", "slot2", "modem", "portmodem", "120");
                                     }
@@ -921,7 +921,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (IsBluetoothUsedOnPort(BluetoothParam, 131))
                             {
                                 // set F160 Bluetooth module on port 1 of Slot3
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f160");
 
                                 // S-Bus port for Slot3
@@ -934,7 +934,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                 if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 131)
                                 {
                                     // set F121 PPP module on Slot3
-                                    object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                    var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                     objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f121");
                                     // S-Bus port for Slot3
                                     bResult &= DevTool.SetStringProperty("onboardslots", "slot3", "serialsbus2", "port2", "131");
@@ -948,7 +948,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     if (bGatewayUsed && iGatewayPort == 131)
                                     {
                                         // set F110 Serial module on Slot3
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f110");
                                         // S-Bus port for Slot3
                                         bResult &= DevTool.SetStringProperty("onboardslots", "slot3", "serialsbus2", "port2", "131");
@@ -958,7 +958,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     else
                                     {
                                         // set F110 Serial module on Slot3
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100");
                                     }
                                 }
@@ -982,7 +982,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                             if (IsBluetoothUsedOnPort(BluetoothParam, 131))
                             {
                                 // set F160 Bluetooth module on port 1 of Slot3
-                                object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                 objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f160");
                             }
                             else
@@ -990,7 +990,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                 if (PPPParam.bPPPUsed && PPPParam.iPPPPort == 130)
                                 {
                                     // set F121 PPP module on Slot3
-                                    object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                    var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                     objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                                     bResult &= DevTool.SetStringProperty("onboardslots", "slot3", "modem", "portmodem", "130");
                                 }
@@ -999,13 +999,13 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                     if (bGatewayUsed && iGatewayPort == 130)
                                     {
                                         // set F110 Serial module on Slot3
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2100f110");
                                     }
                                     else
                                     {
                                         // set F110 Serial module on Slot3
-                                        object obj = DevTool.GetSlotObject("onboardslots", "slot3");
+                                        var obj = DevTool.GetSlotObject("onboardslots", "slot3");
                                         objectManager.SetObjectInSlotNode(obj, "pcd2.commsmodule.pcd2f2210f110");
                                         bResult &= DevTool.SetStringProperty("onboardslots", "slot3", "modem", "portmodem", "130");
                                     }

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Windows.Forms;
 
 using ElveRo.PG5.IniHandler;
-using ElveRo.PG5.PcdFile;
 using ElveRo.PG5.XMLTools;
 using ElveRo.PG5.XmlTemplateManager;
 using Syncfusion.Windows.Forms;

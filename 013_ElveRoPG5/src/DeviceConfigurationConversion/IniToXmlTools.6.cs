@@ -2,7 +2,6 @@ using System.Runtime.Serialization.Formatters.Soap;
 using System.Windows.Forms;
 using System.Diagnostics;
 
-using ElveRo.PG5.IniTool;
 using ElveRo.PG5.XMLTools;
 
 namespace ElveRo.PG5.DeviceConfigurationConversion

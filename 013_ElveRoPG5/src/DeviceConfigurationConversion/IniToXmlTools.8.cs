@@ -1,5 +1,5 @@
 using System.Diagnostics;
-using DCC_Global;
+using static ElveRo.PG5.DeviceConfigurationConversion.DCC_Global;
 using ElveRo.PG5.XMLTools;
 
 namespace ElveRo.PG5.DeviceConfigurationConversion {

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Runtime;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.Shared;
 
 
 namespace ElveRo.PG5.DeviceConfigurationConversion

@@ -57,7 +57,16 @@ namespace ElveRo.PG5.DynamicMediaAllocation
 		/// <summary>
 		/// Last volatileflag is lower then MediasAdmin.Medias.VolatileFlags.first
 		/// </summary>
-		NonVolatileFlagsOVerlappLastVolatileFlag = 10
+		NonVolatileFlagsOVerlappLastVolatileFlag = 10,
+
+		// names used by 027
+		OK = Medias_Ok,
+		DataBlocksOverlappTexts = DBsOverlappTexts,
+		RAMDataBlocksOverlappTexts = RAMDBsOverlappTexts,
+		RAMTextsOverlappDataBlocks = RAMTextsOverlappDBs,
+		RAMDataBlocksOverlappDataBlocks = RAMDBsOverlappDBs,
+		RAMDataBlocksOverlappRAMTexts = RAMDBsOverlappRAMTexts,
+		NonVolatileFlagsOverlappLastVolatileFlag = NonVolatileFlagsOVerlappLastVolatileFlag
 	}
 
 	/// <summary>
@@ -92,6 +101,16 @@ namespace ElveRo.PG5.DynamicMediaAllocation
 		/// <summary>
 		/// range constains not allowed value like UnusedBorder values
 		/// </summary>
-		RangeContainsNotAllowedValue = 6
+		RangeContainsNotAllowedValue = 6,
+
+		// names used by 027
+		Success = ValuesValid,
+		Ok = ValuesValid,
+		OK = ValuesValid,
+		InvalidFirstValueFirstRange = FirstValueUnderRange,
+		InvalidFirstValueSecondRange = FirstValueOverRange,
+		InvalidLastValueFirstRange = LastValueUnderRange,
+		InvalidLastValueSecondRange = LastValueOverRange,
+		InvalidLastValueOneSecondLess = LastValueLowerFirstValue
 	}
 }

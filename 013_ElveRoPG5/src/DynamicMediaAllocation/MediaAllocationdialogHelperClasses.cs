@@ -159,6 +159,11 @@ namespace ElveRo.PG5.DynamicMediaAllocation
             set { bValue = value; }
         }
 
+        public static explicit operator bool(BoolValueDescription description)
+        {
+            return description.Value;
+        }
+
         public bool DefaultValue
         {
             get { return bDefaultValue; }

@@ -212,7 +212,7 @@ namespace ElveRo.PG5.MessageWindow
 
 					if (mdoc != null)
 					{
-						if ( ((message.Context == MessageContext.NoContext) && (mdoc.Context == MessageContext.NoContext) && (message.Item == mdoc.Item) )
+						if ( ((message.Context == MessageContext.ItemContext) && (mdoc.Context == MessageContext.ItemContext) && (message.Item == mdoc.Item) )
 							||
 							((message.Context == MessageContext.IDContext) && (mdoc.Context == MessageContext.IDContext) && (message.MessageID == mdoc.MessageID))
 							||

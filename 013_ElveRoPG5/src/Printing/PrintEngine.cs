@@ -23,7 +23,11 @@ namespace ElveRo.PG5.Printing
 		/// <summary>
 		/// Item completely fits within bounds.
 		/// </summary>
-		FullFit = 2
+		FullFit = 2,
+
+		// names used by 025
+		Block = FullFit,
+		Move = PartialFit
 	}
 
 	/// <summary>
@@ -47,7 +51,13 @@ namespace ElveRo.PG5.Printing
 		/// <summary>
 		/// Normal text.
 		/// </summary>
-		Normal = 3
+		Normal = 3,
+
+		// names used by 025
+		H1 = Header1,
+		H2 = Header2,
+		H3 = Header3,
+		H4 = Normal
 	}
 	#endregion
 

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.Xml;
-using ElveRo.PG5.XmlPropertyGrid.XPG_Global;
+using static ElveRo.PG5.XmlPropertyGrid.XPG_Global;
 
 namespace ElveRo.PG5.PropertyHandling
 {

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Diagnostics;
 using System.Windows.Forms;
 
-using ElveRo.PG5.TabManagement;
 using ElveRo.PG5.PropertyScript;
 using ElveRo.PG5.XMLTools;
 using ElveRo.PG5.HelpManagement;

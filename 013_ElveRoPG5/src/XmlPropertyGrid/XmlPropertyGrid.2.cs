@@ -6,7 +6,7 @@ using System.Xml;
 using ElveRo.PG5.Messages;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.HelpManagement;
-using ElveRo.PG5.XmlPropertyGrid.XPG_Global;
+using static ElveRo.PG5.XmlPropertyGrid.XPG_Global;
 
 namespace ElveRo.PG5.XmlPropertyGrid
 {

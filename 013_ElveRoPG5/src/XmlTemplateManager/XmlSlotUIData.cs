@@ -42,6 +42,6 @@ namespace ElveRo.PG5.XmlTemplateManager
 		/// Both lists start empty and are public fields, so callers fill or replace them directly.
 		/// </summary>
 		public ArrayList HeaderTexts = new ArrayList();
-		public ArrayList Contents    = new ArrayList();
+		public System.Collections.Generic.List<string> Contents = new System.Collections.Generic.List<string>();
 	}
 }
