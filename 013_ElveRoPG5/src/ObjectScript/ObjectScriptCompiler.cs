@@ -62,10 +62,12 @@ namespace ElveRo.PG5.ObjectScript
 			}
 			if(cr!=null)
 			{
-				if (cr.Errors.Count>0)
+				if (cr.Errors.HasErrors)
 				{
 					foreach(CompilerError ce in cr.Errors)
 					{
+						if(ce.IsWarning)
+							continue;
 						if(check)
 							throw new Exception(string.Format("Compilation error in '{0}': Line {1}, Col {2}, {3} : Error {4} - {5}",Name,ce.Line,ce.Column,ce.FileName,ce.ErrorNumber,ce.ErrorText));
 						else

@@ -78,15 +78,16 @@ namespace ElveRo.PG5.PropertyScript
             }
             if (results != null)
             {
-                if (results.Errors.Count == 0)
+                if (!results.Errors.HasErrors)
                     return results.CompiledAssembly;
                 else
                 {
-                    // In check mode the first entry in Errors ends the method with an exception,
-                    // while in compile mode the loop traces every entry. Errors also holds
-                    // warnings, so a warning alone leads here too.
+                    // In check mode the first error ends the method with an exception, while in
+                    // compile mode the loop traces every error. Warnings are left out.
                     foreach (CompilerError err in results.Errors)
                     {
+                        if (err.IsWarning)
+                            continue;
                         if (check)
                         {
                             string sString = "Compilation error in '{0}': Line {1}, Col {2}, {3} : Error {4} - {5}";
@@ -101,7 +102,7 @@ namespace ElveRo.PG5.PropertyScript
                     }
                 }
             }
-            // Reached whenever Errors held any entry, or when the provider threw in compile mode.
+            // Reached when there were errors, or when the provider threw in compile mode.
             return null;
         }
         #endregion

@@ -1156,11 +1156,11 @@ namespace ElveRo.PG5.XmlTemplateManager
                 return null;
             }
 
-            // convert any filepath to upper case
-            sTemplatePath = sTemplatePath.ToUpper(LanverexLib.CultureInfoGB);
+            // convert any filepath to upper case, as the key of the loaded templates
+            string sTemplateKey = sTemplatePath.ToUpper(LanverexLib.CultureInfoGB);
 
             // look for an already loaded template with the same filename
-            Template template = findTemplate(sTemplatePath);
+            Template template = findTemplate(sTemplateKey);
 
             if (template == null)
             {
@@ -1178,7 +1178,7 @@ namespace ElveRo.PG5.XmlTemplateManager
                     return null;
                 }
 
-                template.TemplateFilePath = sTemplatePath;
+                template.TemplateFilePath = sTemplateKey;
             }
 
             // find the XML node corresponding to the object properties
