@@ -3,7 +3,7 @@ using System.IO;
 using System.Threading;
 
 using ElveRo.CALLAREL.Core.Interfaces.Logging;
-using ElveRo.CALLAREL.Core.RT.Logging;
+using ElveRo.CALLAREL.Core.Logger;
 
 namespace ElveRo.LibDK3964
 {

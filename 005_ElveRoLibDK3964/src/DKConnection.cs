@@ -166,6 +166,7 @@ namespace ElveRo.LibDK3964
             dkStateMachine.Error -= dkStateMachine_Error;
             dkStateMachine.Progress -= dkStateMachine_Progress;
 
+            dkStateMachine.Dispose();
             dkStateMachine = null;
 
             try

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Threading;
 
 using ElveRo.CALLAREL.Core.Interfaces.Logging;
-using ElveRo.CALLAREL.Core.RT.Logging;
+using ElveRo.CALLAREL.Core.Logger;
 
 namespace ElveRo.LibDK3964
 {
@@ -31,7 +31,14 @@ namespace ElveRo.LibDK3964
 			this.port.StopBits = stopBits;
 			this.port.Parity = parity;
 			this.port.DataBits = dataBits;
-			this.port.ReceivedBytesThreshold = 1;
+			try
+			{
+				this.port.ReceivedBytesThreshold = 1;
+			}
+			catch (NotImplementedException)
+			{
+				// Mono has no ReceivedBytesThreshold; the reader thread below polls the port instead
+			}
 		}
 
 		private void port_ErrorReceived(object sender, SerialErrorReceivedEventArgs e)
@@ -102,6 +109,7 @@ namespace ElveRo.LibDK3964
 				}
 				catch
 				{
+					throw;
 				}
 			}
 		}
@@ -121,7 +129,6 @@ namespace ElveRo.LibDK3964
 					}
 					catch {}
 					conn.Log(LogMessageType.SerialPortInfo, "LibDK: Serial port {0} closed", this.port.PortName);
-					this.port = null;
 				}
 				catch
 				{
@@ -194,7 +201,11 @@ namespace ElveRo.LibDK3964
 						conn.Log(LogMessageType.SerialPortDebug, "LibDK: Read done({0:x})", new Object[]{data});
 					}
 					if (count > 0)
+					{
+						if (count < data.Length)
+							Array.Resize(ref data, count);
 						this.FireDataReceived(data);
+					}
 				}
 			}
 		}
