@@ -83,6 +83,12 @@ namespace ElveRo.PG5.UDPTrace
 		public void OnUDPReceive(IAsyncResult aResult)
 		{
 			int iReceivedLength = 0; 
+			// The text box belongs to the window's thread: the datagram is handled there.
+			if (InvokeRequired)
+			{
+				try { BeginInvoke(new AsyncCallback(OnUDPReceive), aResult); } catch (InvalidOperationException) { }
+				return;
+			}
 			try
 			{
 				// After Stop the flag is already true, so the completion raised by closing the
