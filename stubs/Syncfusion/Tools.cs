@@ -133,6 +133,22 @@ namespace Syncfusion.Windows.Forms.Tools
 		public void ActivateControl(Control control) => control.Focus();
 
 		public bool GetAutoHideMode(Control control) => false;
+
+		// --- used by 025's MainForm: docks a control on one side of the host, with its width or height ---
+		public void DockControl(Control control, Control host, DockingStyle style, int size)
+		{
+			Panel panel = PanelOf(control);
+			switch (style)
+			{
+				case DockingStyle.Left: panel.Dock = DockStyle.Left; panel.Width = size; break;
+				case DockingStyle.Top: panel.Dock = DockStyle.Top; panel.Height = size; break;
+				case DockingStyle.Bottom: panel.Dock = DockStyle.Bottom; panel.Height = size; break;
+				default: panel.Dock = DockStyle.Right; panel.Width = size; break;
+			}
+			if (HostControl == null)
+				HostControl = host as ContainerControl;
+			SetEnableDocking(control, true);
+		}
 	}
 
 	public class TextBoxExt : TextBox, ISupportInitialize

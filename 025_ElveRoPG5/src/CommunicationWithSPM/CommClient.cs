@@ -125,11 +125,8 @@ namespace ElveRo.PG5.CommunicationWithSPM
 			bool bRetVal = false;
 			try
 			{
-				serverCommObj.SendCommandLineArguments(sCommandLineArg, ref bRetVal);
+				serverCommObj.SendCommandLineArguments(sCommandLineArg, out bRetVal);
 				Trace.WriteLineIf(CW_Global.ComSPMSwitch.TraceVerbose, string.Format("Verbose: Send command line to server: '{0}'.", string.Join(" ", sCommandLineArg)));
-				// The result means the remote call completed without throwing, and it replaces any
-				// value the server wrote into bRetVal.
-				bRetVal = true;
 			}
 			catch (Exception e)
 			{
@@ -148,7 +145,7 @@ namespace ElveRo.PG5.CommunicationWithSPM
 			{
 				// Here the server's return value is passed through unchanged, and any exception
 				// resets both results to false.
-				bRetVal = serverCommObj.IsDeviceOpen(sDeviceFilePath, ref bDeviceOpen);
+				bRetVal = serverCommObj.IsDeviceOpen(sDeviceFilePath, out bDeviceOpen);
 				Trace.WriteLineIf(CW_Global.ComSPMSwitch.TraceVerbose, string.Format("Verbose: device file '{0}' open : '{1}'.", sDeviceFilePath, bDeviceOpen.ToString()));
 			}
 			catch (Exception e)

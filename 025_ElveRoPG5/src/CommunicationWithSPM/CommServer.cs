@@ -10,9 +10,6 @@ using ElveRo.PG5.RemoteCommunication;
 
 namespace ElveRo.PG5.CommunicationWithSPM
 {
-    public delegate string UpdateSNetConfigDelegate(string file);
-    public delegate string OpenFileHandlerDelegate(string file);
-    public delegate bool CheckIfFileAlreadyOpenDelegate(string file);
 
     public class CommServer
     {
@@ -21,6 +18,7 @@ namespace ElveRo.PG5.CommunicationWithSPM
 
         public event UpdateSNetConfigDelegate UpdateSNetConfig;
         public event OpenFileHandlerDelegate OpenFileDelegate;
+        public event OpenFileWithOptionDelegate OpenFileWithOptionDelegate;
         public event CheckIfFileAlreadyOpenDelegate FileAlreadyOpenDelegate;
 
         #endregion
@@ -102,6 +100,12 @@ namespace ElveRo.PG5.CommunicationWithSPM
                     }
 
                     return;
+                }
+                else if (args.Length == 2 && OpenFileWithOptionDelegate != null)
+                {
+                    // "/sconf" or the device type go with the file
+                    OpenFileWithOptionDelegate(args[0], args[1]);
+                    Trace.WriteLineIf(CW_Global.ComSPMSwitch.TraceVerbose, "Verbose: Calls the Open file with option delegate.");
                 }
                 else
                 {

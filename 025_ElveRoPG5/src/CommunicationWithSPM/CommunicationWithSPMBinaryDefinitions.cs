@@ -6,6 +6,11 @@ namespace ElveRo.PG5.CommunicationWithSPM
   public delegate void OpenFileHandlerDelegate(string sFilePath);
 
   /// <summary>
+  /// Handler which need to be called for a file to open with an option ("/sconf" or a device type).
+  /// </summary>
+  public delegate void OpenFileWithOptionDelegate(string sFilePath, string sOption);
+
+  /// <summary>
   /// Handler which need to be called for the check of files which are already open
   /// </summary>
   public delegate bool CheckIfFileAlreadyOpenDelegate(string sFilePath);

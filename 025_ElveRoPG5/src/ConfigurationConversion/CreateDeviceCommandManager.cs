@@ -25,7 +25,7 @@ namespace ElveRo.PG5.ConfigurationConversion
 
         public bool Create(string sDeviceFilePath)
         {
-            IDevConfAuto devConfAuto = new DevConfAuto();
+            IDevConfAuto devConfAuto = new DevConfAuto.DevConfAuto();
 
             // Create device...
             DevDocument devDoc = null;

@@ -702,7 +702,7 @@ namespace ElveRo.PG5.ConfigurationConversion
         return false;
       }
 
-      peripheralAddressDef = ((byType == 1) ? PeripheralAddressDefinitionType.LowHigh : PeripheralAddressDefinitionType.HighLow);
+      peripheralAddressDef = ((byType == 1) ? PeripheralAddressDefinitionType.auto : PeripheralAddressDefinitionType.userdef);
 
       return true;
     }

@@ -10,7 +10,7 @@ namespace ElveRo.PG5.ConfigurationConversion
 
         public bool DownloadConfiguration(string sDeviceFilePath)
         {
-            IDevConfAuto devConfAuto = new DevConfAuto();
+            IDevConfAuto devConfAuto = new DevConfAuto.DevConfAuto();
 
             // Download configuration
             return devConfAuto.DownloadDeviceSettingsWithDialog(sDeviceFilePath);

@@ -7,7 +7,6 @@ using System.Xml;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.IniHandler;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.PluginPortLib;
 
 namespace ElveRo.PG5.ConfigurationConversion
 {

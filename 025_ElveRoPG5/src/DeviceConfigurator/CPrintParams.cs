@@ -4,8 +4,6 @@ using ElveRo.PG5.Printing;
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.PropertyScript;
 
-using LanverexCommunication;
-using LanverexCommunication.LanverexObjectCommunication4_0;
 
 namespace ElveRo.PG5.DeviceConfigurator
 {

@@ -10,11 +10,8 @@ using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.PropertyScript;
 
 
-using LanverexCommunication;
-using LanverexCommunication.LanverexObjectCommunication4_0;
 
 
-using DeviceConfigurator;
 
 namespace ElveRo.PG5.DeviceConfigurator
 {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Diagnostics;
 
-using LanverexLib;
 using ElveRo.PG5.UpDownloadManagement;
 using ElveRo.PG5.CommunicationWithSPM;
 using ElveRo.PG5.SNetConfigUpdater;
@@ -114,6 +113,17 @@ namespace ElveRo.PG5.DeviceConfigurator
 
 			Trace.WriteLineIf(ProgramSwitch.TraceVerbose, "Verbose : Main <=");
 			return 0;
+		}
+
+		/// <summary>
+		/// Arguments a second start of the program handed over (CommServer): the file with "/sconf" or a device
+		/// type, taken on the next idle as the first start's arguments are.
+		/// </summary>
+		internal static void HandOver(string sFilePath, string sOption)
+		{
+			filePath = sFilePath;
+			bOpenFromSconf = sOption == "/sconf";
+			devicePath = bOpenFromSconf ? null : sOption;
 		}
 
 		static void Application_Idle(object sender, EventArgs e)

@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 
 using ElveRo.PG5.XmlTemplateManager;
 using ElveRo.PG5.XMLTools;
-using ElveRo.PG5.RemoteConnection;
 using ElveRo.PG5.Messages;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.HelpManagement;

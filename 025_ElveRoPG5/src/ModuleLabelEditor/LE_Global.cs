@@ -6,7 +6,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 using System.Xml.XPath;
 using System.ComponentModel;
-using ElveRo.PG5.Lanverex;
 
 namespace ElveRo.PG5.ModuleLabelEditor
 {

@@ -21,12 +21,9 @@ using Syncfusion.Windows.Forms.Tools.XPMenus;
 
 using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
-using ElveRo.PG5.LanguageManagement.Forms;
-using ElveRo.PG5.RegistryAccess;
 using ElveRo.PG5.Serialization;
 using ElveRo.PG5.StatusBarControl;
 using ElveRo.PG5.XmlPropertyGrid;
-using ElveRo.PG5.XmlPropertyGrid.Attributes;
 using ElveRo.PG5.XmlTemplateManager;
 
 #endregion

@@ -138,9 +138,9 @@ namespace ElveRo.PG5.SNetConfigUpdater
                     bool bRetour = devConfAuto.SetProfiSBus(document, sValue[0], sValue[1], bEnable, bSlave, (uint)snetDeviceCfg.iAddress, bEnableConfigFromFile, sConfigFilePath, Int32.Parse(IniToXmlTools.GetBaudRateProfiSBusFromCode(snetBusSettings.iBaudRate.ToString())), IniToXmlTools.GetProfileFromProfileID(snetBusSettings.iProfile.ToString()));
                     if (IniToXmlTools.GetProfileFromProfileID(snetBusSettings.iProfile.ToString()) == "userdef")
                     {
-                        bRetour |= devConfAuto.SetProfiSBusTiming(document, sValue[0], sValue[1], (uint)snetBusSettings.iSlotTime, (uint)snetBusSettings.iMinTsdr, (uint)snetBusSettings.iMaxTsdr, (uint)snetBusSettings.iQuietTime, (uint)snetBusSettings.iSetupTime, (uint)snetBusSettings.iGAP, (uint)snetBusSettings.iHSA, (uint)snetBusSettings.iRetries);
+                        bRetour &= devConfAuto.SetProfiSBusTiming(document, sValue[0], sValue[1], (uint)snetBusSettings.iSlotTime, (uint)snetBusSettings.iMinTsdr, (uint)snetBusSettings.iMaxTsdr, (uint)snetBusSettings.iQuietTime, (uint)snetBusSettings.iSetupTime, (uint)snetBusSettings.iGAP, (uint)snetBusSettings.iHSA, (uint)snetBusSettings.iRetries);
                     }
-                    bRetour |= devConfAuto.Save(document,sDevicePath);
+                    bRetour &= devConfAuto.Save(document,sDevicePath);
                     if (bRetour)
                     {
                         Trace.WriteLineIf(SNetUpdaterSwitch.TraceVerbose, String.Format("Verbose : Successfully update Profi-S-Bus parameter for the device '{0}'.", snetDeviceCfg.sPath));

@@ -54,7 +54,7 @@ namespace ElveRo.PG5.UpDownloadManagement
             if (!File.Exists(sDeviceFilePath))
             {
                 Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : Device file does not exist ({0}).", sDeviceFilePath));
-                return UDL_Err.UPDW_ERR_WRONG_DEVICE_INI_FILE;
+                return UDL_Global.iUPLOAD_DEVICEFILENOTFOUND;
             }
 
             // Copy the Device File into a temp path
@@ -70,7 +70,7 @@ namespace ElveRo.PG5.UpDownloadManagement
             catch (Exception e)
             {
                 Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to copy the *5hw into temp directory ({0}).", e.Message));
-                return UDL_Err.UPDW_ERR_COPY_INI_DEVICE_FILE;
+                return UDL_Global.iUPLOAD_ERRORCOPYTEMP;
             }
 
             // Create a temp DBx file name
@@ -86,7 +86,7 @@ namespace ElveRo.PG5.UpDownloadManagement
             catch (Exception e)
             {
                 Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to create the binary file name ({0}).", e.Message));
-                return UDL_Err.UPDW_ERR_CREATE_BINARY_FILE_NAME;
+                return UDL_Global.iUPLOAD_ERRORCREATINGBINFILENAME;
             }
 
             #region create files paths
@@ -119,14 +119,14 @@ namespace ElveRo.PG5.UpDownloadManagement
             #endregion
 
             // Upload the DBx and device settings into the temp directory
-            var Err = UpDownloader.UploadDeviceSettingsDBxAndSCFG(sTempIniDeviceFilePath, UDL_Global.UPLDR_COMBIPORT2_ADDRESS, sTempBinaryFilePath, sSCFGPathTemp, sInfoDeviceFilePathTemp);
+            var Err = UpDownloader.UploadDeviceSettingsDBxAndSCFG(sTempIniDeviceFilePath, SourceCodeCreater.SCC_Global.iDBX_IOCONFIGURATION, sTempBinaryFilePath, sSCFGPathTemp, sInfoDeviceFilePathTemp);
 
             Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceVerbose, string.Format("Verbose : Upload device settings result is '{0}'.", Err));
 
             // Check result code from upload
-            if (Err != UDL_Err.UPDW_ERR_SUCCESS)
+            if (Err != UDL_Global.iUPLOAD_OK)
             {
-                if (Err == UDL_Err.UPDW_ERR_USER_CANCEL)
+                if (Err == UDL_Global.iSLOAD5_ACTIONCANCELLED)
                 {
                     // Because user can cancel by pressing cancel button, Err is a Usr Err (not a SPM Err)
                     Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceInfo, string.Format("Info : upload device settings and DBx cancelled by user (Error : {0}).", Err));
@@ -151,22 +151,22 @@ namespace ElveRo.PG5.UpDownloadManagement
                 if (bIsError)
                 {
                     // Xml is not valid
-                    return UDL_Err.UPDW_INVALID_DEVICE_XML;
+                    return UDL_Global.iUPLOAD_ERRORONGENERATINGXMLDATAFILE;
                 }
                 else
                 {
-                    return UDL_Err.UPDW_USR_ERR_DEVICE_CREATE_BY_USER;
+                    return UDL_Global.iSLOAD5_ACTIONCANCELLED;
                 }
             }
 
             // Update xmlDocument for I/O handling configuration from DBx 
             Err = UpdateXmlDocumentWithIOHandlingSettings(deviceDocument, sTempBinaryFilePath, objectManager);
-            if ((Err != UDL_Err.UPDW_ERR_SUCCESS) && (Err != UDL_Err.UPDW_USR_ERR_NO_CONFIG_DATA))
+            if ((Err != UDL_Global.iUPLOAD_OK) && (Err != UDL_Global.iUPLOAD_NOCONFIGURATIONINDBX))
             {
                 // Delete the temporary files.
                 CleanTempFile(sTempIniDeviceFilePath, sTempBinaryFilePath, sSCFGPathTemp, sInfoDeviceFilePathTemp);
 
-                if (Err == UDL_Err.UPDW_ERR_USER_CANCEL)
+                if (Err == UDL_Global.iSLOAD5_ACTIONCANCELLED)
                 {
                     // Because user can cancel by pressing cancel button, Err is a Usr Err (not a SPM Err)
                     Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceInfo, string.Format("Info : upload device settings and DBx cancelled by user (Error : {0}).", Err));
@@ -263,7 +263,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			// Check if device file exists first
 			if (!File.Exists(sDeviceFilePath))
 			{
-				return UDL_Err.UPDW_ERR_WRONG_DEVICE_INI_FILE;
+				return UDL_Global.iUPLOAD_DEVICEFILENOTFOUND;
 			}
 
 			// Copy the Device File into a temp path
@@ -277,14 +277,14 @@ namespace ElveRo.PG5.UpDownloadManagement
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to copy the *5hw into temp directory ({0}).", e.Message));
-				return UDL_Err.UPDW_ERR_COPY_INI_DEVICE_FILE;
+				return UDL_Global.iUPLOAD_ERRORCOPYTEMP;
 			}
 
 			// Upload the device settings into the temp directory
 			int Err = UpDownloader.UploadDeviceSettings(sTempIniDeviceFilePath);
 
 			// Check result code from upload
-			if (Err != UDL_Err.UPDW_ERR_SUCCESS)
+			if (Err != UDL_Global.iUPLOAD_OK)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to upload the device settings (Error : {0}).", Err));
 
@@ -311,14 +311,14 @@ namespace ElveRo.PG5.UpDownloadManagement
 				if (bIsError)
 				{
 					// Xml is not valid
-					return UDL_Err.UPDW_INVALID_DEVICE_XML;
+					return UDL_Global.iUPLOAD_ERRORONGENERATINGXMLDATAFILE;
 				}
 				else
 				{
-					return UDL_Err.UPDW_USR_ERR_DEVICE_CREATE_BY_USER;
+					return UDL_Global.iSLOAD5_ACTIONCANCELLED;
 				}
 			}
-			return UDL_Err.UPDW_ERR_SUCCESS; // Succeeded
+			return UDL_Global.iUPLOAD_OK; // Succeeded
 		}
 
 
@@ -333,12 +333,12 @@ namespace ElveRo.PG5.UpDownloadManagement
 		{
 			if (SupportIOHandling(deviceDocument) == false)
 			{
-				return UDL_Err.UPDW_ERR_SUCCESS; ;
+				return UDL_Global.iUPLOAD_OK; ;
 			}
 			// Check if device file exists first
 			if (!File.Exists(sDeviceFilePath))
 			{
-				return UDL_Err.UPDW_ERR_WRONG_DEVICE_INI_FILE;
+				return UDL_Global.iUPLOAD_DEVICEFILENOTFOUND;
 			}
 			// Create a temp DBx file name
 			String sTempBinaryFilePath = String.Empty;
@@ -351,14 +351,14 @@ namespace ElveRo.PG5.UpDownloadManagement
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to create the binary file name ({0}).", e.Message));
-				return UDL_Err.UPDW_ERR_CREATE_BINARY_FILE_NAME;
+				return UDL_Global.iUPLOAD_ERRORCREATINGBINFILENAME;
 			}
 			// Upload the DBx file into the I/O handling board
-			int Err = UpDownloader.UploadDBx(UDL_Global.UPLDR_COMBIPORT2_ADDRESS, sTempBinaryFilePath, sDeviceFilePath);
+			int Err = UpDownloader.UploadDBx(SourceCodeCreater.SCC_Global.iDBX_IOCONFIGURATION, sTempBinaryFilePath, sDeviceFilePath);
 			// Check result code from upload
-			if (Err != UDL_Err.UPDW_ERR_SUCCESS)
+			if (Err != UDL_Global.iUPLOAD_OK)
 			{
-				if (Err == UDL_Err.UPDW_ERR_USER_CANCEL)
+				if (Err == UDL_Global.iSLOAD5_ACTIONCANCELLED)
 				{
 					// Because user can cancel by pressing cancel button, Err is a Usr Err (not a SPM Err)
 					Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceInfo, string.Format("Info : upload DBx cancelled by user (Error : {0}).", Err));
@@ -399,7 +399,7 @@ namespace ElveRo.PG5.UpDownloadManagement
             if (moduleConfigurationDef == null || moduleConfigurationDef.Count == 0)
             {
                 Trace.WriteLineIf(CC_Global.ConfConvSwitch.TraceInfo, "Info : no IO handling data found in DBx");
-                return UDL_Err.UPDW_USR_ERR_NO_CONFIG_DATA;
+                return UDL_Global.iUPLOAD_NOCONFIGURATIONINDBX;
             }
 
             // Here read from DBx : Init Devices object in document with user settings :
@@ -476,7 +476,7 @@ namespace ElveRo.PG5.UpDownloadManagement
             }
 
             // Set unit settings : AUTO or USER DEFINED
-            if (reader.PeripheralAddressDefType == PeripheralAddressTypes.Automatic)
+            if (reader.PeripheralAddressDefType == PeripheralAddressDefinitionType.auto)
             {
                 DevTool.SetStringProperty("this", "this", "iohandling", "peripheraladdressdefinition", "auto");
             }
@@ -490,10 +490,10 @@ namespace ElveRo.PG5.UpDownloadManagement
 
             if (bOK)
             {
-                return UDL_Err.UPDW_ERR_SUCCESS;
+                return UDL_Global.iUPLOAD_OK;
             }
 
-            return UDL_Err.UPDW_ERR_UPLD_INVALID_DBX; // Signal DBx is invalid
+            return UDL_Global.iUPLOAD_DBXCONFNOTSUCCESSFULLYUPDATED; // Signal DBx is invalid
         }
 
         private int UpdateXmlDocumentWithConfigFiles(DevDocument deviceDocument, String sSCFGPathTemp, String sInfoDeviceFilePathTemp, LanverexObjectManager objectManager)
@@ -502,14 +502,14 @@ namespace ElveRo.PG5.UpDownloadManagement
             var pcdTypeTemplate = objectManager.GetTemplateNodeFirmwareVersion(deviceDocument.DeviceName);
 
             if (pcdTypeTemplate == null) {
-                return UDL_Err.UPDW_ERR_SUCCESS;
+                return UDL_Global.iUPLOAD_OK;
             }
 
             UpdateFirmwareVersionFromOnboardInfo(sInfoDeviceFilePathTemp, pcdTypeTemplate, deviceDocument);
 
             FileInfo fileInfoDest = new FileInfo(sSCFGPathTemp);
             if (!fileInfoDest.Exists) {
-                return UDL_Err.UPDW_ERR_SUCCESS;
+                return UDL_Global.iUPLOAD_OK;
             }
 
             IniFile ini = new IniFile();
@@ -620,7 +620,7 @@ namespace ElveRo.PG5.UpDownloadManagement
                         if (xItems.Count > 1) {
                             Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError,
                                 String.Format("Error into PCD.SCFG: PPP section define twice with same PortID"));
-                            return UDL_Err.UPDW_USR_ERR_NO_OK_SOLUTION;//FORMAT_ERROR;
+                            return UDL_Global.iUPLOAD_CONFIGFILESNOTSUCCESSFULLYUPDATED;//FORMAT_ERROR;
                         }
                         else if (xItems.Count == 0) {
                             break;
@@ -663,7 +663,7 @@ namespace ElveRo.PG5.UpDownloadManagement
                     default:
                         Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError,
                             String.Format("Error into PCD.SCFG: Unknow '{0}' section", name));
-                        return UDL_Err.UPDW_USR_ERR_NO_OK_SOLUTION;//FORMAT_ERROR;
+                        return UDL_Global.iUPLOAD_CONFIGFILESNOTSUCCESSFULLYUPDATED;//FORMAT_ERROR;
                 }
 
                 xConfigFile.FirstChild.RemoveChild(xSection);
@@ -696,7 +696,7 @@ namespace ElveRo.PG5.UpDownloadManagement
                 }
             }
 
-            return UDL_Err.UPDW_ERR_SUCCESS;
+            return UDL_Global.iUPLOAD_OK;
         }
 	}
 }

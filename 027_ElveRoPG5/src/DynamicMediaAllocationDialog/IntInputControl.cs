@@ -1,4 +1,3 @@
-using ElveRo.PG5.IntegerTextbox;
 using ElveRo.PG5.DynamicMediaAllocation;
 
 namespace ElveRo.PG5.DynamicMediaAllocationDialog

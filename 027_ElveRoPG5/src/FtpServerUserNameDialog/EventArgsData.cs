@@ -1,5 +1,4 @@
 using System;
-using ElveRo.PG5.VisualControls.MiniTable;
 
 namespace ElveRo.PG5.FtpServerUserNameDialog {
 	/// <summary>

@@ -10,12 +10,8 @@ namespace ElveRo.PG5.FtpServerUserNameFullDialog
 	using System.IO;
 
 	using ElveRo.Utils.PG5.EE;
-	using ElveRo.PG5.ProjectManagement;
-	using ElveRo.PG5.ProjectManagement.BackupManagement;
 	using ElveRo.PG5.LanguageManagement;
 	using ElveRo.PG5.HelpManagement;
-	using ElveRo.PG5.SerialManagement;
-	using ElveRo.PG5.BaseEditor.PG5Editor;
 
 	#endregion
 

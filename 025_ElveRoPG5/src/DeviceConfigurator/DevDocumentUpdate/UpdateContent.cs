@@ -3,8 +3,6 @@ using System.Xml;
 using System.Reflection;
 using System.Collections.Generic;
 
-using ElveRo.PG5.Lanverex;
-using ElveRo.PG5.Lanverex.Xml;
 using ElveRo.PG5.DeviceConfigurator;
 
 namespace ElveRo.PG5.DeviceConfigurator.DevDocumentUpdate
