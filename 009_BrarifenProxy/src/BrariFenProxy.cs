@@ -122,6 +122,13 @@ namespace BrarifenProxy {
         /// every unnamed bit.
         /// </summary>
         T_ALL = -1,
+
+        // names used by 014
+        TMSK_TRACE = T_TRACE,
+        TMSK_ERROR = T_ERROR,
+        TMSK_WARNING = T_WARNING,
+        TMSK_TEMPO = T_TEMPO,
+        TMSK_CALLBACK = T_CALLBACK,
     }
     
     /// <summary>
@@ -169,6 +176,8 @@ namespace BrarifenProxy {
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         [System.Runtime.InteropServices.DispIdAttribute(206)]
         public virtual extern void TraceStampEx([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Buffer);
+        
+        public virtual extern event BrarifenProxy.ISTraceEvents_NotifyEventHandler Notify;
     }
     
     /// <summary>

@@ -87,7 +87,7 @@ namespace BrarifenProxy
 
 		public void Dispose()
 		{
-			this.Finalize();
+			Cleanup();
 			GC.SuppressFinalize(this);
 		}
 	}

@@ -1,4 +1,6 @@
 using BrarifenProxy;
+using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
 
 namespace ElveRo.BrariFen
@@ -23,12 +25,44 @@ namespace ElveRo.BrariFen
             }
         }
 
-		private STraceClass m_tracer;
+		private STrace m_tracer;
 		private int m_mask;
+
+		private CBrariFen()
+		{
+			try
+			{
+				m_tracer = createTracer();
+				m_tracer.Notify += new ISTraceEvents_NotifyEventHandler(onNotify);
+			}
+			catch (Exception)
+			{
+				// no STrace server: tracing stays off
+				m_tracer = null;
+			}
+		}
+
+		// The STrace server: a class of the program under the STrace coclass's Guid, else the COM server
+		private static STrace createTracer()
+		{
+			Guid clsid = typeof(STraceClass).GUID;
+			string proxyName = typeof(STrace).Assembly.GetName().Name;
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				if (a.IsDynamic || !Array.Exists(a.GetReferencedAssemblies(), n => n.Name == proxyName))
+					continue;
+				foreach (Type t in a.GetExportedTypes())
+				{
+					if (t.IsClass && !t.IsImport && t.GUID == clsid && typeof(STrace).IsAssignableFrom(t))
+						return (STrace)Activator.CreateInstance(t);
+				}
+			}
+			return new STraceClass();
+		}
 
 		private void onNotify(int OldMask, int NewMask, int Command)
 		{
-			if ((NotifyCommand)Command == NotifyCommand.NTFY_DLLSHUTDOWN)
+			if ((Commands)Command == Commands.TraceRemoved)
 				m_mask = 0;
 			else
 				m_mask = NewMask;

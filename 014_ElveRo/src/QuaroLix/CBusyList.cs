@@ -13,6 +13,11 @@ namespace ElveRo.QuaroLix
     [ComVisible(false)]
     public class CBusyList
     {
+        /// <summary>Busy list value of a free block</summary>
+        public const ushort FreeEntry = (ushort)E_BUSY_LST_STATUS.FREE;
+        /// <summary>Busy list value of the last block of a chain</summary>
+        public const ushort BusyEntry = (ushort)E_BUSY_LST_STATUS.LAST;
+
         private uint m_busylistOffset;
         private ushort[] m_busylistArray;
 

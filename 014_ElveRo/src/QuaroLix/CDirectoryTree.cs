@@ -328,7 +328,7 @@ namespace ElveRo.QuaroLix
 			}
 			else {
 				List<ICFileInfo> cFileInfoList = new List<ICFileInfo>();
-				CreateCFileInfoList(info.Info as CDir, sfDirectory, scanType, ref cFileInfoList);
+				CreateCFileInfoList(sfDirectory == string.Empty ? m_root : info.Info as CDir, sfDirectory, scanType, ref cFileInfoList);
 				return new CFileInfoCollection(cFileInfoList);
 			}
 		}

@@ -227,7 +227,7 @@ namespace ElveRo.QuaroLix
             {
                 foreach (CEofMark q in p.EofMarkList)
                 {
-                    if (q.Valid == E_VALIDITY.ENTRY_VALID && q.FileEntry == entry)
+                    if (q.Valid == E_VALIDITY.ENTRY_VALID && q.GetLastBlockNumber(m_blockSize) == entry)
                         return true;
                 }
             }

@@ -388,7 +388,7 @@ namespace ElveRo.QuaroLix
 					if (h.Valid1 != 0xBB11BB11)
 					{
 						byte[] r1 = Encoding.ASCII.GetBytes(m_refPattern);
-						if (!Utils.IsArrayEqual(r1, m_hdr.Pattern))
+						if (!Utils.IsArrayEqual(r1, h.Pattern))
 						{
 							errorList.Add(String.Format("Error: Partition {0} pattern not correct CANNOT FIX", i));
 							m_lockFs = true;
@@ -517,7 +517,7 @@ namespace ElveRo.QuaroLix
 				nbrBlk = flashSize / blkSz;
 				bRefresh = true;
 			}
-			if (bRefresh)
+			if (bRefresh || m_busyList == null)
 			{
 				m_busyList = new CBusyList(0, (int)nbrBlk);
 				m_blockSize = blkSz;

@@ -341,7 +341,7 @@ namespace ElveRo.QuaroLix
 
         public void Rename( string name, E_FS_ACCESS_TYPE access, E_FS_GROUP_TYPE group )
         {
-            if( name.Length > 0 ) m_fileEntry.FileName = Utils.StringToAsciiByteArray( name.ToUpper(), 24 );
+            if( name.Length > 0 ) m_fileEntry.FileName = Utils.StringToAsciiByteArray( name.Substring( name.LastIndexOfAny( new char[] { '\\', '/' } ) + 1 ).ToUpper(), 24 );
 
             m_fileEntry.FileAccess = access;
             m_fileEntry.FileGroup = group;

@@ -69,6 +69,19 @@ namespace ElveRo.QuaroLix
             }
            return System.Text.Encoding.ASCII.GetBytes(s);
         }
+
+		/// <summary>
+		/// Convert an array of bytes to a string, ending at the first 0x00 or 0xFF
+		/// </summary>
+		/// <param name="byteArray"></param>
+		/// <returns></returns>
+        public static string AsciiByteArrayToString(byte[] byteArray)
+        {
+            if (byteArray == null)
+                return string.Empty;
+            int length = Array.FindIndex(byteArray, delegate(byte b) { return b == 0x00 || b == 0xFF; });
+            return System.Text.Encoding.ASCII.GetString(byteArray, 0, length == -1 ? byteArray.Length : length);
+        }
 				
 		/// <summary>
 		/// convert the path string to a list
@@ -82,7 +95,7 @@ namespace ElveRo.QuaroLix
             {
                 string dirSeps = Path.GetPathRoot(fileName);
                 l.Add(dirSeps);
-                l.AddRange(fileName.TrimStart(dirSeps.ToCharArray()).Split(Path.DirectorySeparatorChar));
+                l.AddRange(fileName.TrimStart(dirSeps.ToCharArray()).Split('\\', '/'));
             }
             return l;
         }
