@@ -1,0 +1,183 @@
+using System;
+using System.IO;
+using System.Text;
+using ElveRo.QuaroLix;
+using Xunit;
+
+namespace ElveRo.Tests.Flash
+{
+    public class DirectoryTreeTests : IDisposable
+    {
+        private const string Pattern = "File System for FLASH Version 1.30\r\nDefault Name is xFLASH:\r\n  \0";
+        // 4 partitions of 584 blocks: partition 1 starts at block 584, the offset of the third file entry (512 + 2 * 36)
+        private const uint FlashSize = 4 * 584 * 512, BlockSize = 512;
+        private readonly string m_dir;
+
+        public DirectoryTreeTests()
+        {
+            m_dir = Path.Combine(Path.GetTempPath(), "flash-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_dir, true);
+        }
+
+        private string HostFile(string name, int size, int seed)
+        {
+            byte[] data = new byte[size];
+            new Random(seed).NextBytes(data);
+            string path = Path.Combine(m_dir, name);
+            File.WriteAllBytes(path, data);
+            return path;
+        }
+
+        // A blank image (all 0xFF, header at the start), opened and formatted as the example does.
+        private CDirectoryTree FormattedImage(string image)
+        {
+            T_FS_HEADER_FORMAT hdr = new T_FS_HEADER_FORMAT();
+            hdr.Pattern = Encoding.ASCII.GetBytes(Pattern);
+            hdr.DeviceInfo.FlashSize = Utils.Swap_4(FlashSize);
+            hdr.DeviceInfo.NbrOfBlocks = Utils.Swap_4(FlashSize / BlockSize);
+            hdr.DeviceInfo.BlockSize = Utils.Swap_4(BlockSize);
+            hdr.Valid1 = 0xBB11BB11;
+            byte[] blank = new byte[FlashSize];
+            for (int i = 0; i < blank.Length; i++)
+                blank[i] = 0xFF;
+            using (BinaryWriter bw = new BinaryWriter(File.Create(image)))
+            {
+                bw.Write(blank);
+                bw.Seek(0, SeekOrigin.Begin);
+                T_FS_HEADER_FORMAT.ToBinaryWriterBlock(bw, hdr);
+            }
+            CDirectoryTree tree = new CDirectoryTree();
+            try
+            {
+                tree.Open(image);
+            }
+            catch (NullReferenceException)
+            {
+                // a blank image has no tables yet
+            }
+            tree.Format();
+            return tree;
+        }
+
+        [Fact]
+        public void FormatAddSaveReopenListAndExtractBackByteForByte()
+        {
+            string image = Path.Combine(m_dir, "flash.sd");
+            string a = HostFile("a.bin", 3000, 1), b = HostFile("b.bin", 512, 2);
+            CDirectoryTree tree = FormattedImage(image);
+            tree.Add("WEBPAGES", "a.bin", a, 0, 3, 0);
+            tree.Add("WEBPAGES\\SUB", "b.bin", b, 0, 3, 0);
+            tree.Save();
+
+            CDirectoryTree reopened = new CDirectoryTree();
+            reopened.Open(image);
+            Assert.True(reopened.IsFsOkToUse, reopened.FsStatusReport());
+            Assert.Equal(string.Empty, reopened.FsStatusReport());
+            Assert.Equal(5, reopened.GetSubDirs("", SubDirScanType.SD_DIRS | SubDirScanType.SD_FILES | SubDirScanType.SD_RECURSE).Count);
+            string bPath = Path.Combine(Path.Combine("WEBPAGES", "SUB"), "B.BIN");
+            Assert.Equal(3000u, reopened.Find(Path.Combine("WEBPAGES", "A.BIN")).FileSize);
+            Assert.Equal(512u, reopened.Find(bPath).FileSize);
+            uint total, used, free;
+            reopened.SpaceInfo(out total, out used, out free);
+            Assert.Equal(FlashSize / BlockSize, total);
+            Assert.Equal(total - used, free);
+
+            string dst = Path.Combine(m_dir, "out");
+            reopened.Extract("", "WEBPAGES", dst, true);
+            Assert.Equal(File.ReadAllBytes(a), File.ReadAllBytes(Path.Combine(dst, "WEBPAGES", "A.BIN")));
+            Assert.Equal(File.ReadAllBytes(b), File.ReadAllBytes(Path.Combine(dst, bPath)));
+        }
+
+        [Fact]
+        public void RenameKeepsTheFolderAndRemoveFreesTheBlocks()
+        {
+            string image = Path.Combine(m_dir, "flash.sd");
+            CDirectoryTree tree = FormattedImage(image);
+            uint total, usedBefore, used, free;
+            tree.SpaceInfo(out total, out usedBefore, out free);
+            tree.Add("CONFIG", "a.bin", HostFile("a.bin", 1000, 3), 0, 3, 0);
+            tree.Rename(Path.Combine("CONFIG", "A.BIN"), Path.Combine("CONFIG", "NEW.BIN"), 1, 0);
+            tree.Save();
+
+            CDirectoryTree reopened = new CDirectoryTree();
+            reopened.Open(image);
+            ICFileInfo renamed = reopened.Find(Path.Combine("CONFIG", "NEW.BIN"));
+            Assert.NotNull(renamed);
+            Assert.Equal(1000u, renamed.FileSize);
+            Assert.Equal("R", renamed.FileAccessStr);
+            reopened.Remove(renamed.Pathname);
+            reopened.Save();
+            reopened.Open(image);
+            Assert.Null(reopened.Find(renamed.Pathname));
+            reopened.SpaceInfo(out total, out used, out free);
+            Assert.Equal(usedBefore, used);
+        }
+
+        [Fact]
+        public void RestoreBringsBackTheBackupsState()
+        {
+            string image = Path.Combine(m_dir, "flash.sd"), backup = Path.Combine(m_dir, "flash.backup");
+            string a = HostFile("a.bin", 2000, 4);
+            CDirectoryTree tree = FormattedImage(image);
+            tree.Add("WEBPAGES", "a.bin", a, 0, 3, 0);
+            tree.Save();
+            tree.Backup(backup);
+            tree.Remove(Path.Combine("WEBPAGES", "A.BIN"));
+            tree.Add("WEBPAGES", "a.bin", HostFile("changed.bin", 10, 5), 0, 3, 0);
+            tree.Save();
+
+            tree.Restore(backup);
+            tree.Save();
+            CDirectoryTree reopened = new CDirectoryTree();
+            reopened.Open(image);
+            string dst = Path.Combine(m_dir, "out");
+            reopened.Extract("WEBPAGES", "A.BIN", dst, false);
+            Assert.Equal(File.ReadAllBytes(a), File.ReadAllBytes(Path.Combine(dst, "A.BIN")));
+        }
+
+        [Fact]
+        public void CancelFromOnProgressStopsAnAdd()
+        {
+            CDirectoryTree tree = FormattedImage(Path.Combine(m_dir, "flash.sd"));
+            tree.OnProgress += (sender, e) => false;
+            CError err = Assert.Throws<CError>(() => tree.Add("WEBPAGES", "a.bin", HostFile("a.bin", 100, 6), 0, 3, 0));
+            Assert.IsType<CUsrAbortException>(err.InnerException);
+        }
+
+        [Fact]
+        public void AnImageWithABadHeaderIsRefused()
+        {
+            string image = Path.Combine(m_dir, "flash.sd");
+            FormattedImage(image);
+            using (FileStream fs = File.OpenWrite(image))
+            {
+                // the valid header is the last quarter's: break its signature
+                fs.Seek(3 * FlashSize / 4 + T_FS_HEADER_FORMAT.GetStructSize() - 4, SeekOrigin.Begin);
+                fs.Write(new byte[4], 0, 4);
+            }
+            CError err = Assert.Throws<CError>(() => new CDirectoryTree().Open(image));
+            Assert.Equal("Cannot find a valid header in " + image, err.InnerException.Message);
+        }
+
+        [Fact]
+        public void ADamagedSpareHeaderLocksTheFileSystem()
+        {
+            string image = Path.Combine(m_dir, "flash.sd");
+            FormattedImage(image);
+            using (FileStream fs = File.OpenWrite(image))
+            {
+                fs.Seek(FlashSize / 4, SeekOrigin.Begin);
+                fs.Write(new byte[] { (byte)'X' }, 0, 1);
+            }
+            CDirectoryTree tree = new CDirectoryTree(true);
+            tree.Open(image);
+            Assert.False(tree.IsFsOkToUse);
+            Assert.Contains("Partition 1 pattern not correct", tree.FsStatusReport());
+        }
+    }
+}
