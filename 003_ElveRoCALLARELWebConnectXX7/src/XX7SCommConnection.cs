@@ -274,6 +274,7 @@ namespace ElveRo.CALLAREL.WebConnect.XX7
                 if (id != this.xx7conn)
                 {
                     wc.Log(LogMessageType.XX7CommDetail, "xx7: x- Ignoring cause of id (curr: {4}) missmatch: Event: Type:{0} Reason: {1}, Id: {2}, data: {3}", evtType, reasonCode, id, dataObj, this.xx7conn);
+                    return 1;
                 }
 
                 switch (reasonCode)

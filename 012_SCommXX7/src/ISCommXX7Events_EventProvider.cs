@@ -147,7 +147,7 @@ namespace SCommXX7
         /// </summary>
         public void Dispose()
         {
-            this.Finalize();
+            this.ReleaseSinks();
             GC.SuppressFinalize(this);
         }
 
