@@ -29,6 +29,16 @@ namespace ElveRo.CALLAREL.NorviLix
         cNAK_PGU_ACTIVE,
     }
 
+    /// <summary>
+    /// The ACK/NAK codes that a slave answers with (the SbusAckNak values).
+    /// </summary>
+    public enum eError : ushort
+    {
+        ACK = (ushort)SbusAckNak.cACK,
+        NAK = (ushort)SbusAckNak.cNAK,
+        NakReduced = (ushort)SbusAckNak.cNAK_REDUCED,
+    }
+
     public enum SbusSizes : ushort
     {
         PCD_VERSIONSIZE = 9,
@@ -113,7 +123,12 @@ namespace ElveRo.CALLAREL.NorviLix
     public enum SpecialCommands : ushort
     {
         SCMD_PLUGINS = 0,  /**< Return a list of installed plugins */
-        SCMD_PLUGIN_PORTS
+        SCMD_PLUGIN_PORTS,
+
+        // names used by 020
+        PCD_GET_PCD_LIST = SCMD_PLUGINS,
+        PCD_GET_PCD_PRT = SCMD_PLUGIN_PORTS,
+        // end of 020
     }
 
     public enum RequestType : ushort
@@ -145,6 +160,43 @@ namespace ElveRo.CALLAREL.NorviLix
         DLL_MSG,
         DLL_RSP,
         DLL_ERSP,
+
+        // The other folders call these codes by their own names: the aliases below share the
+        // values above, in one block per folder (each name once, in the block of the
+        // lowest-numbered folder that uses it). A request from a plug-in to a client is DLL_MSG,
+        // a client's data answer DLL_RSP and its ACK/NAK answer DLL_ERSP.
+
+        // names used by 004
+        OPEN_REQ = DRV_OPEN,
+        CLOSE_REQ = DRV_CLOSE,
+        ePARAMETERERROR_ANSWER = DRV_ERSP,
+        ePDACCESSLOCKED_ANSWER = DRV_BUSY,
+        SBUS_REQ = DLL_MSG,
+        ePLUGIN_FWD = DLL_MSG,
+        SBUS_RESP = DLL_RSP,
+        DATA_REQUEST = DLL_RSP,
+        eANSWER = DLL_RSP,
+        telegramResponse = DLL_RSP,
+        // end of 004
+
+        // names used by 019
+        Read = DLL_MSG,
+        Write = DLL_ERSP,
+        // end of 019
+
+        // names used by 020
+        PCD_OPEN = DRV_OPEN,
+        PCD_CLOSE = DRV_CLOSE,
+        ACK = DRV_RSP,
+        NAC = DRV_ERSP,
+        SCMD = DRV_SCMD,
+        ACK_MSG = DLL_RSP,
+        NAC_MSG = DLL_ERSP,
+        // end of 020
+
+        // names used by 021
+        AckNak = DLL_ERSP,
+        // end of 021
     }
 
     /// <summary>
@@ -171,7 +223,29 @@ namespace ElveRo.CALLAREL.NorviLix
         DRV_PLGINERR,           /**< Error in plugin DLL */
         DRV_UNKNOWNSCMD,        /**< Invalid or unknown special command */
         DRV_INVALIDRESPONSE,    /**< Received wrong response type from driver */
-        DRV_REQUEST_TYPE_NOTSUPPORTED
+        DRV_REQUEST_TYPE_NOTSUPPORTED,
+
+        // Aliases used by the other folders, in one block per folder as in RequestType.
+
+        // names used by 004
+        ePcdNotResponding = PCD_NORESPONSE,
+        ERR_ALREADY_OPEN = PCD_ALREADYOPEN,
+        ERR_CLOSED = PCD_NOTOPEN,
+        // end of 004
+
+        // names used by 011
+        AccessDevice = DRV_PLGINERR,
+        General = DRV_PLGINERR,
+        NoAccess = PCD_NOTOPEN,
+        // end of 011
+
+        // names used by 020
+        ConnectionAlreadyOpen = PCD_ALREADYOPEN,
+        ConnectionNotOpen = PCD_NOTOPEN,
+        GeneralErrorAtHost = DRV_PLGINERR,
+        UnknownRequest = DRV_REQUEST_TYPE_NOTSUPPORTED,
+        UnknownSCMDCommand = DRV_UNKNOWNSCMD,
+        // end of 020
     }
 
     public enum RequestFlags : ulong

@@ -8,6 +8,11 @@ namespace ElveRo.CALLAREL.NorviLix
 {
 	public class PcdClock
 	{
+		/// <summary>
+		/// Number of clock fields on the wire, one BCD byte each.
+		/// </summary>
+		public const int N = 8;
+
 		private Int16 _WeekOfYear;
 		public Int16 WeekOfYear
 		{

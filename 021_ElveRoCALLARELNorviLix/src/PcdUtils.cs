@@ -17,6 +17,16 @@ namespace ElveRo.CALLAREL.NorviLix
 	/// </summary>
 	public class PcdUtils
 	{
+		// S-Bus command codes of the data telegrams (the SbusNumbers values)
+		public const byte PCD_CMD_RDFX = (byte)SbusNumbers.cRF;
+		public const byte PCD_CMD_RDIX = (byte)SbusNumbers.cRI;
+		public const byte PCD_CMD_RDOX = (byte)SbusNumbers.cRO;
+		public const byte PCD_CMD_WRRZ = (byte)SbusNumbers.cWC;
+		public const byte PCD_CMD_WRFX = (byte)SbusNumbers.cWF;
+		public const byte PCD_CMD_WROX = (byte)SbusNumbers.cWO;
+		public const byte PCD_CMD_WRRT = (byte)SbusNumbers.cWR;
+		public const byte PCD_CMD_WRRU = (byte)SbusNumbers.cWT;
+
 		/// <summary>
 		/// Check the Answer and raise an exception if we received a Nak
 		/// </summary>

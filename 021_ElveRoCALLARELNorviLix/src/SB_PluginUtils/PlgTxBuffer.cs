@@ -1,0 +1,36 @@
+/*
+ * Collects the bytes of a frame to send; CRC() appends the CRC of everything pushed so far, high
+ * byte first.
+ */
+using System.Collections.Generic;
+
+namespace ElveRo.CALLAREL.SB_PluginUtils
+{
+    public class PlgTxBuffer
+    {
+        private List<byte> m_Bytes = new List<byte>();
+
+        public void Push(byte iValue)
+        {
+            m_Bytes.Add(iValue);
+        }
+
+        public void Push(byte[] iValues)
+        {
+            m_Bytes.AddRange(iValues);
+        }
+
+        public void CRC()
+        {
+            byte[] bytes = m_Bytes.ToArray();
+            ushort crc = PlgGlobals.SCCrcCalc(0, bytes, 0, bytes.Length);
+            m_Bytes.Add((byte)(crc >> 8));
+            m_Bytes.Add((byte)crc);
+        }
+
+        public byte[] GetBytes()
+        {
+            return m_Bytes.ToArray();
+        }
+    }
+}
