@@ -6,6 +6,9 @@ using Xunit;
 
 namespace ElveRo.Tests.Flash
 {
+    // 027 brings a namespace ElveRo.Utils; the flash file system's helper class is meant here
+    using Utils = ElveRo.QuaroLix.Utils;
+
     public class DirectoryTreeTests : IDisposable
     {
         private const string Pattern = "File System for FLASH Version 1.30\r\nDefault Name is xFLASH:\r\n  \0";
