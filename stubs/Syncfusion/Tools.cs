@@ -102,9 +102,18 @@ namespace Syncfusion.Windows.Forms.Tools
 			return panel;
 		}
 
-		public void SetDockLabel(Control control, string label) => PanelOf(control).Controls[0].Text = label;
+		// the caption is the panel's label (once docked, the control comes first in the panel's controls)
+		private Control CaptionOf(Control control)
+		{
+			foreach (Control child in PanelOf(control).Controls)
+				if (child != control)
+					return child;
+			return null;
+		}
 
-		public string GetDockLabel(Control control) => PanelOf(control).Controls[0].Text;
+		public void SetDockLabel(Control control, string label) => CaptionOf(control).Text = label;
+
+		public string GetDockLabel(Control control) => CaptionOf(control).Text;
 
 		public void SetCustomCaptionButtons(Control control, CaptionButtonsCollection buttons) { }
 

@@ -7,6 +7,8 @@
  */
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Reflection;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using ElveRo.PG5.RemoteCommunication;
@@ -61,7 +63,8 @@ namespace ElveRo.PG5.CommunicationWithSPM
 				string sCurrentProc = currentProc.ProcessName;
 				// The list includes the current process, so more than one match means another copy
 				// is running.
-				if (Process.GetProcessesByName(sCurrentProc).Length > 1)
+				int iCopies = Type.GetType("Mono.Runtime") == null ? Process.GetProcessesByName(sCurrentProc).Length : CountMonoProcessesOfThisProgram();
+				if (iCopies > 1)
 				{
 					Trace.WriteLineIf(CW_Global.ComSPMSwitch.TraceVerbose, "Verbose: Found a running instance of 'configurator'.");
 					return true;
@@ -75,6 +78,33 @@ namespace ElveRo.PG5.CommunicationWithSPM
 				Trace.WriteLineIf(CW_Global.ComSPMSwitch.TraceInfo, string.Format("Info: Unable to retrieve process information ({0}).", ex.Message));
 				return false;
 			}
+		}
+
+		/// <summary>
+		/// Under Mono every program runs in a process of the runtime ("mono"): the copies of this program are
+		/// those whose command line names the runtime and then this program's file.
+		/// </summary>
+		private static int CountMonoProcessesOfThisProgram()
+		{
+			string sProgram = Path.GetFileName(Assembly.GetEntryAssembly().Location);
+			int iCount = 0;
+			foreach (string sProcessDir in Directory.GetDirectories("/proc"))
+			{
+				try
+				{
+					string[] sArgs = File.ReadAllText(Path.Combine(sProcessDir, "cmdline")).Split('\0');
+					if (sArgs.Length > 1 && Path.GetFileName(sArgs[0]).StartsWith("mono") &&
+						Array.Exists(sArgs, sArg => string.Compare(Path.GetFileName(sArg), sProgram, StringComparison.OrdinalIgnoreCase) == 0))
+					{
+						iCount++;
+					}
+				}
+				catch (Exception)
+				{
+					// not a process, or it ended meanwhile
+				}
+			}
+			return iCount;
 		}
 
 		private bool ConnectToServer()

@@ -13,6 +13,7 @@ using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.ModuleLabelEditor;
 using ElveRo.PG5.SelectorWindow;
+using ElveRo.PG5.SettingsManagement;
 using ElveRo.PG5.SNetConfigUpdater;
 using ElveRo.PG5.SourceCodeCreater;
 using ElveRo.PG5.XmlPropertyGrid;
@@ -31,6 +32,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 
 		private const string sHELPTOPIC = "TPC_MainForm";
 		private const string sDEVICE_EXTENSION = ".saiadev";
+		private const string sDEVICE_FILTER = "Device configuration (*.saiadev)|*.saiadev|All files (*.*)|*.*";
 
 		/// <summary>
 		/// Set while the project manager closes the program: the views close without asking to save.
@@ -93,12 +95,13 @@ namespace ElveRo.PG5.DeviceConfigurator
 			InitializeComponent();
 			SetLanguage();
 			sTitle = Text;
+			SettingsManager.Init(this, "ElveRo.PG5.DeviceConfigurator");
 
 			helpManager = new HelpManager(Properties.Settings.Default.HelpFile, languageManager.CurrentLanguage);
 			xmlPropertyGrid1.HelpManager = helpManager;
 			messageWindow1.HelpManager = helpManager;
 			selectorWindow2.HelpManager = helpManager;
-			saveFileDialog1.Filter = openFileDialog1.Filter = languageManager.GetMessage("@MainForm_DeviceFileFilter");
+			saveFileDialog1.Filter = openFileDialog1.Filter = sDEVICE_FILTER;
 			saveFileDialog1.DefaultExt = sDEVICE_EXTENSION;
 		}
 
@@ -145,7 +148,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			DevDocument document = new DevDocument(objectManager);
 			if (!document.New(sDeviceName))
 			{
-				languageManager.Show(this, "@Device_TemplateFileNotFound", Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				languageManager.Show(this, "@Device_TemplateFileNotFound", sDeviceName, Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
 			string sViewTitle;
@@ -391,7 +394,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			DevDocument newDocument = new DevDocument(objectManager);
 			if (!newDocument.New(newDeviceForm.DeviceName))
 			{
-				languageManager.Show(this, "@Device_TemplateFileNotFound", Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				languageManager.Show(this, "@Device_TemplateFileNotFound", newDeviceForm.DeviceName, Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
 			newDocument.UpdateNewDeviceType(oldDocument);
