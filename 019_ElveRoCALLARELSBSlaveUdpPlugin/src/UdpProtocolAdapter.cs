@@ -6,6 +6,7 @@ using ElveRo.CALLAREL.SB_PluginUtils;
 using ElveRo.CALLAREL.SBSlaveUtils.Interfaces;
 using ElveRo.CALLAREL.SBSlave_PluginUtil.Interfaces;
 using ElveRo.CALLAREL.NorviLix;
+using ElveRo.CALLAREL.NorviLix.Interfaces;
 using ElveRo.CALLAREL.NorviLix.Logging;
 using System.Net.Sockets;
 using System.Net;

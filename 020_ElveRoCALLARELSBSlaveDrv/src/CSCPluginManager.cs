@@ -145,7 +145,7 @@ namespace ElveRo.CALLAREL.SBSlaveDrv
 				{
 					if (pluginInterface != null)
 					{//We loaded the plugin OK
-						pluginInterface.GetPluginPorts(ref oPluginPorts, ref oPluginPortNames);
+						pluginInterface.GetPluginPorts(out oPluginPorts, out oPluginPortNames);
 					}
 				}
 				finally
@@ -218,9 +218,9 @@ namespace ElveRo.CALLAREL.SBSlaveDrv
 		{
 			object interface_ = null;
 
-			Assembly SampleAssembly = Assembly.LoadFrom(assemblyPath);
 			try
 			{
+				Assembly SampleAssembly = Assembly.LoadFrom(assemblyPath);
 				Type [] Types = SampleAssembly.GetTypes();
 
 				foreach(Type type in Types)

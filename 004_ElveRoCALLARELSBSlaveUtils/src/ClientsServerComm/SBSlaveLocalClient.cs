@@ -13,6 +13,7 @@ using ElveRo.CALLAREL.SBSlaveUtils.Interfaces;
 using System.Threading;
 using ElveRo.CALLAREL.NorviLix;
 using ElveRo.CALLAREL.NorviLix.ClientsServerComm;
+using ElveRo.CALLAREL.NorviLix.Interfaces;
 using ElveRo.CALLAREL.NorviLix.Exceptions;
 using ElveRo.CALLAREL.NorviLix.Logging;
 using ElveRo.CALLAREL.Core.Interfaces.Logging;
@@ -129,7 +130,7 @@ namespace ElveRo.CALLAREL.SBSlaveUtils.ClientsServerComm
         //----------------------------------------------------------------
 
 
-        public void Close()
+        public override void Close()
         {
             lock (this)
             {

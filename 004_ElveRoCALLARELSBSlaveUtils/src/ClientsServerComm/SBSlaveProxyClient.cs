@@ -14,6 +14,7 @@ using System.Net.Sockets;
 using System.Linq;
 using ElveRo.CALLAREL.SBSlaveUtils.Interfaces;
 using ElveRo.CALLAREL.NorviLix.ClientsServerComm;
+using ElveRo.CALLAREL.NorviLix.Interfaces;
 using ElveRo.CALLAREL.NorviLix;
 using System.Net;
 using ElveRo.CALLAREL.NorviLix.Exceptions;
