@@ -293,6 +293,8 @@ namespace ElveRo.CALLAREL.SBSlave_PluginUtil
                 timeout = TimeSpan.FromMilliseconds(openData.NoResponseTimeout);
             }
             var transaction = new PlgTransaction(null, iProtocolData, DateTime.Now + timeout);
+            // Requests whose answer did not come in time are dropped here, so they don't pile up.
+            m_TransactionList.RemoveExpiredTransaction();
             // The list assigns the ID; writing it into the request lets the host's answer be
             // matched back to this transaction and its protocol data.
             int transactionId = m_TransactionList.AddTransaction(transaction);

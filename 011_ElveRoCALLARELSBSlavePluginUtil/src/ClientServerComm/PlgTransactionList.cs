@@ -26,7 +26,7 @@ namespace ElveRo.CALLAREL.SBSlave_PluginUtil.ClientServerComm
         public void RemoveExpiredTransaction()
         {
 
-            lock (this)
+            lock (mTransactions)
             {
                 PlgTransaction transaction;
                 // The keys are copied first because removing from the table while enumerating its
