@@ -45,10 +45,10 @@ namespace ElveRo.PG5
 
 		#region Folders
 
-		/// <summary>Folder of the PG5 programs: the folder holding this library.</summary>
+		/// <summary>Folder of the PG5 programs: the folder this library is loaded from (not a shadow copy of it).</summary>
 		public static string GetLanverexPG5ApplicationDirectory()
 		{
-			return Path.GetDirectoryName(typeof(LanverexLib).Assembly.Location);
+			return Path.GetDirectoryName(new Uri(typeof(LanverexLib).Assembly.CodeBase).LocalPath);
 		}
 
 		public static string GetLanverexObjectTemplateDirectory()

@@ -24,7 +24,7 @@ namespace ElveRo.PG5.ObjectScript
 									 "System.Data.dll",
 									 "System.Windows.Forms.dll",
 									 "TalbeNor.dll"};
-			references[4]=System.Windows.Forms.Application.StartupPath+@"\"+references[4];
+			references[4]=System.IO.Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(),references[4]);
 		}
 
 		public Assembly Check(string sCode)

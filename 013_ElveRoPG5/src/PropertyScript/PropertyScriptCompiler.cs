@@ -26,10 +26,10 @@ namespace ElveRo.PG5.PropertyScript
                 "System.Windows.Forms.dll", 
                 "TalbeNor.dll" 
                                            };
-            // The fifth reference becomes a full path under the application's startup folder, so
-            // the compiler loads TalbeNor.dll from beside the executable rather than from its
-            // search paths.
-            references[4] = System.Windows.Forms.Application.StartupPath + "\\" + references[4];
+            // The fifth reference becomes a full path under the folder this library is loaded from
+            // (beside the executable), so the compiler loads TalbeNor.dll from there rather than
+            // from its search paths.
+            references[4] = System.IO.Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), references[4]);
         }
         #endregion
 
