@@ -223,8 +223,8 @@ namespace ElveRo.PG5.SNgen
             // set progress bar
             this.progressBar1.Value = this.progressBar1.Maximum;
 
-            // Check the result
-            if ((int)e.Result == 0)
+            // Check the result; a worker that threw (e.g. ngen could not be started) is a failure
+            if (e.Error == null && (int)e.Result == 0)
             {
                 // On success the stored flag follows the action: true after an install, false
                 // after an uninstall.

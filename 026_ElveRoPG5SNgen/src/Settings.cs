@@ -85,7 +85,7 @@ namespace ElveRo.PG5.SNgen
         {
             get
             {
-                return LanverexLib.GetLanverexPG5LocalDirectory() + "\\" + sINIFILENAME;
+                return System.IO.Path.Combine(LanverexLib.GetLanverexPG5LocalDirectory(), sINIFILENAME);
             }
             
         }
