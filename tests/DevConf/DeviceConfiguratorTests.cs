@@ -1,0 +1,201 @@
+using System;
+using System.IO;
+using System.Threading;
+using ElveRo.PG5.ConfigurationConversion;
+using ElveRo.PG5.DevConfAuto;
+using ElveRo.PG5.DeviceConfigurator;
+using ElveRo.PG5.XMLTools;
+using ElveRo.PG5.XmlTemplateManager;
+using Xunit;
+
+namespace ElveRo.Tests.DevConf
+{
+    public class DeviceConfiguratorTests
+    {
+        const string M5540 = "pcd3.controller.pcd3m5540";
+        const string M3330 = "pcd3.controller.pcd3m3330";
+
+        // a settings file as the configurator writes it for a PCD3.M5540, with a system ID and serial number of its own
+        const string SettingsFile =
+            "[General]\r\nVersion=2\r\n\r\n[Pcd]\r\nPassword=00000000\r\nPasswordTimeout=1\r\nPcdType=PCD3.M5540\r\nSystemID=42\r\n" +
+            "SerialNumber=SN7\r\nNumberOfCpus=1\r\nCommsModule1=0\r\nCommsModule2=0\r\nCommsModule3=0\r\n" +
+            "Options=00000000000000000000000000000100\r\n\r\n[SbusPgu]\r\nSbusUsed=1\r\nStation=3\r\nSerialUsed=0\r\n" +
+            "PguPorts=-1,-1,-1,-1,-1,-1,-1\r\nPguIsRS485=0\r\nBaudRate=7\r\nMode=2\r\nTsDelay=0\r\nTnDelay=0\r\nTimeout=0\r\n" +
+            "ModemUsed=0\r\nModemName=\r\nModemInit=\r\nModemReset=\r\n";
+
+        static string Property(DevDocument document, string slotCategory, string slot, string category, string property)
+        {
+            DevTool.xDeviceRoot = document.GetDeviceElement();
+            return DevTool.GetStringProperty(slotCategory, slot, category, property);
+        }
+
+        [Fact]
+        public void CreateBuildsTheDeviceFromTheSettingsFileOfTheSameName()
+        {
+            using (var dc = new DevConf())
+            {
+                File.WriteAllText(dc.In("plc.5hw"), SettingsFile);
+                Assert.Equal(0, dc.Run(dc.In("plc.saiadev"), "/create"));
+
+                DevDocument device = new DevConfAuto().Open(dc.In("plc.saiadev"));
+                Assert.NotNull(device);
+                Assert.Equal(M5540, device.XmlDoc.SelectSingleNode("LanverexObjectData/Object/@name").Value);
+                Assert.Equal("42", Property(device, "this", "this", "system", "systemid"));
+                Assert.Equal("SN7", Property(device, "this", "this", "system", "serialnumber"));
+                Assert.True(File.Exists(dc.In("__plc.src")));
+                Assert.Contains("PcdType EQU __PCD3_M5540__", File.ReadAllText(dc.In("__plc.inc")));
+                Assert.Contains("SystemID=42", File.ReadAllText(dc.In("plc.5hw")));
+            }
+        }
+
+        [Fact]
+        public void CreateTakesTheDefaultDeviceAndRefusesABadPath()
+        {
+            using (var dc = new DevConf())
+            {
+                IDevConfAuto auto = new DevConfAuto();
+                Directory.CreateDirectory(dc.UserFolder);
+                Assert.True(auto.Save(auto.CreateDevice(M3330), Path.Combine(dc.UserFolder, "Default.saiadev"), false, false));
+
+                Assert.Equal(1, dc.Run(dc.In("no-such-folder/plc.saiadev"), "/create"));
+                Assert.False(Directory.Exists(dc.In("no-such-folder")));
+
+                Assert.Equal(0, dc.Run(dc.In("plc.saiadev"), "/create"));
+                Assert.Equal(M3330, auto.Open(dc.In("plc.saiadev")).XmlDoc.SelectSingleNode("LanverexObjectData/Object/@name").Value);
+            }
+        }
+
+        [Fact]
+        public void TheWindowOpensTheDeviceAndASecondStartHandsItsArgumentsOver()
+        {
+            using (var dc = new DevConf())
+            {
+                IDevConfAuto auto = new DevConfAuto();
+                string device = dc.In("plc.saiadev");
+                Assert.True(auto.Save(auto.CreateDevice(M5540), device));
+
+                dc.StartWindow(device);
+                Assert.True(dc.WaitForAnswer(device, true) == true, "the device is not open in the window: " + dc.Output);
+
+                // file and device type of a second start: the running window opens a new device for that file
+                string second = dc.In("second.saiadev");
+                Assert.Equal(0, dc.Run(second, M3330));
+                Assert.True(dc.WaitForAnswer(second, true) == true, "the second start's device is not open in the window");
+                Assert.False(File.Exists(second));
+            }
+        }
+
+        [Fact]
+        public void AFileThatIsNoDeviceIsRefusedAndTheWindowGoesOn()
+        {
+            using (var dc = new DevConf())
+            {
+                string other = dc.In("project.xml");
+                File.WriteAllText(other, "<?xml version=\"1.0\"?><Project><Name>x</Name></Project>");
+
+                dc.StartWindow(other);
+                Assert.True(dc.WaitForAnswer(other, false) == false, "the window does not answer");
+                Thread.Sleep(3000);
+                Assert.True(dc.IsDeviceOpen(other) == false);
+
+                // the window goes on: a device handed over by a second start opens
+                IDevConfAuto auto = new DevConfAuto();
+                string device = dc.In("plc.saiadev");
+                Assert.True(auto.Save(auto.CreateDevice(M5540), device));
+                Assert.Equal(0, dc.Run(device));
+                Assert.True(dc.WaitForAnswer(device, true) == true);
+                Assert.True(dc.IsDeviceOpen(other) == false);
+
+                // the message the window shows for it, from the document, with its text beside the program
+                string error;
+                Assert.False(new DevDocument(new LanverexObjectManager()).Open(other, out error));
+                Assert.Equal("@Device_ObjectMissingInXml", error);
+                Assert.Contains("Device_ObjectMissingInXml.en=The file '{0}' is not a device file",
+                    File.ReadAllText(Path.Combine(DevConf.ProgramFolder, "SDevConf52.saiatext")));
+            }
+        }
+
+        [Fact]
+        public void SNetUpdateWritesTheBusSettingsIntoEachDeviceOfTheSNetFile()
+        {
+            using (var dc = new DevConf())
+            {
+                IDevConfAuto auto = new DevConfAuto();
+                foreach (string name in new[] { "master", "slave" })
+                {
+                    DevDocument device = auto.CreateDevice(M3330);
+                    Assert.True(auto.SetProfiSBus(device, "onboardcomms", "profisbus", true, false, 5, true, "net.saianet", 187500, "s-net"));
+                    Assert.True(auto.Save(device, dc.In(name + ".saiadev")));
+                }
+                File.WriteAllText(dc.In("net.saianet"), string.Empty);
+                File.WriteAllText(dc.In("net.txt"),
+                    "[Network]\r\nPath=" + dc.Folder + "\r\nNumSlaves=1\r\n" +
+                    "[BusSettings]\r\nProfile=0\r\nBaudRate=4\r\nSlotTime=400\r\nMinTsdr=11\r\nMaxTsdr=200\r\nQuietTime=0\r\nSetupTime=1\r\n" +
+                    "GAP=10\r\nHSA=126\r\nRetries=2\r\nDefWatchDog=0\r\n" +
+                    "[Master]\r\nPath=" + dc.In("master.lanverex5pc") + "\r\nAddress=10\r\nName=Master\r\nModelName=PCD3.M3330\r\n" +
+                    "DevFile=m.gsd\r\nBmpFile=m.bmp\r\nIdentNumber=1\r\n" +
+                    "[Slave0]\r\nPath=" + dc.In("slave.lanverex5pc") + "\r\nAddress=11\r\nName=Slave\r\nModelName=PCD3.M3330\r\n" +
+                    "DevFile=s.gsd\r\nBmpFile=s.bmp\r\nIdentNumber=2\r\nWatchdog=0\r\nNumPlugins=0\r\n");
+
+                Assert.Equal(0, dc.Run(dc.In("net.saianet"), "/snetupdate"));
+
+                DevDocument master = auto.Open(dc.In("master.saiadev"));
+                Assert.Equal("10", Property(master, "onboardcomms", "profisbus", "profisbus", "address"));
+                Assert.Equal("500000", Property(master, "onboardcomms", "profisbus", "profisbus", "baudrateprofisbus"));
+                Assert.Equal("userdef", Property(master, "onboardcomms", "profisbus", "profisbus", "busprofile"));
+                Assert.Equal("400", Property(master, "onboardcomms", "profisbus", "parametersprofisbus", "slottime"));
+                Assert.Equal("11", Property(auto.Open(dc.In("slave.saiadev")), "onboardcomms", "profisbus", "profisbus", "address"));
+            }
+        }
+
+        [Fact]
+        public void SavingAgainReplacesOnlyTheGeneratedFilesThatChanged()
+        {
+            using (var dc = new DevConf())
+            {
+                IDevConfAuto auto = new DevConfAuto();
+                DevDocument device = auto.CreateDevice(M5540);
+                string path = dc.In("plc.saiadev");
+                Assert.True(auto.Save(device, path));
+                string include = dc.In("__plc.inc"), source = dc.In("__plc.src");
+                DateTime includeTime = File.GetLastWriteTimeUtc(include), sourceTime = File.GetLastWriteTimeUtc(source);
+                string includeText = File.ReadAllText(include);
+                Thread.Sleep(1100);
+
+                Assert.True(auto.Save(device, path));
+                Assert.Equal(includeTime, File.GetLastWriteTimeUtc(include));
+                Assert.Equal(sourceTime, File.GetLastWriteTimeUtc(source));
+
+                DevTool.xDeviceRoot = device.GetDeviceElement();
+                Assert.True(DevTool.SetStringProperty("this", "this", "sbus", "sbusstation", "12"));
+                Assert.True(auto.Save(device, path));
+                Assert.NotEqual(includeText, File.ReadAllText(include));
+                Assert.Contains("SbusStation EQU 12", File.ReadAllText(include));
+                Assert.Equal(sourceTime, File.GetLastWriteTimeUtc(source));
+                Assert.Empty(Directory.GetFiles(dc.Folder, "*$"));
+            }
+        }
+
+        [Fact]
+        public void TheControllerOfASettingsFileComesFromItsPcdType()
+        {
+            using (var dc = new DevConf())
+            {
+                var manager = new LanverexObjectManager();
+                manager.LoadIndex("en");
+                var converter = new SPM5hwToLanverexXml(manager);
+                string ini = dc.In("plc.5hw");
+
+                Assert.Equal(CC_Global.s5HW_FILENOTFOUND, converter.GetPCDType(ini, null, null));
+                File.WriteAllText(ini, "[Pcd]\r\nSystemID=1\r\n");
+                Assert.Equal(CC_Global.sUNKOWNTYPE, converter.GetPCDType(ini, null, null));
+                File.WriteAllText(ini, "[Pcd]\r\nPcdType=PCD9.X000\r\n");
+                Assert.Null(converter.GetPCDType(ini, null, null));
+                File.WriteAllText(ini, "[Pcd]\r\nPcdType=PCD3.M3330\r\n");
+                Assert.Equal(M3330, converter.GetPCDType(ini, null, null));
+                File.WriteAllText(ini, "[Pcd]\r\nPcdType=PCD3_M5540\r\n");
+                Assert.Equal(M5540, converter.GetPCDType(ini, null, null));
+            }
+        }
+    }
+}
