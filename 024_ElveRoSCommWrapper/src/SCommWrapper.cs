@@ -618,6 +618,7 @@ namespace ElveRo.SCommWrapper
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct tagPCDEXTMAP
     {
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = (int)enumMaxValues.PCD_MAXCPU)]
         public tagPCDEXT[] Map;
         public UInt32 Checksum;
     }
