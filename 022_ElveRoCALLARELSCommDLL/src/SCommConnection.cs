@@ -68,7 +68,8 @@ namespace ElveRo.CALLAREL.SCommDLL
 
         public string[] FindAvailableModems()
         {
-            return FindAvailableModems();
+            // none of the native driver calls lists modems
+            return new string[0];
         }
 
         public void PcdConnectChannel(ref SCommPcdOpenData ioOpenData, uint wFlags, IntPtr hCallbackWnd)
@@ -186,6 +187,7 @@ namespace ElveRo.CALLAREL.SCommDLL
             {
                 throw new SCommException("PcdComClose", status, "");
             }
+            m_Pcdconn = 0;
 
         }
 
@@ -237,7 +239,7 @@ namespace ElveRo.CALLAREL.SCommDLL
 
             SCommPCDStatus status = new SCommPCDStatus ();
 
-            SCommComStatus comStatus = m_SCommClient.SCommNativeClient.PcdRdStatus (m_Pcdconn, (uint)cpu, ref status);
+            SCommComStatus comStatus = m_SCommClient.SCommNativeClient.PcdRdStatus (m_Pcdconn, (uint)cpu, out status);
             if (comStatus != SCommComStatus.ComNoError)
             {
                 throw new SCommException("PcdRdStatus", comStatus, "");
@@ -288,7 +290,7 @@ namespace ElveRo.CALLAREL.SCommDLL
 
             string version = "";
 
-            SCommComStatus comStatus = m_SCommClient.SCommNativeClient.PcdRdVersion (m_Pcdconn, ref version);
+            SCommComStatus comStatus = m_SCommClient.SCommNativeClient.PcdRdVersion (m_Pcdconn, out version);
             if (comStatus != SCommComStatus.ComNoError)
             {
                 throw new SCommException("PcdRdVersion", comStatus, "");
@@ -392,7 +394,7 @@ namespace ElveRo.CALLAREL.SCommDLL
 
             int[] values = new int[nbr];
 
-            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdRTC (m_Pcdconn, (uint)type, (uint)address, (uint)nbr, ref values);
+            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdRTC (m_Pcdconn, (uint)type, (uint)address, (uint)nbr, out values);
             if (status != SCommComStatus.ComNoError)
             {
                 throw new SCommException("PcdRdRTC", status, "");
@@ -515,7 +517,7 @@ namespace ElveRo.CALLAREL.SCommDLL
 
             char[] values = new char[nbr];
 
-            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdIOF (m_Pcdconn, (uint)type, (uint)address, (uint)nbr, ref values);
+            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdIOF (m_Pcdconn, (uint)type, (uint)address, (uint)nbr, out values);
             if (status != SCommComStatus.ComNoError)
             {
                 throw new SCommException("PcdRdIOF", status, "");
@@ -626,7 +628,7 @@ namespace ElveRo.CALLAREL.SCommDLL
 
             SCommPcdClock clock = new SCommPcdClock();
 
-            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdClock (m_Pcdconn, ref clock);
+            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdClock (m_Pcdconn, out clock);
             if (status != SCommComStatus.ComNoError)
             {
                 throw new SCommException("PcdRdClock", status, "");
@@ -720,7 +722,7 @@ namespace ElveRo.CALLAREL.SCommDLL
             string text = "";
             uint nchars2 = (uint)nchars;
 
-            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdTextChar (m_Pcdconn, (uint)number, (uint)offset, ref nchars2, ref text);
+            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdTextChar (m_Pcdconn, (uint)number, (uint)offset, ref nchars2, out text);
             if (status != SCommComStatus.ComNoError)
             {
                 throw new SCommException("PcdRdTextChar", status, "");
@@ -817,7 +819,7 @@ namespace ElveRo.CALLAREL.SCommDLL
             int[] items = new int[nelements];
             uint nelements2 = (uint)nelements;
 
-            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdDBItem (m_Pcdconn, (uint)number, (uint)item, ref nelements2, ref items);
+            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdDBItem (m_Pcdconn, (uint)number, (uint)item, ref nelements2, out items);
             if (status != SCommComStatus.ComNoError)
             {
                 throw new SCommException("PcdRdDBItem", status, "");
@@ -866,7 +868,7 @@ namespace ElveRo.CALLAREL.SCommDLL
 
            int[] sizes = new int [32];
 
-            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdBlockSize (m_Pcdconn, blockType, (uint)blockNumber, (uint)elements, ref sizes);
+            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdRdBlockSize (m_Pcdconn, blockType, (uint)blockNumber, (uint)elements, out sizes);
             if (status != SCommComStatus.ComNoError)
             {
                 throw new SCommException("PcdRdBlockSize", status, "");
@@ -919,7 +921,7 @@ namespace ElveRo.CALLAREL.SCommDLL
             uint Aid = 0;
             uint SrcLength = (uint)((SrcData != null) ? SrcData.Length : 0);
 
-            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdWebServerSComm (m_Pcdconn, (uint)RidNumber, (uint)PackN, SrcData, SrcLength, ref Aid, ref dest, ref LengthDest);
+            SCommComStatus status = m_SCommClient.SCommNativeClient.PcdWebServerSComm (m_Pcdconn, (uint)RidNumber, (uint)PackN, SrcData, SrcLength, out Aid, ref dest, ref LengthDest);
             if (status != SCommComStatus.ComNoError)
             {
                 throw new SCommException("PcdWebServer", status, "Error sending web telegram.");

@@ -31,7 +31,7 @@ namespace ElveRo.CALLAREL.SCommNative {
 
                 string dllName = dlls[0];
 
-                String aPath = System.Environment.GetEnvironmentVariable("Path");
+                String aPath = System.Environment.GetEnvironmentVariable("Path") ?? "";
 
                 if (aPath.IndexOf(dllPath) < 0) {
                     aPath = dllPath + ";" + aPath;
@@ -51,12 +51,16 @@ namespace ElveRo.CALLAREL.SCommNative {
             aOptions.ReferencedAssemblies.Add("SCommNative.dll");
             aOptions.ReferencedAssemblies.Add("System.Windows.Forms.dll");            
 
+            aOptions.CompilerOptions = "/lib:\"" + ElveRo.CALLAREL.Core.Util.Environment.AppPath.TrimEnd('/', '\\') + "\"";   // the three assemblies are beside the program, whatever the current folder
             aOptions.GenerateInMemory = true;
             aOptions.TreatWarningsAsErrors = false;
             
             String dynamicClass = dynClass.Replace("__SCOMMDLL__", dllPath);
 
             CompilerResults results = aProvider.CompileAssemblyFromSource(aOptions, dynamicClass);
+            if (results.Errors.HasErrors) {
+                throw new InvalidOperationException("SCommNativeClient: cannot compile the native client: " + results.Errors[0]);
+            }
 
             return results.CompiledAssembly;
         }
