@@ -129,12 +129,25 @@ namespace ElveRo.PG5.StatusBarControl
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
+        /// <summary>Toggle state of a lock key (user32 GetKeyState is not on every platform; a key the platform can't tell is off).</summary>
+        private static bool IsKeyToggled(Keys key)
+        {
+            try
+            {
+                return Control.IsKeyLocked(key);
+            }
+            catch (NotSupportedException)
+            {
+                return false;
+            }
+        }
+
         protected void OnIdle(object sender, System.EventArgs e)
         {
             #region Keyboard state buttons
-            bool bcl = ((GetKeyState(0x14) & 0x0001) == 0x0000) ? false : true;
-            bool bnl = ((GetKeyState(0x90) & 0x0001) == 0x0000) ? false : true;
-            bool bIns = ((GetKeyState(0x2D) & 0x0001) == 0x0000) ? false : true;
+            bool bcl = IsKeyToggled(Keys.CapsLock);
+            bool bnl = IsKeyToggled(Keys.NumLock);
+            bool bIns = IsKeyToggled(Keys.Insert);
             #endregion
 
             if (!(capsLockPanel == null))
