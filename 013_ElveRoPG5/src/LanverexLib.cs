@@ -15,13 +15,13 @@ namespace ElveRo.PG5
 	public static class LanverexLib
 	{
 		/// <summary>Folder of the object templates, beside the program.</summary>
-		public const string sTEMPLATE_DIRECTORY = "LanverexObjects";
+		private const string sTEMPLATE_DIRECTORY = "LanverexObjects";
 		/// <summary>Index of the object templates, in the template folder.</summary>
-		public const string sINDEX_FILENAME = "LanverexObjectIndex.saiaxml";
+		private const string sINDEX_FILENAME = "LanverexObjectIndex.saiaxml";
 		/// <summary>List of PCD modems, beside the program.</summary>
-		public const string sMODEM_FILENAME = "PcdModems.ini";
+		private const string sMODEM_FILENAME = "PcdModems.ini";
 		/// <summary>Default device configuration, in the user's local folder.</summary>
-		public const string sDEFAULT_DEVICE_FILENAME = "Default.saiadev";
+		private const string sDEFAULT_DEVICE_FILENAME = "Default.saiadev";
 
 		private const uint uiREGISTER_COUNT = 16384;
 		private const uint uiFLAG_COUNT = 65536;

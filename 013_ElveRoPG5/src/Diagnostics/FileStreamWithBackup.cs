@@ -29,10 +29,6 @@ namespace ElveRo.PG5.Diagnostics
 				stream.Seek(0, SeekOrigin.End);
 		}
 
-		public string FileName => sFileName;
-		public long MaxFileLength => lMaxFileLength;
-		public int MaxBackups => iMaxBackups;
-
 		private string BackupName(int i) => sFileName + "." + i;
 
 		private void Rotate()

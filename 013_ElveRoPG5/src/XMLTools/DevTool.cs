@@ -36,7 +36,7 @@ namespace ElveRo.PG5.XMLTools
 		public static XmlElement xDeviceRoot;
 
 		/// <summary>Message given by CheckPowerConsumption for a slot past the power the device supplies.</summary>
-		public const string sMSG_POWERCONSUMPTION = "ER_0100";
+		private const string sMSG_POWERCONSUMPTION = "ER_0100";
 
 		private const string sSLOTCAT_EXPANSION = "slots";
 		private const string sSLOT_EXPANSION = "expansion";
