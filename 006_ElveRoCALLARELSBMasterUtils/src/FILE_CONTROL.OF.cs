@@ -250,7 +250,7 @@ namespace ElveRo.CALLAREL.SBMasterUtils
                 address += lChunk;
             }
 
-            return new BitArray( allBytes );
+            return new BitArray( allBytes ) { Length = nbr };
         }
 
         #endregion

@@ -19,7 +19,7 @@ namespace ElveRo.CALLAREL.SBMasterUtils
             RequestFlags rF = Globals.m_RF;
             iISBMasterConnection.SBMasterClient.Logger.Log(LogMessageType.Lev7, "{0} pcdconn={1}", "PcdRdStatus", iISBMasterConnection.PcdConn);
             iISBMasterConnection.SBMasterClient.Logger.Log(LogMessageType.Lev8, "cpu = {0}", cpu);
-            if (cpu < 0 && cpu > 7)
+            if (cpu < 0 || cpu > 7)
             {
                 throw new PcdException("PcdRdStatus", ErrorCode.ClntParam, "Invalid cpu number [0-7]", "");
             }
@@ -72,7 +72,7 @@ namespace ElveRo.CALLAREL.SBMasterUtils
             RequestFlags rF = Globals.m_RF;
             iISBMasterConnection.SBMasterClient.Logger.Log(LogMessageType.Lev7, "{0} pcdconn={1}", "PcdRdStatus", iISBMasterConnection.PcdConn);
             iISBMasterConnection.SBMasterClient.Logger.Log(LogMessageType.Lev8, "cpu = {0}", cpu);
-            if (cpu < 0 && cpu > 7)
+            if (cpu < 0 || cpu > 7)
             {
                 throw new PcdException("PcdRdStatus", ErrorCode.ClntParam, "Invalid cpu number [0-7]", "");
             }

@@ -261,7 +261,8 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 					
 					m_RetryCnt = (short)(m_CurrentRequest.iPcdOpenData.Retry-1);
 				}          
-				m_CurrentRequest.RetryCnt = (short)m_RetryCnt;
+				// The first attempt is always attempt 0 for the plug-in (a new sequence number).
+				m_CurrentRequest.RetryCnt = 0;
 				bool failed;
 				do
 				{
@@ -278,11 +279,11 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 					catch(PcdException ex)
 					{
 						// Only PcdException is caught here; its serialized form becomes the answer
-						// while CommStatus is left as it was, so the retry decision rests on that
-						// status.
+						// and its error code the status, on which the retry decision rests.
 						Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.Error,"CommManagerRun -> Format::Send block Error:{0}",ex.Message); 
 						CExceptionData dataEx = new CExceptionData(ex);
 						m_CurrentRequest.Answer = dataEx.ToByteArray();
+						m_CurrentRequest.CommStatus = (int)ex.ErrorCode;
 					}
 					m_RetryCnt++;
 					m_CurrentRequest.RetryCnt = (short)m_RetryCnt;
@@ -332,7 +333,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 				for(int i=0;i< count ;i++)
 				{
 					m_CurrentRequest = (PlgRequest)m_Requests.Dequeue();						
-					CRequestBuilder builder = new CRequestBuilder(m_CurrentRequest.iRequest, m_CurrentRequest.Answer.Length);
+					CRequestBuilder builder = new CRequestBuilder(m_CurrentRequest.iRequest, m_CurrentRequest.Answer == null ? 0 : m_CurrentRequest.Answer.Length);
 
 					m_CurrentRequest.CommStatus = (int) ErrorCode.ResponseTimeout;
 					m_CurrentRequest.iRequest.Command = RequestType.Error;

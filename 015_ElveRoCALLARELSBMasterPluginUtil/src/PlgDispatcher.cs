@@ -41,7 +41,18 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
             DISP_DataByte,
             DISP_CRCHighByte,
             DISP_CRCLowByte,
-            DISP_DoneByte
+            DISP_DoneByte,
+
+            // names used by 017, each the phase of the same place in the frame: after the AT
+            // byte of a reply of unknown length comes its length byte, after the ACK/NAK code
+            // the CRC's high byte
+            DISP_AckNak1 = DISP_AckNak1Byte,
+            DISP_AckNak2 = DISP_AckNak2Byte,
+            DISP_CrcHighByte = DISP_LengthByte,
+            DISP_MessageBytes = DISP_DataByte,
+            DISP_CrcLowByte = DISP_CRCHighByte,
+            DISP_EndMessage = DISP_DoneByte,
+            // end of 017
         }
 
 

@@ -178,7 +178,7 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 					Globals.Logger.Log(LogMessageType.LOG_TYPE_ERRORS, "Socket Error: Fail to Send (timeout :{0})!",m_PlgRequest.iPcdOpenData.NoResponseTimeout);
 				}		
 
-				if((m_PlgRequest.iRequest.Flags & REQ_TypeMask) != (uint)ERequestFlags.REQ_SendOnly)
+				if(((ulong)m_PlgRequest.iRequest.Flags & REQ_TypeMask) != (uint)ERequestFlags.REQ_SendOnly)
 					m_CommSocket.Receive(1024, m_PlgRequest.iPcdOpenData.NoResponseTimeout);
 				else
 					m_CommSocket.Receive(1024, 0);
@@ -214,6 +214,11 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 				PcdException pcdEx			= new PcdException ("Unload", (ErrorCode) EState.e_PlgInvalidTelegramSize, "Cannot Unload the plugin",ex);
 				throw pcdEx;
 			}
+		}
+
+		// A UDP port stays unbound between requests: nothing to close.
+		void IComm.ClosePort(SBMasterUtils.Interfaces.IPcdOpenData aIPcdOpenData)
+		{
 		}
 
 		void IComm.GetPluginPorts(out int[] oPorts, out string[] oPortNames)

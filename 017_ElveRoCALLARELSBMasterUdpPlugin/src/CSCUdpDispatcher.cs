@@ -105,7 +105,7 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 
 				ushort SndSequence			= m_UdpComm.GetSequence(false);
 
-				if((m_PlgRequest.iRequest.Flags & REQ_TypeMask) == (uint)ERequestFlags.REQ_Retry)
+				if(((ulong)m_PlgRequest.iRequest.Flags & REQ_TypeMask) == (uint)ERequestFlags.REQ_Retry)
 					SndSequence++;
 
 				if(m_SocketHeader.Sequence != SndSequence)
@@ -116,7 +116,7 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 						m_SocketHeader.Sequence);
 
 					m_DispatchPhase				= (int)EDispatchPhases.DISP_EndMessage;
-					m_PlgRequest.CommStatus		= (uint)EState.e_PlgSbusSyntaxErr;
+					m_PlgRequest.CommStatus		= (int)EState.e_PlgSbusSyntaxErr;
 
 					PcdException ex				= new PcdException("HeaderBytes", 
 						(ErrorCode)EState.e_PlgSbusSyntaxErr,
@@ -150,7 +150,7 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 		{
 			try
 			{
-				if((m_PlgRequest.iRequest.Flags & REQ_TypeMask) == (uint)ERequestFlags.REQ_ForceError)
+				if(((ulong)m_PlgRequest.iRequest.Flags & REQ_TypeMask) == (uint)ERequestFlags.REQ_ForceError)
 					b = (byte)EPcdFrameTypes.PCD_INVALID;
 				
 				switch(b)
@@ -193,7 +193,7 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 						Globals.Logger.Log (LogMessageType.LOG_TYPE_OPERATION,
 							"UdpDispatcher: ATByte -> PCD_INVALID");
 
-						m_PlgRequest.CommStatus		= (uint)EState.e_PlgSbusSyntaxErr;
+						m_PlgRequest.CommStatus		= (int)EState.e_PlgSbusSyntaxErr;
 						m_DispatchPhase				= (int)EDispatchPhases.DISP_EndMessage;
 
 						PcdException ex				= new PcdException("ATByte",
@@ -232,7 +232,7 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 						"UdpDispatcher: AckNak1Byte -> Invalid byte!");
 
 					m_DispatchPhase			= (int)EDispatchPhases.DISP_EndMessage;
-					m_PlgRequest.CommStatus	= (uint)EState.e_PlgSbusSyntaxErr;
+					m_PlgRequest.CommStatus	= (int)EState.e_PlgSbusSyntaxErr;
 
 					PcdException ex			= new PcdException("AckNak1Byte",
 						(ErrorCode)EState.e_PlgSbusSyntaxErr,
@@ -290,7 +290,7 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 							"UdpDispatcher: AckNak2Byte -> Invalid Byte!");
 
 						m_DispatchPhase			= (int)EDispatchPhases.DISP_EndMessage;
-						m_PlgRequest.CommStatus	= (uint)EState.e_PlgSbusSyntaxErr;
+						m_PlgRequest.CommStatus	= (int)EState.e_PlgSbusSyntaxErr;
 
 						PcdException ex			= new PcdException("AckNak2Byte",
 							(ErrorCode)EState.e_PlgSbusSyntaxErr,
@@ -340,13 +340,13 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 				{
 					case ((int)EPcdAckNackCodes.PCD_ACK) :
 					{
-						m_PlgRequest.CommStatus		= (uint)EState.e_PlgAcknowledged;
+						m_PlgRequest.CommStatus		= (int)EState.e_PlgAcknowledged;
 						break;
 					}
 
 					case ((int)EPcdAckNackCodes.PCD_NAK) :
 					{
-						m_PlgRequest.CommStatus		= (uint)EState.e_PlgFailed;
+						m_PlgRequest.CommStatus		= (int)EState.e_PlgFailed;
 						PcdException ex				= new PcdException(
 							"CRCLowByte",	
 							(ErrorCode)EState.e_PlgFailed,

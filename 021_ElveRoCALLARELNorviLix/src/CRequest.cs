@@ -61,6 +61,14 @@ namespace ElveRo.CALLAREL.NorviLix
         }
 
         /// <summary>
+        /// A new request with no data yet (used by 006; a CRequestBuilder fills it).
+        /// </summary>
+        public CRequest(RequestType iCommand, int iPcdConn, RequestFlags iFlags)
+            : this(iCommand, iPcdConn, iFlags, null)
+        {
+        }
+
+        /// <summary>
         /// An answer to iRequest: same connection, transaction, station and flags.
         /// </summary>
         public CRequest(IRequest iRequest, RequestType iCommand, byte[] iData)

@@ -57,6 +57,16 @@ namespace ElveRo.CALLAREL.NorviLix
             m_Index += iCount;
         }
 
+        /// <summary>
+        /// iCount bytes as an ASCII string (used by 006).
+        /// </summary>
+        public void pop(ref string oValue, int iCount)
+        {
+            Check(iCount);
+            oValue = Encoding.ASCII.GetString(m_Data, m_Index, iCount);
+            m_Index += iCount;
+        }
+
         public void pop(ref int[] oValues, int iOffset, int iCount)
         {
             for (int i = iOffset; i < iOffset + iCount; i++)

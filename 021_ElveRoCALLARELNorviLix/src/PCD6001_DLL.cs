@@ -17,7 +17,14 @@ namespace ElveRo.CALLAREL.NorviLix
         PCD_SERIAL_SBUS,
         PCD_USB_SBUS,
         PCD_MODEM_SBUS,
-        PCD_XX7_3964
+        PCD_XX7_3964,
+
+        // names used by 006
+        TcpIpPort = PCD_ETHER_SBUS,
+        FdlPort = PCD_PROFI_SBUS,
+        SerialPort = PCD_SERIAL_SBUS,
+        UsbPort = PCD_USB_SBUS,
+        // end of 006
     }
 
     public enum SbusAckNak : ushort
@@ -197,6 +204,30 @@ namespace ElveRo.CALLAREL.NorviLix
         // names used by 021
         AckNak = DLL_ERSP,
         // end of 021
+
+        // names used by 006: the driver's answers to a master client are DRV_RSP (data or ACK),
+        // DRV_ERSP (error or NAK, with the error data) and DRV_BUSY (no answer yet, wait on)
+        RT_INIT = DRV_OPEN,
+        RT_EXIT = DRV_CLOSE,
+        RT_GET_IO_INFO = DRV_SCMD,
+        ServerAccess = DRV_MSG,
+        REQ_DATA = DRV_MSG,
+        ExchangePCD = DRV_MSG,
+        RQ = DRV_MSG,
+        Acknowledge = DRV_MSG,
+        typeWrByteo = DRV_MSG,
+        NdP = DRV_ERSP,
+        PcdError = DRV_ERSP,
+        RSP_NAK = DRV_ERSP,
+        AcknowledgeNegative = DRV_ERSP,
+        ENq = DRV_BUSY,
+        MessageWait = DRV_BUSY,
+        // end of 006
+
+        // names used by 015
+        Answer = DRV_RSP,
+        Error = DRV_ERSP,
+        // end of 015
     }
 
     /// <summary>
@@ -246,6 +277,33 @@ namespace ElveRo.CALLAREL.NorviLix
         UnknownRequest = DRV_REQUEST_TYPE_NOTSUPPORTED,
         UnknownSCMDCommand = DRV_UNKNOWNSCMD,
         // end of 020
+
+        // names used by 006
+        ClntParam = PCD_BADPARM,
+        ConnectionLost = PCD_COMMERR,
+        InvalidParameter = PCD_BADPARM,
+        PcdRdMBx = PCD_COMMERR,
+        PcdRdRTC = PCD_BADPARM,
+        PcdWrRTC = PCD_BADPARM,
+        SBU_PCD_IS_ALREADY_CONNECTED = PCD_ALREADYOPEN,
+        SBU_PCD_IS_NOT_CONNECTED = PCD_NOTOPEN,
+        SBU_RANGE_ERROR = PCD_BADPARM,
+        typErrPcdParam = PCD_BADPARM,
+        // end of 006
+
+        // names used by 015: PlgCommManager tries a request again on ResponseTimeout, BadProtocol
+        // (also the status 2 a dispatcher sets on a bad frame) and DeviceError
+        BadCommand = DRV_UNKNOWNSCMD,
+        BadProtocol = PCD_COMMERR,
+        CrcCheckFailed = PCD_COMMERR,
+        DeviceError = DRV_PLGINERR,
+        ExConnection = PCD_COMMERR,
+        PluginFailure = DRV_PLGINERR,
+        ResponseTimeout = PCD_NORESPONSE,
+        S_Connect_Failed = PCD_NOPORT,
+        S_Receive_Failed = PCD_COMMERR,
+        Timeout = PCD_NORESPONSE,
+        // end of 015
     }
 
     public enum RequestFlags : ulong
@@ -263,6 +321,10 @@ namespace ElveRo.CALLAREL.NorviLix
         FD_BADAT = 0x20000000L, /**< Bit errors in S-Bus protocol */
         FD_NORESP = 0x30000000L, /**< Time-out error */
         FD_NAKRESP = 0x40000000L, /**< NAK from PCD */
+
+        // names used by 006
+        NONE = F_NONE,
+        // end of 006
     }
 
     public enum PCDStatus : byte
@@ -280,5 +342,17 @@ namespace ElveRo.CALLAREL.NorviLix
         PCD_CSTOP,         /**< Memory analysis with control loads in STOP mode */
         PCD_TRACE,         /**< C: stepping mode */
         PCD_FWBOOT, /**< Firmware boot */
+
+        // names used by 006: the states a status read tells apart; Compiling, Download and Backup
+        // have no code above and get their own
+        Run = PCD_RUN,
+        Stop = PCD_STOP,
+        Halt = PCD_HALT,
+        NoConnection = PCD_DISCONN,
+        NotResponding = PCD_OFFLINE,
+        Compiling = 10,
+        Download,
+        Backup,
+        // end of 006
     }
 }

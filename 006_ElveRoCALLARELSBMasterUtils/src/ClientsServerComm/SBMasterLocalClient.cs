@@ -80,7 +80,7 @@ namespace ElveRo.CALLAREL.SBMasterUtils.ClientsServerComm
 	        }
         }
 
-        public void Close()
+        public override void Close()
         {
             // Only the first call gets past the flag check, so transactions are closed and
             // base.Close runs once. The flag is set under the lock, and the cleanup runs outside

@@ -28,6 +28,12 @@ namespace ElveRo.CALLAREL.NorviLix.Exceptions
             m_Detail = iInner == null ? "" : iInner.Message;
         }
 
+        // used by 006: no detail text
+        public PcdException(string iFunction, ErrorCode iErrorCode, string iMessage)
+            : this(iFunction, iErrorCode, iMessage, "")
+        {
+        }
+
         public string Function
         {
             get { return m_Function; }

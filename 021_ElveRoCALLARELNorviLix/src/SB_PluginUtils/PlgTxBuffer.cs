@@ -2,6 +2,7 @@
  * Collects the bytes of a frame to send; CRC() appends the CRC of everything pushed so far, high
  * byte first.
  */
+using System;
 using System.Collections.Generic;
 
 namespace ElveRo.CALLAREL.SB_PluginUtils
@@ -18,6 +19,18 @@ namespace ElveRo.CALLAREL.SB_PluginUtils
         public void Push(byte[] iValues)
         {
             m_Bytes.AddRange(iValues);
+        }
+
+        // used by 017: a number goes in as it is in memory; the callers put it into network
+        // order first (Globals.SwapW, Globals.SwapDw)
+        public void Push(ushort iValue)
+        {
+            m_Bytes.AddRange(BitConverter.GetBytes(iValue));
+        }
+
+        public void Push(uint iValue)
+        {
+            m_Bytes.AddRange(BitConverter.GetBytes(iValue));
         }
 
         public void CRC()
