@@ -44,6 +44,9 @@ namespace ElveRo.CALLAREL.NorviLix
 
         public void push(byte[] iValues, int iOffset, int iCount)
         {
+            // 006 PcdWebServer pushes no data as (null, 0, 0)
+            if (iCount == 0)
+                return;
             Array.Copy(iValues, iOffset, m_Data, m_Index, iCount);
             m_Index += iCount;
         }
