@@ -36,7 +36,7 @@ namespace ElveRo.CALLAREL.SBMasterUtils.Server
                 PluginListValue plv = m_PluginList.FindAndIncrement(iPcdOpenData.Port, iPcdOpenData.Device);
                 if (plv != null)
                 {
-                    Globals.Logger.Log(LogMessageType.Debug, "Port already open, count = {0}", plv.Count);
+                    Globals.Logger.Log(LogMessageType.Info, "Port already open, count = {0}", plv.Count);
                     return plv.Plugin;
                 }
 
@@ -47,7 +47,7 @@ namespace ElveRo.CALLAREL.SBMasterUtils.Server
                 }
                 plugin.OpenPort(iPcdOpenData);
                 m_PluginList.Add(iPcdOpenData.Port, iPcdOpenData.Device, plugin);
-                Globals.Logger.Log(LogMessageType.Debug, "Plugin {0} loaded for port {1}", plugin.Name, iPcdOpenData.Port);
+                Globals.Logger.Log(LogMessageType.Info, "Plugin {0} loaded for port {1}", plugin.Name, iPcdOpenData.Port);
                 return plugin;
             }
         }
@@ -60,7 +60,7 @@ namespace ElveRo.CALLAREL.SBMasterUtils.Server
                 if (plv != null && plv.Count == 0)
                 {
                     m_PluginList.Remove(iPcdOpenData.Port, iPcdOpenData.Device);
-                    Globals.Logger.Log(LogMessageType.Debug, "Closing port and unloading plugin {0}", plv.Plugin.Name);
+                    Globals.Logger.Log(LogMessageType.Info, "Closing port and unloading plugin {0}", plv.Plugin.Name);
                     try
                     {
                         plv.Plugin.ClosePort(iPcdOpenData);
