@@ -1293,9 +1293,8 @@ namespace ElveRo.PG5.DevConfAuto
       downloadForm.ShowInTaskbar = true;
       downloadForm.HelpManager = new HelpManager(ElveRo.PG5.DeviceConfigurator.Properties.Settings.Default.HelpFile);
       downloadForm.StartPosition = FormStartPosition.WindowsDefaultLocation;
-      downloadForm.ShowDialog();
-      
-      return true;
+      // OK only after a successful download (a cancel or an error leaves the dialog otherwise)
+      return downloadForm.ShowDialog() == DialogResult.OK;
     }
 
 

@@ -428,8 +428,10 @@ namespace ElveRo.PG5.DeviceConfigurator
 
 		private void timerClose_Tick(object sender, System.EventArgs e)
 		{
-			// The timer is switched off first, so Close runs only once.
+			// The timer is switched off first, so Close runs only once. The timer only runs after a
+			// successful download: the dialog ends with OK.
 			timerClose.Enabled = false;
+			DialogResult = DialogResult.OK;
 			Close();
 		}
 		

@@ -25,7 +25,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 	/// property, selector and message windows docked beside them and the menus of the commands. It serves a second
 	/// start of the program (CommServer) and the project manager (WM_COPYDATA).
 	/// </summary>
-	public class MainForm : Form, ILanguage
+	public partial class MainForm : Form, ILanguage
 	{
 		public static TraceSwitch MainFormTraceSwitch = new TraceSwitch("MainFormTraceSwitch", "Main form trace switch");
 
@@ -919,11 +919,16 @@ namespace ElveRo.PG5.DeviceConfigurator
 			this.barItemSaveAs = CreateBarItem("SaveAs", "Save &As...", Shortcut.None, new EventHandler(this.barItemSaveAs_Click));
 			this.barItemSaveAsDefault = CreateBarItem("SaveAsDefault", "Save as &Default", Shortcut.None, new EventHandler(this.barItemSaveAsDefault_Click));
 			this.barItemChangeDeviceType = CreateBarItem("ChangeDeviceType", "C&hange Device Type...", Shortcut.None, new EventHandler(this.fileChangeDeviceType_Click));
+			this.barItemPrintSetup = CreateBarItem("PrintSetup", "Page Set&up...", Shortcut.None, new EventHandler(this.barItemPrintSetup_Click));
+			this.barItemPrintPreview = CreateBarItem("PrintPreview", "Print Pre&view", Shortcut.None, new EventHandler(this.barItemPrintPreview_Click));
+			this.barItemPrint = CreateBarItem("Print", "&Print...", Shortcut.CtrlP, new EventHandler(this.barItemPrint_Click));
 			this.barItemExit = CreateBarItem("Exit", "E&xit", Shortcut.None, new EventHandler(this.barItemExit_Click));
 			this.parentBarItemFile = CreateParentBarItem("File", "&File", null, this.barItemNew, this.barItemOpen, this.barItemClose,
-				this.barItemSave, this.barItemSaveAs, this.barItemSaveAsDefault, this.barItemChangeDeviceType, this.barItemExit);
-			this.parentBarItemFile.SeparatorIndices.AddRange(new int[] { 3, 6, 7 });
-			foreach (BarItem item in new BarItem[] { this.barItemClose, this.barItemSave, this.barItemSaveAs, this.barItemSaveAsDefault, this.barItemChangeDeviceType })
+				this.barItemSave, this.barItemSaveAs, this.barItemSaveAsDefault, this.barItemChangeDeviceType,
+				this.barItemPrintSetup, this.barItemPrintPreview, this.barItemPrint, this.barItemExit);
+			this.parentBarItemFile.SeparatorIndices.AddRange(new int[] { 3, 6, 7, 10 });
+			foreach (BarItem item in new BarItem[] { this.barItemClose, this.barItemSave, this.barItemSaveAs, this.barItemSaveAsDefault, this.barItemChangeDeviceType,
+				this.barItemPrintPreview, this.barItemPrint })
 			{
 				item.UpdateUI += new EventHandler(this.DocumentCommand_UpdateUI);
 			}

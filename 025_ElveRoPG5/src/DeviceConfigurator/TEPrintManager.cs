@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
@@ -85,6 +86,17 @@ namespace ElveRo.PG5.DeviceConfigurator
 			}
 			printEngine.Body.Clear();
 			printEngine.Body.AddPrimitive(bodyElement);
+		}
+
+		/// <summary>Puts the rows of a printout (DevDocument.FormatPrintout) into the body of the page.</summary>
+		public void SetupBody(List<CTwoColPrintElement> elements)
+		{
+			if (printEngine.Body == null)
+			{
+				printEngine.Body = new PrintElement(null);
+			}
+			printEngine.Body.Clear();
+			printEngine.Body.AddElements(elements);
 		}
 
 		private void StoreSpecificSettings()

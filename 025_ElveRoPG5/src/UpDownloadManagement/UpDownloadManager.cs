@@ -181,7 +181,10 @@ namespace ElveRo.PG5.UpDownloadManagement
 
 #region UpdateXmlDocumentWithConfigFiles
             if (sSCFGPathTemp != null) {
-                Err = UpdateXmlDocumentWithConfigFiles(deviceDocument, sSCFGPathTemp, sInfoDeviceFilePathTemp, objectManager);
+                // a failure of the configuration files counts; success keeps "no IO configuration" (-9)
+                int iConfigFilesErr = UpdateXmlDocumentWithConfigFiles(deviceDocument, sSCFGPathTemp, sInfoDeviceFilePathTemp, objectManager);
+                if (iConfigFilesErr != UDL_Global.iUPLOAD_OK)
+                    Err = iConfigFilesErr;
             }
 #endregion
 

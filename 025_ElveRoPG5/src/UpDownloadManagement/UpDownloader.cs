@@ -174,8 +174,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			// Wait for eod or return code
 			try
 			{
-				downloadProcess.WaitForExit(iMaxSeconde);
-				iReturn = downloadProcess.ExitCode;
+				iReturn = WaitForLoader(downloadProcess, iMaxSeconde);
 			}
 			catch (Exception e)
 			{
@@ -262,8 +261,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			// Wait for eod or return code
 			try
 			{
-				copyProcess.WaitForExit(iMaxSeconde);
-				return copyProcess.ExitCode;
+				return WaitForLoader(copyProcess, iMaxSeconde);
 			}
 			catch (Exception e)
 			{
@@ -272,6 +270,21 @@ namespace ElveRo.PG5.UpDownloadManagement
 			}
 		}
         
+        /// <summary>
+        /// Waits for the loader to end and gives its exit code. A loader still running after the wait is stopped
+        /// and the result is iSLOAD5_ERRORONEXIT.
+        /// </summary>
+        private static int WaitForLoader(Process loader, int iMilliseconds)
+        {
+            if (loader.WaitForExit(iMilliseconds))
+            {
+                return loader.ExitCode;
+            }
+            Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : the loader did not end within {0} ms.", iMilliseconds));
+            loader.Kill();
+            return UDL_Global.iSLOAD5_ERRORONEXIT;
+        }
+
         /// <summary>
         /// Gets the connection type (short time for ethernet, long time for a modem).
         /// </summary>
@@ -348,8 +361,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			// Wait 30 sec for eod or return code
 			try
 			{
-				copyProcess.WaitForExit(30000);
-				return copyProcess.ExitCode;
+				return WaitForLoader(copyProcess, 30000);
 			}
 			catch (Exception e)
 			{
@@ -404,8 +416,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			// Wait 30 sec for eod or return code
 			try
 			{
-				copyProcess.WaitForExit(30000);
-				return copyProcess.ExitCode;
+				return WaitForLoader(copyProcess, 30000);
 			}
 			catch (Exception e)
 			{
@@ -457,8 +468,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			// Wait 30 sec for eod or return code
 			try
 			{
-				cmdProcess.WaitForExit(30000);
-				return cmdProcess.ExitCode;
+				return WaitForLoader(cmdProcess, 30000);
 			}
 			catch (Exception e)
 			{
