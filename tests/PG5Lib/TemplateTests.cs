@@ -18,7 +18,8 @@ namespace ElveRo.Tests.PG5Lib
         {
             LanverexObjectManager manager = PG5.Manager();
 
-            Assert.Equal(new[] { "pcd3.controller.pcd3m5540", "pcd3.controller.pcd3m3330" }, Names(manager.GetMultipleObjectsData(string.Empty, "controller")));
+            Assert.Equal(new[] { "pcd1.controller.pcd1m2120", "pcd2.controller.pcd2m5540", "pcd3.controller.pcd3m3330", "pcd3.controller.pcd3m5540" },
+                Names(manager.GetMultipleObjectsData(string.Empty, "controller")).OrderBy(s => s));
             Assert.Equal(new[] { "pcd3.io.pcd3e110", "pcd3.io.pcd3a460", "pcd3.io.pcd3w340" }, Names(manager.GetMultipleObjectsData("pcd3", "io")));
             Assert.Equal("PCD3.E110, 8 digital inputs 24 VDC", manager.GetObjectData("pcd3.io.pcd3e110").Desc);
 
@@ -59,7 +60,7 @@ namespace ElveRo.Tests.PG5Lib
                     LanverexObjectManager manager = PG5.Manager();
                     Assert.Contains("Error: load '" + sBadFile + "' XML document failed", trace.Text);
                     Assert.Empty(manager.GetMultipleObjectsData("pcd9", "io"));
-                    Assert.Equal(2, manager.GetMultipleObjectsData(string.Empty, "controller").Count);
+                    Assert.Equal(4, manager.GetMultipleObjectsData(string.Empty, "controller").Count);
                 }
             }
             finally

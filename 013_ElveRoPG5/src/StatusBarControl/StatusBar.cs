@@ -21,6 +21,7 @@ namespace ElveRo.PG5.StatusBarControl
         private StatusBarPanel insertPanel;
         protected SolidBrush errorBrush;
         protected bool isError = false;
+        private static bool bNoKeyStates;
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
         public static extern short GetKeyState(int keyCode);
@@ -131,6 +132,11 @@ namespace ElveRo.PG5.StatusBarControl
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         protected void OnIdle(object sender, System.EventArgs e)
         {
+            // user32 has no key states under Mono: the indicators then stay as they are
+            if (bNoKeyStates)
+                return;
+            try
+            {
             #region Keyboard state buttons
             bool bcl = ((GetKeyState(0x14) & 0x0001) == 0x0000) ? false : true;
             bool bnl = ((GetKeyState(0x90) & 0x0001) == 0x0000) ? false : true;
@@ -148,6 +154,15 @@ namespace ElveRo.PG5.StatusBarControl
             if (!(insertPanel == null))
             {
                 insertPanel.Text = bIns ? panelTexts[2] : panelTexts[3];
+            }
+            }
+            catch (EntryPointNotFoundException)
+            {
+                bNoKeyStates = true;
+            }
+            catch (DllNotFoundException)
+            {
+                bNoKeyStates = true;
             }
         }
 

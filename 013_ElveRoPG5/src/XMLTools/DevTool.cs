@@ -430,6 +430,15 @@ namespace ElveRo.PG5.XMLTools
 				if (sFamily.Length > 0 && !types.Contains(sFamily))
 					types.Add(sFamily);
 			}
+			// a PCD1's label heads the labels of its PCD2 modules: the two are one type ("pcd1__pcd2")
+			if (types.Remove("pcd1"))
+			{
+				int iPCD2 = types.IndexOf("pcd2");
+				if (iPCD2 < 0)
+					types.Insert(0, "pcd1__pcd2");
+				else
+					types[iPCD2] = "pcd1__pcd2";
+			}
 			return string.Join(";", types.ToArray());
 		}
 

@@ -112,7 +112,9 @@ namespace ElveRo.PG5.ModuleLabelEditor
 				Trace.WriteLineIf(PE_Global.PrintEngineSwitch.TraceWarning,
 					"Warning: unable to open specific IniFile.");
 				specificSettings = new LESpecificPrintSettings();
-				specificSettings.UpdatePageSettingsMargins(printEngine.DefaultPageSettings);
+				// Mono's page settings refuse their margins while no printer is installed
+				if (printEngine.PrinterInstalled(false))
+					specificSettings.UpdatePageSettingsMargins(printEngine.DefaultPageSettings);
 
 			}
 		}
