@@ -72,7 +72,7 @@ namespace ElveRo.Tests.DevConf
             {
                 IDevConfAuto auto = new DevConfAuto();
                 string device = dc.In("plc.saiadev");
-                Assert.True(auto.Save(auto.CreateDevice(M5540), device));
+                Assert.True(auto.Save(auto.CreateDevice(M5540), device, false, false));
 
                 dc.StartWindow(device);
                 Assert.True(dc.WaitForAnswer(device, true) == true, "the device is not open in the window: " + dc.Output);
@@ -101,7 +101,7 @@ namespace ElveRo.Tests.DevConf
                 // the window goes on: a device handed over by a second start opens
                 IDevConfAuto auto = new DevConfAuto();
                 string device = dc.In("plc.saiadev");
-                Assert.True(auto.Save(auto.CreateDevice(M5540), device));
+                Assert.True(auto.Save(auto.CreateDevice(M5540), device, false, false));
                 Assert.Equal(0, dc.Run(device));
                 Assert.True(dc.WaitForAnswer(device, true) == true);
                 Assert.True(dc.IsDeviceOpen(other) == false);
@@ -125,7 +125,7 @@ namespace ElveRo.Tests.DevConf
                 {
                     DevDocument device = auto.CreateDevice(M3330);
                     Assert.True(auto.SetProfiSBus(device, "onboardcomms", "profisbus", true, false, 5, true, "net.saianet", 187500, "s-net"));
-                    Assert.True(auto.Save(device, dc.In(name + ".saiadev")));
+                    Assert.True(auto.Save(device, dc.In(name + ".saiadev"), false, false));
                 }
                 File.WriteAllText(dc.In("net.saianet"), string.Empty);
                 File.WriteAllText(dc.In("net.txt"),
@@ -153,24 +153,28 @@ namespace ElveRo.Tests.DevConf
         {
             using (var dc = new DevConf())
             {
+                // "/create" on a device file that exists opens it and saves it again, with the files it generates
                 IDevConfAuto auto = new DevConfAuto();
-                DevDocument device = auto.CreateDevice(M5540);
                 string path = dc.In("plc.saiadev");
-                Assert.True(auto.Save(device, path));
-                string include = dc.In("__plc.inc"), source = dc.In("__plc.src");
+                Assert.True(auto.Save(auto.CreateDevice(M5540), path, false, false));
+                Assert.Equal(0, dc.Run(path, "/create"));
+                string include = dc.In("__plc.inc"), source = dc.In("__plc.src"), settings = dc.In("plc.5hw");
                 DateTime includeTime = File.GetLastWriteTimeUtc(include), sourceTime = File.GetLastWriteTimeUtc(source);
-                string includeText = File.ReadAllText(include);
+                DateTime settingsTime = File.GetLastWriteTimeUtc(settings);
                 Thread.Sleep(1100);
 
-                Assert.True(auto.Save(device, path));
+                Assert.Equal(0, dc.Run(path, "/create"));
                 Assert.Equal(includeTime, File.GetLastWriteTimeUtc(include));
                 Assert.Equal(sourceTime, File.GetLastWriteTimeUtc(source));
+                Assert.Equal(settingsTime, File.GetLastWriteTimeUtc(settings));
 
+                DevDocument device = auto.Open(path);
                 DevTool.xDeviceRoot = device.GetDeviceElement();
                 Assert.True(DevTool.SetStringProperty("this", "this", "sbus", "sbusstation", "12"));
-                Assert.True(auto.Save(device, path));
-                Assert.NotEqual(includeText, File.ReadAllText(include));
+                Assert.True(auto.Save(device, path, false, false));
+                Assert.Equal(0, dc.Run(path, "/create"));
                 Assert.Contains("SbusStation EQU 12", File.ReadAllText(include));
+                Assert.Contains("Station=12", File.ReadAllText(settings));
                 Assert.Equal(sourceTime, File.GetLastWriteTimeUtc(source));
                 Assert.Empty(Directory.GetFiles(dc.Folder, "*$"));
             }
