@@ -231,7 +231,7 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin
                 NorviLix.Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.Packet, "Send to -> {0}, SBusStn:{1}", m_PlgRequest.iPcdOpenData.SerialPortName, m_PlgRequest.iPcdOpenData.SBusStation);
                 NorviLix.Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.Dump, "> {0}", new Core.Util.HexFormater(m_Frame));
                 m_Dispatcher.InitDispatcher(ref  m_PlgRequest, m_PlgRequest.iRequest.RxCount);
-                if ((m_PlgRequest.iRequest.Flags & 0xf0000000) != 0x30000000)
+                if (((ulong)m_PlgRequest.iRequest.Flags & 0xf0000000) != 0x30000000)
                 {
                     m_CommSerial.Receive(1024, m_PlgRequest.iPcdOpenData.NoResponseTimeout);
                 }
@@ -274,6 +274,14 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin
                                                      ex);
                 throw Ex;
             }
+        }
+
+        /// <summary>
+        /// Close the serial port; the next send opens it again
+        /// </summary>
+        void IComm.ClosePort(SBMasterUtils.Interfaces.IPcdOpenData aIPcdOpenData)
+        {
+            m_CommSerial.ClosePort();
         }
 
         /// <summary>

@@ -53,7 +53,64 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
             DISP_CrcLowByte = DISP_CRCHighByte,
             DISP_EndMessage = DISP_DoneByte,
             // end of 017
+
+            // names used by 010
+            DISP_AT = DISP_ATByte,
+            DISP_ACKNAK1 = DISP_AckNak1Byte,
+            DISP_ACKNAK2 = DISP_AckNak2Byte,
+            DISP_LENGTH = DISP_LengthByte,
+            DISP_DATA = DISP_DataByte,
+            DISP_CRCHIGH = DISP_CRCHighByte,
+            DISP_CRCLOW = DISP_CRCLowByte,
+            DISP_ANSWER = DISP_DoneByte,
+            // end of 010
         }
+
+        /// <summary>
+        /// The phases by the names 018 uses, each the phase of the same place in the frame: after
+        /// the ACK/NAK code comes the CRC's high byte.
+        /// </summary>
+        public enum EImDispatchPhases
+        {
+            DISPIm_AT = EDispatchPhases.DISP_ATByte,
+            DISPIm_AckNak2 = EDispatchPhases.DISP_AckNak2Byte,
+            DISPIm_CRCLow = EDispatchPhases.DISP_CRCHighByte,
+            DISPIm_Error = EDispatchPhases.DISP_DoneByte,
+        }
+
+        public enum EOldDispatchPhases
+        {
+            DISPOld_Dev = EDispatchPhases.DISP_AckNak1Byte,
+            DISPOld_40MRxCount = EDispatchPhases.DISP_LengthByte,
+            DISPOld_40MLoop1 = EDispatchPhases.DISP_DataByte,
+        }
+
+        // Bytes of the serial S-Bus (010): frame sync, DLE and the codes after DLE that stand for
+        // them (the line format of PlgTxDataModeBuffer); the attribute byte of a reply: secure
+        // wrapper, data, ACK/NAK, the others invalid.
+        protected const byte PLG_FS = PlgTxDataModeBuffer.FS;
+        protected const byte PLG_DLE = PlgTxDataModeBuffer.DLE;
+        protected const byte DLE_255 = PlgTxDataModeBuffer.DLE_FS;
+        protected const byte DLE_1 = PlgTxDataModeBuffer.DLE_DLE;
+        protected const byte SB_CONFIRMTELEGRAM = 0x10;
+        protected const byte SB_POLLDATA = (byte)EPcdFrameTypes.PCD_REQUEST;
+        protected const byte SB_ACK = (byte)EPcdFrameTypes.PCD_RESPONSE;
+        protected const byte SB_NAK = 3;
+        protected const byte SB_SERIALTIMEOUT = 4;
+
+        // The attribute byte of a USB reply (018): data, ACK/NAK, or the invalid one a test flag
+        // forces; the two ACK/NAK bytes: the first always 0, the second the ACK (0) or a NAK code.
+        // A data reply leaves m_AckNak at 255 (InitDispatcher).
+        protected const byte PCD_40M = (byte)EPcdFrameTypes.PCD_REQUEST;
+        protected const byte PCD_EXP = (byte)EPcdFrameTypes.PCD_RESPONSE;
+        protected const byte PCD_INF = (byte)EPcdFrameTypes.PCD_INVALID;
+        protected const byte RESPONSE_NOT_CRC = 0;
+        protected const byte RESPONSE_REQUEST_TIMED_OUT = (byte)EPcdAckNackCodes.PCD_ACK;
+        protected const byte NAK_RX_ERROR = (byte)EPcdAckNackCodes.PCD_NAK;
+        protected const byte NAK_CHECKSUM_ERROR = (byte)EPcdAckNackCodes.PCD_NAK_PWD;
+        protected const byte NAK_INVALID_NON_PROTOCOL = (byte)EPcdAckNackCodes.PCD_NAK_ReduceProtocol;
+        protected const byte NAK_INVALID_PROTOCOL = (byte)EPcdAckNackCodes.PCD_NAK_BADPGU;
+        protected const byte RESPONSE_GOOD_REPLY = 255;
 
 
         /// <summary>

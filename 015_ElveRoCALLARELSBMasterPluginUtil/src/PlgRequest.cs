@@ -8,6 +8,7 @@
  */
 using System;
 
+using ElveRo.CALLAREL.NorviLix;
 using ElveRo.CALLAREL.NorviLix.Interfaces;
 using ElveRo.CALLAREL.SBMasterUtils.Interfaces;
 using System.Threading;
@@ -16,6 +17,16 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 {
     public class PlgRequest
     {
+        // The states and flag codes by the names 018 uses: a state is read as an ErrorCode, so OK
+        // and the ACK (COMMUNICATION_NAK) are 0 and a bad frame is tried again.
+        public const int COMMUNICATION_OK = (int)ErrorCode.PCD_OK;
+        public const int COMMUNICATION_NAK = (int)ErrorCode.PCD_OK;
+        public const int COMMUNICATION_FAIL = (int)ErrorCode.PCD_NAK;
+        public const int COMMUNICATION_ERROR = (int)ErrorCode.PCD_COMMERR;
+        public const RequestFlags FLAG_TYPE_BUS_MASK = RequestFlags.FD_MASK;
+        public const RequestFlags FLAG_TYPE_SCADA_COMM = RequestFlags.FD_BADSEQU;
+        public const RequestFlags FLAG_TYPE_INFORMATION = RequestFlags.FD_BADAT;
+
         /// <summary>
         /// Manual-reset, so once set it stays signalled and every current and later waiter passes
         /// until SetNotReady resets it.

@@ -1,10 +1,11 @@
 /*
  * Wraps a single serial port for request and reply exchanges with a device. Connect opens the port
- * and hooks its DataReceived event to a shared ManualResetEvent and its ErrorReceived event to the
- * port-error callback. Send clears pending input and writes a frame. Receive then waits on the
- * event against a deadline, hands each batch of read bytes to the receive callback, and calls the
- * no-response callback once the deadline passes. The expected order is Connect, Send, Receive,
- * with the event shared between the port's event thread and the thread that calls Receive.
+ * and hooks its ErrorReceived event to the port-error callback. Send clears pending input and
+ * writes a frame. Receive then polls the port for input against a deadline (Mono raises no
+ * DataReceived event), hands each batch of read bytes to the receive callback, and calls the
+ * no-response callback once the deadline passes. The expected order is Connect, Send, Receive.
+ * Port numbers are taken from the end of the system's port names ("COM12", or "/dev/ttyS12" on
+ * Linux), and a name "COM" plus a number that the system lacks opens its port of that number.
  */
 using System;
 using System.IO.Ports;
@@ -43,12 +44,6 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 
 		#region 内部类成员
 
-		/// <summary>
-		/// Set by OnDataReceived on the port's event thread; Receive waits on it with whatever time
-		/// is left before its deadline.
-		/// </summary>
-		ManualResetEvent m_WaitDataEvt;
-
 		IPcdOpenData m_IPcdOpenData;
 		SerialPort m_SerialPort;
 		/// <summary>
@@ -79,15 +74,13 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
         /// <param name="OnPortError"></param>
         public PlgSerialClient(OnReceiveDelegate OnReceive, OnNoResponseDelegate OnNoResponse, OnPortErrorDelegate OnPortError)
 		{
-			// Only stores the callbacks and creates the event; the port itself is not created
-			// until Connect. Any callback may be null, because every call site checks it first.
+			// Only stores the callbacks; the port itself is not created until Connect. Any
+			// callback may be null, because every call site checks it first.
 			try
 			{
 				m_OnReceive = OnReceive;
 				m_OnNoResponse = OnNoResponse;
 				m_OnSerialPortError = OnPortError;
-
-				m_WaitDataEvt = new ManualResetEvent(false);
 			}
 			catch (System.Exception e)
 			{
@@ -100,8 +93,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
         /// </summary>
 		~PlgSerialClient()
 		{
-			// The finalizer releases only the port; the wait event is closed only by
-			// Dispose(true).
+			// The finalizer releases the port.
 			try
 			{
 				if (m_SerialPort != null)
@@ -145,12 +137,6 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 							m_SerialPort.Close();
 							m_SerialPort.Dispose();
 							m_SerialPort = null;
-						}
-
-						if(m_WaitDataEvt != null)
-						{
-							m_WaitDataEvt.Close();
-							m_WaitDataEvt = null;
 						}
 					}
 					catch
@@ -208,7 +194,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 
 				// Only the name and baud rate come from the settings; framing is fixed at 8 data
 				// bits, no parity, one stop bit, DTR and RTS low and no flow control.
-				m_SerialPort = new SerialPort(m_IPcdOpenData.SerialPortName);
+				m_SerialPort = new SerialPort(PortName(m_IPcdOpenData.SerialPortName));
 				m_SerialPort.BaudRate = (int)m_IPcdOpenData.BaudRate;
 				m_SerialPort.DataBits = 8;
 				m_SerialPort.Parity = Parity.None;
@@ -217,10 +203,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 				m_SerialPort.Handshake = Handshake.None;
 				m_SerialPort.RtsEnable = false;
 
-				m_SerialPort.DataReceived += new SerialDataReceivedEventHandler(this.OnDataReceived);
 				m_SerialPort.ErrorReceived += new SerialErrorReceivedEventHandler(this.OnSerialPortError);
-				// A threshold of 1 raises DataReceived as soon as any byte arrives.
-				m_SerialPort.ReceivedBytesThreshold = 1;
 				m_SerialPort.Open();
 			}
 			catch (PcdException e)
@@ -299,7 +282,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 				if(iRemainTime > 0)
 				{
 					//等待数据包事件过程中,当定时器未超时,收到数据包事件时读取数据并继续等待
-					if(m_WaitDataEvt.WaitOne(iRemainTime, false))
+					if(WaitForData(iRemainTime))
 					{
 						try
 						{
@@ -360,7 +343,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
         /// <param name="oPluginPortNames"></param>
 		public void GetPluginPorts(out int[] oPluginPorts, out string[] oPluginPortNames)
 		{
-            // Each name is expected as "COM" plus a number; for example, "COM12" gives port 12.
+            // Each name ends with its number; for example, "COM12" or "/dev/ttyS12" gives port 12.
             oPluginPortNames = SerialPort.GetPortNames();
 
 			if(oPluginPortNames == null)
@@ -375,16 +358,13 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 
 				for(int i = 0; i < oPluginPortNames.Length; ++i)
 				{
-					//Remove "COM"
-					string strPort = oPluginPortNames[i].Substring(3, oPluginPortNames[i].Length - 3);
-					int iPort = int.Parse(strPort);
-					oPluginPorts[i] = iPort;
+					oPluginPorts[i] = PortNumber(oPluginPortNames[i]);
 				}
 			}
 			catch(System.Exception)
 			{
-				// Any name shorter than three characters or with a non-numeric suffix makes both
-				// arrays null, so callers get every port or none.
+				// Any name without a number at its end makes both arrays null, so callers get
+				// every port or none.
 				oPluginPortNames = null;
 				oPluginPorts = null;
 			}
@@ -415,10 +395,48 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
         }
 
 
-        private void OnDataReceived(object sender,SerialDataReceivedEventArgs e)
+        /// <summary>
+        /// Waits until the port holds input or iTimeout ms have passed.
+        /// </summary>
+        private bool WaitForData(int iTimeout)
         {
-            // Runs on a port thread and only signals; Receive does the reading on its own thread.
-            m_WaitDataEvt.Set();
+            DateTime dtEnd = DateTime.Now.AddMilliseconds(iTimeout);
+            while (m_SerialPort.BytesToRead == 0)
+            {
+                if (DateTime.Now >= dtEnd)
+                    return false;
+                Thread.Sleep(5);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The number at the end of a port name ("COM12" and "/dev/ttyS12" give 12); throws when
+        /// the name ends without one.
+        /// </summary>
+        private static int PortNumber(string iName)
+        {
+            int i = iName.Length;
+            while (i > 0 && char.IsDigit(iName[i - 1]))
+                i--;
+            return int.Parse(iName.Substring(i));
+        }
+
+        /// <summary>
+        /// The system's port for a name: "COM" plus a number that the system does not have stands
+        /// for its port of that number (e.g. "COM10" for "/dev/ttyS10"); other names stay.
+        /// </summary>
+        private static string PortName(string iName)
+        {
+            string[] names = SerialPort.GetPortNames();
+            if (!iName.StartsWith("COM") || Array.IndexOf(names, iName) >= 0)
+                return iName;
+            foreach (string name in names)
+            {
+                if (name.Length > 0 && char.IsDigit(name[name.Length - 1]) && PortNumber(name) == PortNumber(iName))
+                    return name;
+            }
+            return iName;
         }
 
 

@@ -522,8 +522,8 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
           byte[] lFrame = FormatTelegram(m_PlgRequest);
           m_CommSocket.Send(lFrame, false);
           Globals.Logger.Log(LogMessageType.Protocol, "> {0}", new HexFormater(lFrame));
-          m_CommSocket.Receive(1024, m_PlgRequest.iPcdOpenData.NoResponseTimeout);
           m_Dispatcher.InitDispatcher(ref m_PlgRequest, m_PlgRequest.iRequest.RxCount);
+          m_CommSocket.Receive(1024, m_PlgRequest.iPcdOpenData.NoResponseTimeout);
           Globals.Logger.Log(LogMessageType.Trace, "PcdFdlActivateSap -> Waiting Answer:{0}", m_PlgRequest);
           m_PlgRequest.WaitOne();
           m_Dispatcher.SetFlag(lPreviousFlag);
@@ -576,8 +576,8 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
         m_Dispatcher.SetFlag(DISPATCHMETHOD_CHECKSUM_VALID);
         m_CommSocket.Send(lFrame, false);
         Globals.Logger.Log(LogMessageType.Protocol, "> {0}", new HexFormater(lFrame));
-        m_CommSocket.Receive(1024, m_PlgRequest.iPcdOpenData.NoResponseTimeout);
         m_Dispatcher.InitDispatcher(ref m_PlgRequest, m_PlgRequest.iRequest.RxCount);
+        m_CommSocket.Receive(1024, m_PlgRequest.iPcdOpenData.NoResponseTimeout);
         Globals.Logger.Log(LogMessageType.Trace, "PcdFdlCloseSap -> Waiting Answer:{0}", m_PlgRequest);
         m_PlgRequest.WaitOne();
         m_Dispatcher.SetFlag(lPreviousFlag);

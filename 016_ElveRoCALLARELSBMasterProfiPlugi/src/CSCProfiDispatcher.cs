@@ -322,7 +322,7 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
 
                 // assert to the right sequence if open fdl was sent
                 UInt16 lSequence = m_ProfiComm.GetSequence(false);
-                if ((m_PlgRequest.iRequest.Flags & 0xF0000000) == 0x10000000)
+                if (((ulong)m_PlgRequest.iRequest.Flags & 0xF0000000) == 0x10000000)
                     lSequence++;
 
                 if (m_SocketHeader.Sequence != lSequence)
@@ -342,13 +342,13 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
                 m_ProfiComm.SetFdlDSap(m_FdlHeader.bSsap);
 
                 // Check if the flag is to check if an Open FDL ?
-                if ((m_PlgRequest.iRequest.Flags & 0xF0000000) == 0x20000000)
+                if (((ulong)m_PlgRequest.iRequest.Flags & 0xF0000000) == 0x20000000)
                 {
                     m_ByteBuffer[0] = 0;
                 }
 
                 // Check for a Open/Close answer?
-                if ((m_PlgRequest.iRequest.Flags & 0xF0000000) == 0x40000000)
+                if (((ulong)m_PlgRequest.iRequest.Flags & 0xF0000000) == 0x40000000)
                 {
                     m_ByteBuffer[0] = 2;
                     m_ByteBuffer[2] = 1;
@@ -377,7 +377,7 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
                 {
                     Globals.Logger.Log(LogMessageType.Exception, "DataBytes -> PCD_INVALID");
                     m_PlgRequest.CommStatus = (byte)ECommunicationStatus.COMM_COMMUNICATION_ERROR;
-                    m_DispatchPhase = (int)SB_PluginUtils.CSCUdpDispatcher.EDispatchPhases.DISP_2_AT;
+                    m_DispatchPhase = (int)EDispatchPhases.DISP_DoneByte;
                     PcdException lPcd = new PcdException("DataBytes", ErrorCode.PCD_INVALID, "Invalid SBus Frame!" + "\nAT byte: " + m_ByteBuffer[0].ToString(), "");
                     throw (lPcd);
                 }

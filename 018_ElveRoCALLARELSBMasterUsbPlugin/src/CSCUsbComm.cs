@@ -244,6 +244,7 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                     if(m_usbPort == null)
                     {
                         OnError(0, "USB Pcd not found or not available");
+                        return;
                     }
                     
 
@@ -279,6 +280,13 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                     "Cannot Send the Telegram", ex);
                 throw pcdEx;
             }
+        }
+
+        /// <summary>
+        /// A port is claimed for each telegram and released after it: nothing stays open.
+        /// </summary>
+        void IComm.ClosePort(SBMasterUtils.Interfaces.IPcdOpenData aIPcdOpenData)
+        {
         }
 
         void IComm.Unload()

@@ -304,6 +304,24 @@ namespace ElveRo.CALLAREL.NorviLix
         S_Receive_Failed = PCD_COMMERR,
         Timeout = PCD_NORESPONSE,
         // end of 015
+
+        // names used by 010: a port that cannot be opened, a bad frame (tried again), a NAK
+        CannotLoadplugin = PCD_NOPLUGIN,
+        InvalidFrame = PCD_COMMERR,
+        NAK = PCD_NAK,
+        // end of 010
+
+        // names used by 016
+        PCD_INVALID = PCD_COMMERR,
+        PCD_NAKERROR = PCD_NAK,
+        UnknownError = DRV_PLGINERR,
+        // end of 016
+
+        // names used by 018
+        ERR_PLUGIN_COMMUNICATION = PCD_COMMERR,
+        ERR_PLUGIN_FAIL = PCD_NAK,
+        GENERAL_ERROR = DRV_PLGINERR,
+        // end of 018
     }
 
     public enum RequestFlags : ulong
@@ -325,6 +343,11 @@ namespace ElveRo.CALLAREL.NorviLix
         // names used by 006
         NONE = F_NONE,
         // end of 006
+
+        // names used by 016
+        TypeMask = FD_MASK,
+        PcdIdRead = FD_NORESP,
+        // end of 016
     }
 
     public enum PCDStatus : byte

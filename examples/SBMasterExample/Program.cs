@@ -1,11 +1,14 @@
 /*
  * Example of the S-Bus master library (006): opens a connection to a controller over Ether-S-Bus
- * (UDP) through SBMasterConnection and runs one call from the command line. The connection goes
- * through a master server started in this process (plug-ins from "SBMaster Plugins" beside the
- * exe), or with -server host:port through the server of a running runtime (SBMasterProxyClient).
+ * (UDP), Profi-S-Bus (an FDL gateway), Serial-S-Bus or USB through SBMasterConnection and runs one
+ * call from the command line, or lists the serial ports or USB controllers the server offers. The
+ * connection goes through a master server started in this process (plug-ins from "SBMaster
+ * Plugins" beside the exe), or with -server host:port through the server of a running runtime
+ * (SBMasterProxyClient).
  */
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net;
@@ -15,6 +18,7 @@ using ElveRo.CALLAREL.NorviLix;
 using ElveRo.CALLAREL.NorviLix.Logging;
 using ElveRo.CALLAREL.SBMasterUtils;
 using ElveRo.CALLAREL.SBMasterUtils.ClientsServerComm;
+using ElveRo.CALLAREL.SBMasterUtils.Interfaces;
 using ElveRo.CALLAREL.SBMasterUtils.Server;
 
 namespace SBMasterExample
@@ -23,7 +27,10 @@ namespace SBMasterExample
     {
         private const string USAGE =
 @"usage: SBMasterExample [-server host:port] [-n connections] [-timeout ms] [-retry n]
-                       <pcd ip> <udp port> <station> <command> [args]
+                       <link> <station> <command> [args]
+       SBMasterExample [-server host:port] serialports | usbdevices
+links: <pcd ip> <udp port> (Ether-S-Bus) | -fdl <gateway ip> <fdl station> (Profi-S-Bus, gateway port 1099)
+  | -serial <port number or name> <baud rate> (Serial-S-Bus) | -usb <serial number or -> (USB)
 commands: status [cpu] | version | rd R|T|C <addr> <n> | wr R|T|C <addr> <value>...
   rdbits F|I|O <addr> <n> | wrbits F|O <addr> <bits 0/1> | rdclock | wrclock now|yyyy-MM-ddTHH:mm:ss
   rdtext <text> <offset> <n> | wrtext <text> <offset> <chars> | rddb <db> <item> <n> | wrdb <db> <item> <value>...
@@ -33,7 +40,8 @@ commands: status [cpu] | version | rd R|T|C <addr> <n> | wr R|T|C <addr> <value>
         {
             string server = null;
             int connections = 1, timeout = -1, retry = -1, i = 0;
-            for (; i + 1 < args.Length && args[i].StartsWith("-"); i += 2)
+            string[] links = { "-fdl", "-serial", "-usb" };
+            for (; i + 1 < args.Length && args[i].StartsWith("-") && !links.Contains(args[i]); i += 2)
             {
                 switch (args[i])
                 {
@@ -44,15 +52,39 @@ commands: status [cpu] | version | rd R|T|C <addr> <n> | wr R|T|C <addr> <value>
                     default: Console.Error.WriteLine(USAGE); return 2;
                 }
             }
-            if (args.Length - i < 4)
+            bool list = args.Length - i == 1 && (args[i] == "serialports" || args[i] == "usbdevices");
+            int linkArgs = i < args.Length && (args[i] == "-fdl" || args[i] == "-serial") ? 4 : 3;
+            if (!list && args.Length - i < linkArgs + 1)
             {
                 Console.Error.WriteLine(USAGE);
                 return 2;
             }
-            string[] cmd = args.Skip(i + 3).ToArray();
+            string[] cmd = args.Skip(i + linkArgs).ToArray();
 
             PcdOpenData openData = new PcdOpenData();
-            openData.InitTcpIp(args[i], int.Parse(args[i + 1]), int.Parse(args[i + 2]));
+            int serialPort;
+            switch (list ? "" : args[i])
+            {
+                case "":
+                    break;
+                case "-fdl":
+                    openData.InitFdl(args[i + 1], Globals.PCD_SOCKET_NETLINK_PORT_NUMBER, int.Parse(args[i + 2]), int.Parse(args[i + 3]));
+                    break;
+                case "-serial":
+                    if (int.TryParse(args[i + 1], out serialPort))
+                        openData.InitSerial(serialPort, (BaudRates)int.Parse(args[i + 2]), int.Parse(args[i + 3]));
+                    else
+                        openData.InitSerial(args[i + 1], (BaudRates)int.Parse(args[i + 2]), int.Parse(args[i + 3]));
+                    break;
+                case "-usb":
+                    openData.InitUsb(int.Parse(args[i + 2]));
+                    if (args[i + 1] != "-")
+                        openData.PcdSerialNumber = args[i + 1];
+                    break;
+                default:
+                    openData.InitTcpIp(args[i], int.Parse(args[i + 1]), int.Parse(args[i + 2]));
+                    break;
+            }
             if (timeout >= 0) openData.NoResponseTimeout = timeout;
             if (retry >= 0) openData.Retry = retry;
 
@@ -72,6 +104,20 @@ commands: status [cpu] | version | rd R|T|C <addr> <n> | wr R|T|C <addr> <value>
                     localServer = new SBMasterServer();
                     localServer.Start(null);
                     local = localServer.GetLocalClient();
+                }
+                if (list)
+                {
+                    SBMasterConnection conn = proxy != null ? proxy.GetConnection() : local.GetConnection();
+                    if (args[i] == "serialports")
+                        Console.WriteLine("serial ports: {0}", Join(conn.GetSerialPorts() ?? new int[0]));
+                    else
+                    {
+                        Dictionary<string, int> devices = conn.GetUSBDevices();
+                        Console.WriteLine("usb devices: {0}", devices.Count);
+                        foreach (KeyValuePair<string, int> device in devices)
+                            Console.WriteLine("serial number {0}, station {1}", device.Key, device.Value);
+                    }
+                    return exitCode;
                 }
                 SBMasterConnection[] conns = new SBMasterConnection[connections];
                 for (int c = 0; c < connections; c++)

@@ -27,7 +27,12 @@ namespace ElveRo.CALLAREL.SBMasterUtils.Interfaces
   public enum DataMode
   {
     DM_Standard_DataMode = 0,
-    DM_Secure_DataMode = 1
+    DM_Secure_DataMode = 1,
+
+    // names used by 010: secure mode wraps each frame with a length and a sequence number
+    Secure = DM_Secure_DataMode,
+    Binary = DM_Secure_DataMode,
+    // end of 010
   }
 
   /// <summary>

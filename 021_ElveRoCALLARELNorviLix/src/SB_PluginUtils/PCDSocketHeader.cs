@@ -1,14 +1,17 @@
 /*
  * The 8-byte header of an Ether-S-Bus frame: frame size, version, protocol and sequence number.
  * Serialize and Deserialize copy the fields as they are in memory; the callers put dwSize into
- * network order themselves, and a sequence number read from a request goes back unchanged.
+ * network order themselves, and a sequence number read from a request goes back unchanged. The
+ * fields lie as in the frame, so Marshal.SizeOf gives the header's size (018).
  */
 using System;
+using System.Runtime.InteropServices;
 
 using ElveRo.CALLAREL.NorviLix.Serialize;
 
 namespace ElveRo.CALLAREL.SB_PluginUtils
 {
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public class PCDSocketHeader : CSerialize
     {
         public const int SIZE = 8;

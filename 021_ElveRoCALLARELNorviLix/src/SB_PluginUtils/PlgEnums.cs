@@ -62,3 +62,43 @@ namespace ElveRo.CALLAREL.SB_PluginUtils
         REQ_SendOnly = (uint)RequestFlags.FD_NORESP,
     }
 }
+
+namespace ElveRo.CALLAREL.SB_PluginUtils
+{
+    // used by 010: a serial frame's state in PlgRequest.CommStatus, read as an ErrorCode (a NAK is
+    // not tried again, a bad frame is)
+    public enum ECOMM_STATUS
+    {
+        PCD_OK = (int)ErrorCode.PCD_OK,
+        PCD_ACK_NAK_ERROR = (int)ErrorCode.PCD_NAK,
+        PCD_PROT_ERROR = (int)ErrorCode.PCD_COMMERR,
+    }
+
+    /// <summary>
+    /// used by 010: the test codes of RequestFlags.FD_MASK that the serial dispatcher reads
+    /// </summary>
+    public enum EPlgRequestFlags : ulong
+    {
+        PCD_REQUEST_DUPLICATE_MSG = (ulong)RequestFlags.FD_BADSEQU,
+        PCD_REQUEST_REPEAT_MSG = (ulong)RequestFlags.FD_BADAT,
+    }
+
+    // used by 016: the state of a Profi-S-Bus exchange, read as an ErrorCode (a missing data frame
+    // counts as no response)
+    public enum ECommunicationStatus : byte
+    {
+        COMM_NOERROR = (byte)ErrorCode.PCD_OK,
+        COMM_NAK_ERROR = (byte)ErrorCode.PCD_NAK,
+        COMM_COMMUNICATION_ERROR = (byte)ErrorCode.PCD_COMMERR,
+        COMM_NODATAFRAME_ERROR = (byte)ErrorCode.PCD_NORESPONSE,
+    }
+
+    /// <summary>
+    /// used by 016: the answer code of a gateway message that confirms a close (the Ether-S-Bus
+    /// protocol byte of the close, 6)
+    /// </summary>
+    public enum EOpcode : byte
+    {
+        OPCODE_CLOSE = 6,
+    }
+}

@@ -9,7 +9,7 @@ namespace ElveRo.CALLAREL.SB_PluginUtils
 {
     public class PlgTxBuffer
     {
-        private List<byte> m_Bytes = new List<byte>();
+        protected List<byte> m_Bytes = new List<byte>();
 
         public void Push(byte iValue)
         {
@@ -33,17 +33,25 @@ namespace ElveRo.CALLAREL.SB_PluginUtils
             m_Bytes.AddRange(BitConverter.GetBytes(iValue));
         }
 
-        public void CRC()
+        public virtual void CRC()
         {
-            byte[] bytes = m_Bytes.ToArray();
-            ushort crc = PlgGlobals.SCCrcCalc(0, bytes, 0, bytes.Length);
+            ushort crc = GetCRC();
             m_Bytes.Add((byte)(crc >> 8));
             m_Bytes.Add((byte)crc);
         }
 
-        public byte[] GetBytes()
+        public virtual byte[] GetBytes()
         {
             return m_Bytes.ToArray();
+        }
+
+        /// <summary>
+        /// The CRC of the bytes pushed so far; 0 when they are a whole frame with its CRC (018).
+        /// </summary>
+        public ushort GetCRC()
+        {
+            byte[] bytes = m_Bytes.ToArray();
+            return PlgGlobals.SCCrcCalc(0, bytes, 0, bytes.Length);
         }
     }
 }
