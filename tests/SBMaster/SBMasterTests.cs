@@ -54,6 +54,7 @@ namespace ElveRo.Tests.SBMaster
             conn.OnPcdWrClock = c => Clock = c;
             conn.OnPcdRdStatus = cpu => (byte)'H';
             conn.OnPcdRdVersion = () => "TEST 1.0";
+            conn.OnPcdRdSBusStationNumber = address => address;
             conn.OnPcdRdRTC = (type, address, n) => Media(type).Skip(address).Take(n).ToArray();
             conn.OnPcdWrRTC = (type, address, values) => values.CopyTo(Media(type), address);
             conn.OnPcdRdIOF = (type, address, n) => new BitArray(Enumerable.Range(address, n).Select(i => Bits(type)[i]).ToArray());
