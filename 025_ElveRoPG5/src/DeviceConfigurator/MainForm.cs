@@ -13,6 +13,7 @@ using ElveRo.PG5.HelpManagement;
 using ElveRo.PG5.LanguageManagement;
 using ElveRo.PG5.ModuleLabelEditor;
 using ElveRo.PG5.SelectorWindow;
+using ElveRo.PG5.SettingsManagement;
 using ElveRo.PG5.SNetConfigUpdater;
 using ElveRo.PG5.SourceCodeCreater;
 using ElveRo.PG5.XmlPropertyGrid;
@@ -25,12 +26,13 @@ namespace ElveRo.PG5.DeviceConfigurator
 	/// property, selector and message windows docked beside them and the menus of the commands. It serves a second
 	/// start of the program (CommServer) and the project manager (WM_COPYDATA).
 	/// </summary>
-	public class MainForm : Form, ILanguage
+	public partial class MainForm : Form, ILanguage
 	{
 		public static TraceSwitch MainFormTraceSwitch = new TraceSwitch("MainFormTraceSwitch", "Main form trace switch");
 
 		private const string sHELPTOPIC = "TPC_MainForm";
 		private const string sDEVICE_EXTENSION = ".saiadev";
+		private const string sDEVICE_FILTER = "Device configuration (*.saiadev)|*.saiadev|All files (*.*)|*.*";
 
 		/// <summary>
 		/// Set while the project manager closes the program: the views close without asking to save.
@@ -93,12 +95,13 @@ namespace ElveRo.PG5.DeviceConfigurator
 			InitializeComponent();
 			SetLanguage();
 			sTitle = Text;
+			SettingsManager.Init(this, "ElveRo.PG5.DeviceConfigurator");
 
 			helpManager = new HelpManager(Properties.Settings.Default.HelpFile, languageManager.CurrentLanguage);
 			xmlPropertyGrid1.HelpManager = helpManager;
 			messageWindow1.HelpManager = helpManager;
 			selectorWindow2.HelpManager = helpManager;
-			saveFileDialog1.Filter = openFileDialog1.Filter = languageManager.GetMessage("@MainForm_DeviceFileFilter");
+			saveFileDialog1.Filter = openFileDialog1.Filter = sDEVICE_FILTER;
 			saveFileDialog1.DefaultExt = sDEVICE_EXTENSION;
 		}
 
@@ -145,7 +148,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			DevDocument document = new DevDocument(objectManager);
 			if (!document.New(sDeviceName))
 			{
-				languageManager.Show(this, "@Device_TemplateFileNotFound", Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				languageManager.Show(this, "@Device_TemplateFileNotFound", sDeviceName, Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
 			string sViewTitle;
@@ -391,7 +394,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			DevDocument newDocument = new DevDocument(objectManager);
 			if (!newDocument.New(newDeviceForm.DeviceName))
 			{
-				languageManager.Show(this, "@Device_TemplateFileNotFound", Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				languageManager.Show(this, "@Device_TemplateFileNotFound", newDeviceForm.DeviceName, Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
 			newDocument.UpdateNewDeviceType(oldDocument);
@@ -919,11 +922,16 @@ namespace ElveRo.PG5.DeviceConfigurator
 			this.barItemSaveAs = CreateBarItem("SaveAs", "Save &As...", Shortcut.None, new EventHandler(this.barItemSaveAs_Click));
 			this.barItemSaveAsDefault = CreateBarItem("SaveAsDefault", "Save as &Default", Shortcut.None, new EventHandler(this.barItemSaveAsDefault_Click));
 			this.barItemChangeDeviceType = CreateBarItem("ChangeDeviceType", "C&hange Device Type...", Shortcut.None, new EventHandler(this.fileChangeDeviceType_Click));
+			this.barItemPrintSetup = CreateBarItem("PrintSetup", "Page Set&up...", Shortcut.None, new EventHandler(this.barItemPrintSetup_Click));
+			this.barItemPrintPreview = CreateBarItem("PrintPreview", "Print Pre&view", Shortcut.None, new EventHandler(this.barItemPrintPreview_Click));
+			this.barItemPrint = CreateBarItem("Print", "&Print...", Shortcut.CtrlP, new EventHandler(this.barItemPrint_Click));
 			this.barItemExit = CreateBarItem("Exit", "E&xit", Shortcut.None, new EventHandler(this.barItemExit_Click));
 			this.parentBarItemFile = CreateParentBarItem("File", "&File", null, this.barItemNew, this.barItemOpen, this.barItemClose,
-				this.barItemSave, this.barItemSaveAs, this.barItemSaveAsDefault, this.barItemChangeDeviceType, this.barItemExit);
-			this.parentBarItemFile.SeparatorIndices.AddRange(new int[] { 3, 6, 7 });
-			foreach (BarItem item in new BarItem[] { this.barItemClose, this.barItemSave, this.barItemSaveAs, this.barItemSaveAsDefault, this.barItemChangeDeviceType })
+				this.barItemSave, this.barItemSaveAs, this.barItemSaveAsDefault, this.barItemChangeDeviceType,
+				this.barItemPrintSetup, this.barItemPrintPreview, this.barItemPrint, this.barItemExit);
+			this.parentBarItemFile.SeparatorIndices.AddRange(new int[] { 3, 6, 7, 10 });
+			foreach (BarItem item in new BarItem[] { this.barItemClose, this.barItemSave, this.barItemSaveAs, this.barItemSaveAsDefault, this.barItemChangeDeviceType,
+				this.barItemPrintPreview, this.barItemPrint })
 			{
 				item.UpdateUI += new EventHandler(this.DocumentCommand_UpdateUI);
 			}
