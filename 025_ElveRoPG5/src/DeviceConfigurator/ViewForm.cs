@@ -1169,6 +1169,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 		{
 			Trace.WriteLineIf(ViewFormTraceSwitch.TraceVerbose, string.Format("Verbose: Enter list view {0}.", ((CstmListView)sender).Name));
 			CstmListView listViewSender = sender as CstmListView;
+			lastFocusedListView = listViewSender;
 			foreach(Control control in this.Controls)
 			{
 				if(control is CstmListView)
@@ -1189,6 +1190,26 @@ namespace ElveRo.PG5.DeviceConfigurator
 		{
 			Trace.WriteLineIf(ViewFormTraceSwitch.TraceVerbose, string.Format("Verbose: Leave listView '{0}'.", ((CstmListView)sender).Name));
 			SaveProperties();
+		}
+
+		/// <summary>
+		/// The list view that had the focus last. Mono forgets the active control of the view when the focus moves to
+		/// a window docked in the main form (selector, property window); Windows keeps it, and the selector and the
+		/// edit commands act on the slot selected there.
+		/// </summary>
+		private CstmListView lastFocusedListView;
+
+		public new Control ActiveControl
+		{
+			get
+			{
+				if(base.ActiveControl == null && lastFocusedListView != null && !lastFocusedListView.IsDisposed && lastFocusedListView.Parent == this)
+				{
+					return lastFocusedListView;
+				}
+				return base.ActiveControl;
+			}
+			set { base.ActiveControl = value; }
 		}
 
 		/// <summary>
