@@ -1172,6 +1172,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
         public void RefreshPropertiesTable()
         {
             DevTool.xDeviceRoot = xDevice; //needed for pseudo-getValue
+            PropTool.xPropertiesRoot = xRoot; //the firmware version is read from the shown object's properties
 
             //Set the firmware version to the version of the current target
             Version firmwareVersion = new Version();

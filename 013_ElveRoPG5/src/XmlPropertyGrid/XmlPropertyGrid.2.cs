@@ -182,7 +182,11 @@ namespace ElveRo.PG5.XmlPropertyGrid
 
 		private void RefreshGrid(object objectProperties)
 		{
-			this.property_Grid.SelectedObject = objectProperties;
+			// the property table filled anew for another object: Mono's grid ignores the same object set again
+			if (objectProperties != null && objectProperties == this.property_Grid.SelectedObject)
+				this.property_Grid.SelectedObjects = new object[] { objectProperties };
+			else
+				this.property_Grid.SelectedObject = objectProperties;
 		}
 
 		private void PropertyValueHasBeenChanged(XmlElement xProperty)

@@ -686,6 +686,16 @@ namespace ElveRo.PG5.DeviceConfigurator
 			view.Document.IsModified = true;
 		}
 
+		/// <summary>
+		/// The property window was left: the messages of the module's property validation script (values it
+		/// refuses) go into the message window.
+		/// </summary>
+		private void xmlPropertyGrid1_ValidationErrorHandler(object sender, PropertyValidationErrorEventArgs e)
+		{
+			messageWindow1.ClearList();
+			messageWindow1.SetMessages(e.Messages);
+		}
+
 		private void dockingManager1_DockAllow(object sender, DockAllowEventArgs arg)
 		{
 			// the MDI client area stays free for the views
@@ -991,6 +1001,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			this.xmlPropertyGrid1.Name = "xmlPropertyGrid1";
 			this.xmlPropertyGrid1.Size = new System.Drawing.Size(280, 400);
 			this.xmlPropertyGrid1.PropertyValueChanged += new ElveRo.PG5.XmlPropertyGrid.XmlPropertyGrid.DelegatePropertyValueChanged(this.xmlPropertyGrid1_PropertyValueChanged);
+			this.xmlPropertyGrid1.ValidationErrorHandler += new ElveRo.PG5.XmlPropertyGrid.XmlPropertyGrid.DelegateValidationErrorHandler(this.xmlPropertyGrid1_ValidationErrorHandler);
 			this.selectorWindow2.Name = "selectorWindow2";
 			this.selectorWindow2.Size = new System.Drawing.Size(240, 400);
 			this.selectorWindow2.DoubleClickEvent += new ElveRo.PG5.SelectorWindow.SelectorWindow.SelectorDoubleClickEvent(this.selectorWindow2_DoubleClickEvent);
