@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -8,6 +9,7 @@ using System.Xml;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.ModuleLabelEditor;
 using ElveRo.PG5.XmlTemplateManager;
+using ElveRo.Tests.UpDownload;
 using Xunit;
 
 namespace ElveRo.Tests.LabelEditor
@@ -195,6 +197,80 @@ namespace ElveRo.Tests.LabelEditor
             Assert.False(run.Modified);
             Assert.Same(document.XmlDoc, run.Result);
             Assert.Equal(sBefore, document.XmlDoc.OuterXml);
+        }
+
+        static DevDocument Device(string sType, params string[] cardsAndSlots)
+        {
+            var auto = new ElveRo.PG5.DevConfAuto.DevConfAuto();
+            DevDocument document = auto.CreateDevice(sType);
+            for (int i = 0; i < cardsAndSlots.Length; i += 2)
+                Assert.True(auto.PutObjectInSlot(document, cardsAndSlots[i], cardsAndSlots[i + 1]));
+            return document;
+        }
+
+        static void Click(Form form, string sText)
+        {
+            Func<ToolStripItemCollection, ToolStripMenuItem[]> items = null;
+            items = c => c.OfType<ToolStripMenuItem>().SelectMany(i => new[] { i }.Concat(items(i.DropDownItems))).ToArray();
+            items(form.Controls.OfType<MenuStrip>().Single().Items).First(i => (i.Text ?? "").Replace("&", "").StartsWith(sText)).PerformClick();
+        }
+
+        /// <summary>
+        /// Print Setup (the position or column the layout uses, each value in turn) then Print Preview of the editor
+        /// on the device's labels; the pages of each preview, and which of the two fields the setup showed.
+        /// </summary>
+        static int[] PrintLabels(DevDocument document, out string sShownField, params string[] values)
+        {
+            var pages = new List<int>();
+            string sField = null;
+            var run = new EditorRun { LabelTypeAnswer = "pcd2" };
+            run.OnLabelsShown = (editor, grid) =>
+            {
+                var user = new PrintUser();
+                foreach (string sValue in values)
+                {
+                    user.OnPageSetup = setup =>
+                    {
+                        TextBox field = new[] { "textBoxLabelPosition", "textBoxColumnNumber" }.Select(n => (TextBox)setup.Controls.Find(n, true)[0]).Single(t => t.Visible);
+                        sField = field.Name;
+                        field.Text = sValue;
+                    };
+                    if (sValue != null)
+                        user.Run(() => Click(editor, "Print Setup"));
+                    user.Run(() => Click(editor, "Print Preview"));
+                    pages.Add(user.Pages);
+                }
+            };
+            run.Show(document.XmlDoc, Manager(), "device.saiadev", false);
+            sShownField = sField;
+            return pages.ToArray();
+        }
+
+        /// <summary>
+        /// The editor's print preview in its three layouts, with their print setup: PCD3 labels on a sheet of 28 (from the
+        /// position of the first label), PCD2 labels in columns of four, a PCD1 label heading its PCD2 labels (into the
+        /// column chosen). Needs a printer (CUPS, see README).
+        /// </summary>
+        [Fact]
+        public void LabelsPrintInTheirThreeLayouts()
+        {
+            string sPcd3Field = null, sPcd1Field = null, sNone;
+            int[] pcd3 = null, pcd2 = null, pcd1 = null;
+            PrintUser.WithScratchSettings(() =>
+            {
+                pcd3 = PrintLabels(Device("pcd3.controller.pcd3m5540", "pcd3.io.pcd3e110", "onboardslots.slot0", "pcd3.io.pcd3a460", "onboardslots.slot1"),
+                    out sPcd3Field, "28", "1");
+                pcd2 = PrintLabels(Device("pcd2.controller.pcd2m5540", "pcd2.io.pcd2e110", "onboardslots.slot0", "pcd2.io.pcd2a400", "onboardslots.slot1"),
+                    out sNone, new string[] { null });
+                pcd1 = PrintLabels(Device("pcd1.controller.pcd1m2120", "pcd2.io.pcd2e110", "onboardslots.slot1"), out sPcd1Field, "4");
+            });
+
+            // the second label falls on the next sheet from the last position
+            Assert.Equal(new[] { 2, 1 }, pcd3);
+            Assert.Equal("textBoxLabelPosition", sPcd3Field);
+            Assert.Equal(new[] { 1 }, pcd2);
+            Assert.Equal(new[] { 1 }, pcd1);
+            Assert.Equal("textBoxColumnNumber", sPcd1Field);
         }
     }
 }

@@ -56,13 +56,18 @@ namespace ElveRo.Tests.UpDownload
                 out uploaded, Path.Combine(sDir, "PCD.SCFG"), Path.Combine(sDir, "OnboardSysInfo.ini"));
         }
 
+        private void Download(string sDevice)
+        {
+            DevTool.xDeviceRoot = auto.Open(sDevice).GetDeviceElement();
+            Assert.Equal(0, new UpDownloadManager().DownloadDeviceSettings(Path.ChangeExtension(sDevice, ".5hw"), UpDownloader.DownloadOptions.All,
+                new List<string>(), new List<string>()));
+        }
+
         [Fact]
         public void DownloadedSettingsComeBackOnUpload()
         {
             string sDevice = SaveDevice("plc", 12);
-            DevTool.xDeviceRoot = auto.Open(sDevice).GetDeviceElement();
-            Assert.Equal(0, new UpDownloadManager().DownloadDeviceSettings(Path.ChangeExtension(sDevice, ".5hw"), UpDownloader.DownloadOptions.All,
-                new List<string>(), new List<string>()));
+            Download(sDevice);
 
             // into another device: its settings are replaced by the controller's
             DevDocument uploaded;
@@ -75,6 +80,26 @@ namespace ElveRo.Tests.UpDownload
             Assert.True(DevTool.GetBoolProperty("this", "this", "sbus", "sbusenabled"));
             Assert.Equal(12, DevTool.GetIntProperty("this", "this", "sbus", "sbusstation"));
             Assert.True(DevTool.GetBoolProperty("onboardcomms", "rs232", "serialsbus", "enabledserialsbus"));
+        }
+
+        /// <summary>
+        /// "&lt;dir&gt;/plc.5hw /sconf" at start: the controller's device is uploaded, saved as &lt;dir&gt;/plc.saiadev and opened
+        /// in the main window (asked over its IPC server).
+        /// </summary>
+        [Fact]
+        public void SconfStartSavesTheUploadedDeviceBesideItAndOpensIt()
+        {
+            Download(SaveDevice("plc", 12));
+            using (var dc = new ElveRo.Tests.DevConf.DevConf())
+            {
+                File.Copy(Path.ChangeExtension(SaveDevice("other", 0), ".5hw"), dc.In("plc.5hw"));
+                dc.StartWindow(dc.In("plc.5hw"), "/sconf");
+                Assert.True(dc.WaitForAnswer(dc.In("plc.saiadev"), true) == true, "the uploaded device is not open: " + dc.Output);
+
+                DevTool.xDeviceRoot = auto.Open(dc.In("plc.saiadev")).GetDeviceElement();
+                Assert.Equal(12, DevTool.GetIntProperty("this", "this", "sbus", "sbusstation"));
+                Assert.True(DevTool.GetBoolProperty("onboardcomms", "rs232", "serialsbus", "enabledserialsbus"));
+            }
         }
 
         [Fact]
