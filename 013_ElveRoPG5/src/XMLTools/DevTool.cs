@@ -445,30 +445,22 @@ namespace ElveRo.PG5.XMLTools
 		/// <summary>The first communication slot with serial S-Bus PGU enabled: port, baud rate and mode; port -1 when none.</summary>
 		public static bool GetSBusInfo(out int iPort, out uint uiBaudRate, out string sMode)
 		{
-			foreach (XmlNode xSlot in GetSlotList("onboardcomms"))
-			{
-				if (GetPropertyValueBoolFromSlot(xSlot, "enabledserialsbus"))
-				{
-					iPort = GetPropertyValueIntFromSlot(xSlot, "port");
-					uiBaudRate = ToUInt(GetPropertyValueStringFromSlot(xSlot, "baudrateserialsbus"));
-					sMode = GetPropertyValueStringFromSlot(xSlot, "mode");
-					return true;
-				}
-			}
-			iPort = -1;
-			uiBaudRate = 0;
-			sMode = string.Empty;
-			return false;
+			return GetFirstEnabledPort("enabledserialsbus", "port", out iPort, out uiBaudRate, out sMode);
 		}
 
 		/// <summary>The first communication slot with a modem enabled: port, baud rate and mode; port -1 when none.</summary>
 		public static bool GetModemInfo(out int iPort, out uint uiBaudRate, out string sMode)
 		{
+			return GetFirstEnabledPort("enabledmodem", "portmodem", out iPort, out uiBaudRate, out sMode);
+		}
+
+		private static bool GetFirstEnabledPort(string sEnabledProperty, string sPortProperty, out int iPort, out uint uiBaudRate, out string sMode)
+		{
 			foreach (XmlNode xSlot in GetSlotList("onboardcomms"))
 			{
-				if (GetPropertyValueBoolFromSlot(xSlot, "enabledmodem"))
+				if (GetPropertyValueBoolFromSlot(xSlot, sEnabledProperty))
 				{
-					iPort = GetPropertyValueIntFromSlot(xSlot, "portmodem");
+					iPort = GetPropertyValueIntFromSlot(xSlot, sPortProperty);
 					uiBaudRate = ToUInt(GetPropertyValueStringFromSlot(xSlot, "baudrateserialsbus"));
 					sMode = GetPropertyValueStringFromSlot(xSlot, "mode");
 					return true;
