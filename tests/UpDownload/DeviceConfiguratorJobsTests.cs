@@ -161,7 +161,8 @@ namespace ElveRo.Tests.UpDownload
 
                 foreach (string sLine in new[] { "put pcd3.io.pcd3e110 into onboardslots.slot0: ok", "validation: ok", "save " + sFile + ": ok",
                     "reopened pcd3.controller.pcd3m5540", "  slot onboardslots.slot0: pcd3.io.pcd3e110",
-                    "S-Bus station 12, RS-232 PGU on at 115200 baud", "read the IO mapping: ok" })
+                    "S-Bus station 12, RS-232 PGU on at 115200 baud", "read the IO mapping: ok", "IO mapping: 1 inputs, 0 outputs",
+                    "  onboardslots.slot0 pcd3.io.pcd3e110 in: Flag x8 at 1000" })
                     Assert.Contains(sLine + Environment.NewLine, sOutput);
                 Assert.True(File.Exists(Path.Combine(sDir, "example.5hw")));
                 DevDocument saved = new DevConfAuto().Open(sFile);

@@ -671,7 +671,7 @@ namespace ElveRo.PG5.XMLTools
 					mapping.ModuleName = GetObjectNameFromSlot(xSlot);
 					mapping.ModuleID = GetObjectIdFromSlot(null, xSlot, false);
 					mapping.IsInput = GetPropertyValueStringFromSlot(xSlot, "directionmediamapping" + i) == "peripheraltomedia";
-					mapping.MediaType = GetPropertyValueStringFromSlot(xSlot, "typemedia" + i).StartsWith("F") ? SymbolType.Flag : SymbolType.Register;
+					mapping.MediaType = GetPropertyValueStringFromSlot(xSlot, "typemedia" + i) == "flag" ? SymbolType.Flag : SymbolType.Register;
 					mapping.NumberOfMedia = (ushort)GetPropertyValueIntFromSlot(xSlot, "numbermedia" + i);
 					mapping.MediaAddressMaster = GetPropertyValueIntFromSlot(xSlot, "addressmedia" + i);
 					mapping.MediaAddressSlave = GetPropertyValueIntFromSlot(xSlot, "addressslavemedia" + i);
