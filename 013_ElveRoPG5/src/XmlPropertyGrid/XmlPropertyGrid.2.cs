@@ -195,6 +195,8 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			{
 				this.PropertyValueChanged(this,new XmlPropertyChangedEventArgs(xProperty));
 			}
+			// Mono raises no Validating when the focus goes from the grid to a view: the new value is validated at once
+			propertyGrid_Validating(this,new System.ComponentModel.CancelEventArgs());
 		}
 
 		#region Events

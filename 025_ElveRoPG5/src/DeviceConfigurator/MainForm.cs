@@ -398,6 +398,19 @@ namespace ElveRo.PG5.DeviceConfigurator
 				return;
 			}
 			newDocument.UpdateNewDeviceType(oldDocument);
+			// the modules of the old device that found no place in the new one are told
+			StringBuilder notKept = new StringBuilder();
+			foreach (System.Xml.XmlNode xObject in oldDocument.XmlDoc.SelectNodes("LanverexObjectData/Object/SlotList/Category/Slot/Object[@name!='' and @name!='reserved']"))
+			{
+				string sSlot = xObject.ParentNode.ParentNode.Attributes["name"].Value + "']/Slot[@name='" + xObject.ParentNode.Attributes["name"].Value;
+				if (newDocument.XmlDoc.SelectSingleNode("LanverexObjectData/Object/SlotList/Category[@name='" + sSlot + "']/Object[@name='" + xObject.Attributes["name"].Value + "']") == null &&
+					!objectManager.IsFixedSlot(oldDocument.DeviceName, sSlot.Replace("']/Slot[@name='", ".")))
+					notKept.AppendLine(objectManager.GetObjectData(xObject.Attributes["name"].Value).Desc);
+			}
+			if (notKept.Length > 0)
+			{
+				languageManager.Show(this, "@MainForm_ModulesNotKept", notKept.ToString(), Title, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+			}
 			newDocument.filePath = oldDocument.FilePath;
 			newDocument.SendFileModified = oldDocument.SendFileModified;
 			newDocument.SendFileSaved = oldDocument.SendFileSaved;

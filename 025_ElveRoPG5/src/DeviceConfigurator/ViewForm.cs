@@ -2044,7 +2044,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			//
 			// Save the properties is the object filling the slot is actually edited
 			//
-			if(curSlotData.Node == slotData.Node && curFullPropNode != null)
+			if(curSlotData != null && curSlotData.Node == slotData.Node && curFullPropNode != null)
 			{
 				dataPropNode = document.SaveSlotProperties(slotData.Node, objectName, curFullPropNode);
 			}
@@ -2766,7 +2766,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			//
 			// Save the properties is the object filling the slot is actually edited
 			//
-			if(curSlotData.Node == slotData.Node && curFullPropNode != null)
+			if(curSlotData != null && curSlotData.Node == slotData.Node && curFullPropNode != null)
 			{
 				dataPropNode = document.SaveSlotProperties(slotData.Node, objectName, curFullPropNode);
 			}
