@@ -49,7 +49,7 @@ namespace ElveRo.Tests.DevConfEditing
                     {
                         try
                         {
-                            Form[] open = Application.OpenForms.Cast<Form>().Where(f => f.Visible && f != Main && !(f is ViewForm)).ToArray();
+                            Form[] open = Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired && f.Visible && f != Main && !(f is ViewForm)).ToArray();
                             if (DateTime.Now > end)
                                 throw new TimeoutException("step " + iStep + " not done; open: " + string.Join(", ", open.Select(f => f.Text)));
                             foreach (Form dialog in open)
@@ -99,7 +99,7 @@ namespace ElveRo.Tests.DevConfEditing
                         timer.Stop();
                         failure = ex;
                         Main.MdiChildren.OfType<ViewForm>().ToList().ForEach(v => v.NotAskToSaveWhenModified = true);
-                        Application.OpenForms.Cast<Form>().Where(f => f != Main).ToList().ForEach(f => f.Close());
+                        Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired && f != Main).ToList().ForEach(f => f.Close());
                         Main.Close();
                     };
                     timer.Start();

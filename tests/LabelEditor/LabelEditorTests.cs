@@ -53,7 +53,7 @@ namespace ElveRo.Tests.LabelEditor
                 {
                     try
                     {
-                        Form[] open = Application.OpenForms.Cast<Form>().ToArray();
+                        Form[] open = Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray();
                         if (DateTime.Now > end)
                         {
                             failure = new TimeoutException("editor still open: " + string.Join(", ", open.Select(f => f.Text)));
@@ -86,7 +86,7 @@ namespace ElveRo.Tests.LabelEditor
                     catch (Exception ex)
                     {
                         failure = ex;
-                        Application.OpenForms.Cast<Form>().ToList().ForEach(f => f.Close());
+                        Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList().ForEach(f => f.Close());
                     }
                 };
                 timer.Start();

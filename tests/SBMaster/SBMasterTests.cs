@@ -132,7 +132,10 @@ namespace ElveRo.Tests.SBMaster
         {
             string dir = Path.Combine(ElveRo.CALLAREL.Core.Util.Environment.AppPath, folder);
             Directory.CreateDirectory(dir);
-            File.Copy(plugin.Assembly.Location, Path.Combine(dir, Path.GetFileName(plugin.Assembly.Location)), true);
+            string target = Path.Combine(dir, Path.GetFileName(plugin.Assembly.Location));
+            // a plug-in that a server of an earlier test loaded can't be overwritten under Mono; it is the same file
+            if (!File.Exists(target) || File.GetLastWriteTimeUtc(target) != File.GetLastWriteTimeUtc(plugin.Assembly.Location))
+                File.Copy(plugin.Assembly.Location, target, true);
         }
 
         public static PcdOpenData Link(string address, int port, int station, int timeout = 1000, int retry = 3)

@@ -51,7 +51,7 @@ namespace ElveRo.Tests.UDPTrace
         {
             for (int i = 0; i < 100; i++)
             {
-                var f = Ui(() => Application.OpenForms.Cast<Form>().OfType<TForm>().FirstOrDefault(x => match == null || match(x)));
+                var f = Ui(() => Application.OpenForms.Cast<Form>().OfType<TForm>().FirstOrDefault(x => !x.InvokeRequired && (match == null || match(x))));
                 if (f != null) return f;
                 Thread.Sleep(100);
             }

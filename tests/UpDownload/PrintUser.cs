@@ -56,7 +56,7 @@ namespace ElveRo.Tests.UpDownload
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                Form[] open = Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToArray();
+                Form[] open = Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired && f.Visible && f.Modal).ToArray();
                 try
                 {
                     if (DateTime.Now > end)

@@ -149,7 +149,8 @@ namespace ElveRo.Tests.UpDownload
                         if (++iTicks == 100)
                         {
                             foreach (Form form in ToList(Application.OpenForms))
-                                form.Close();
+                                if (!form.InvokeRequired)
+                                    form.Close();
                         }
                     };
                     timer.Start();
