@@ -1,6 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
 using System.Threading;
+using System.Windows.Forms;
 using ElveRo.PG5.ConfigurationConversion;
 using ElveRo.PG5.DevConfAuto;
 using ElveRo.PG5.DeviceConfigurator;
@@ -113,6 +118,123 @@ namespace ElveRo.Tests.DevConf
                 Assert.Contains("Device_ObjectMissingInXml.en=The file '{0}' is not a device file",
                     File.ReadAllText(Path.Combine(DevConf.ProgramFolder, "SDevConf52.saiatext")));
             }
+        }
+
+        [Fact]
+        public void StartedWithoutArgumentsTheWindowMakesANewDeviceOfTheTypePicked()
+        {
+            // the program started as its users start it, without argument, on an STA thread of this process; a timer
+            // plays the user: File > New, a controller picked in the New Device dialog
+            string[] menus = null, listed = null, slots = null;
+            bool docked = false, picked = false;
+            string deviceName = null;
+            Exception failure = null;
+            int exitCode = -1;
+            Thread thread = new Thread(() =>
+            {
+                DateTime end = DateTime.Now.AddSeconds(40);
+                var timer = new System.Windows.Forms.Timer { Interval = 150 };
+                timer.Tick += (s, e) =>
+                {
+                    try
+                    {
+                        Form[] open = Application.OpenForms.Cast<Form>().ToArray();
+                        MainForm main = open.OfType<MainForm>().FirstOrDefault();
+                        if (DateTime.Now > end)
+                        {
+                            failure = failure ?? new TimeoutException("still open: " + string.Join(", ", open.Select(f => f.Text)));
+                            MainForm.bDiscardAllChangesAndClose = true;
+                            Array.ForEach(open, f => f.Close());
+                            return;
+                        }
+                        if (main == null || !main.Visible)
+                            return;
+                        NewDeviceForm newDevice = open.OfType<NewDeviceForm>().FirstOrDefault();
+                        if (newDevice != null)
+                        {
+                            var selector = (ElveRo.PG5.SelectorWindow.SelectorWindow)newDevice.Controls.Find("selectorWindow2", true)[0];
+                            listed = ((TreeView)selector.Controls.Find("treeView1", true)[0]).Nodes.Cast<TreeNode>()
+                                .SelectMany(n => n.Nodes.Cast<TreeNode>()).Select(n => n.Name).ToArray();
+                            picked = selector.SelectObject(M3330);
+                            ((Button)newDevice.Controls.Find("buttonOK", true)[0]).PerformClick();
+                            return;
+                        }
+                        ViewForm view = main.ActiveMdiChild as ViewForm;
+                        if (view != null && view.Visible)
+                        {
+                            deviceName = view.Document.DeviceName;
+                            slots = view.Controls.OfType<CstmListView>().SelectMany(l => l.Items.Cast<ListViewItem>().Select(i => l.Name + ": " + i.Text)).ToArray();
+                            view.NotAskToSaveWhenModified = true;
+                            main.Close();
+                            return;
+                        }
+                        if (menus == null && main.Enabled)
+                        {
+                            docked = main.xmlPropertyGrid1.Visible && main.selectorWindow2.Visible && main.messageWindow1.Visible;
+                            menus = main.MainMenuStrip.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
+                            var file = (ToolStripMenuItem)main.MainMenuStrip.Items[0];
+                            file.ShowDropDown();
+                            ToolStripItem newItem = file.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "&New...");
+                            main.BeginInvoke((Action)newItem.PerformClick);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                        MainForm.bDiscardAllChangesAndClose = true;
+                        Application.OpenForms.Cast<Form>().ToList().ForEach(f => f.Close());
+                    }
+                };
+                ThreadExceptionEventHandler error = (s, e) => failure = failure ?? e.Exception;
+                Application.ThreadException += error;
+                // started once the program's message loop runs: Mono does not run a timer started on a thread that
+                // has no window yet when another thread of the process had one
+                Thread loop = Thread.CurrentThread;
+                EventHandler start = null;
+                start = (s, e) =>
+                {
+                    if (Thread.CurrentThread == loop)
+                    {
+                        Application.Idle -= start;
+                        timer.Start();
+                    }
+                };
+                Application.Idle += start;
+                MethodInfo entry = typeof(MainForm).Assembly.EntryPoint;
+                try
+                {
+                    exitCode = (int)entry.Invoke(null, new object[] { new string[0] });
+                }
+                finally
+                {
+                    timer.Stop();
+                    Application.ThreadException -= error;
+                    // the program's handler of the idle time outlives its window (Mono's Idle event is the process's)
+                    Application.Idle -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler),
+                        entry.DeclaringType.GetMethod("Application_Idle", BindingFlags.NonPublic | BindingFlags.Static));
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            bool bEnded = thread.Join(55000);
+            MainForm.bDiscardAllChangesAndClose = false;
+            // the window serves a second start of the program (IPC): not after the test
+            foreach (IChannel channel in ChannelServices.RegisteredChannels.Where(c => c is IpcChannel || c is IpcServerChannel))
+                ChannelServices.UnregisterChannel(channel);
+            Assert.True(bEnded, "the main window did not close");
+            if (failure != null)
+                throw new Exception("configurator run failed", failure);
+
+            Assert.Equal(new[] { "&File", "&Edit", "&Device", "&View", "&Window", "&Help" }, menus);
+            Assert.True(docked, "property, selector and message windows not shown");
+            Assert.Contains(M3330, listed);
+            Assert.Contains("pcd2.controller.pcd2m5540", listed);
+            Assert.True(picked);
+            Assert.Equal(M3330, deviceName);
+            Assert.Equal(new[] { "this: Device properties", "onboardcomms: Port 0, RS-232", "onboardcomms: Port 2, Profi-S-Bus",
+                "onboardslots: Slot 0", "onboardslots: Slot 1", "onboardslots: Slot 2", "onboardslots: Slot 3" }, slots);
+            Assert.Equal(0, exitCode);
         }
 
         [Fact]

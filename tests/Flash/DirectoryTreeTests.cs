@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using ElveRo.QuaroLix;
 using Xunit;
 
@@ -181,6 +183,39 @@ namespace ElveRo.Tests.Flash
             tree.Open(image);
             Assert.False(tree.IsFsOkToUse);
             Assert.Contains("Partition 1 pattern not correct", tree.FsStatusReport());
+        }
+
+        // The example program (beside the tests) run in the scratch folder as its users run it; its exit code.
+        private int RunExample(params string[] args)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "QuaroLix.exe");
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args))
+            {
+                UseShellExecute = false,
+                WorkingDirectory = m_dir,
+                RedirectStandardOutput = true,
+            };
+            using (Process p = Process.Start(psi))
+            {
+                p.StandardOutput.ReadToEnd();
+                if (!p.WaitForExit(60000))
+                {
+                    p.Kill();
+                    throw new TimeoutException("QuaroLix " + string.Join(" ", args) + " did not end");
+                }
+                return p.ExitCode;
+            }
+        }
+
+        [Fact]
+        public void ATraceLineOfAnOperationReachesTheProgramsTraceOutput()
+        {
+            // the program loads the STrace stand-in, which CBrariFen takes as its tracer; the program's trace output
+            // (its App.config) is QuaroLix.trace.log in the working folder
+            Assert.Equal(0, RunExample("flash.sd", "format"));
+            Assert.Equal(0, RunExample("flash.sd", "mkdir", "LOGS"));
+            string[] lines = File.ReadAllLines(Path.Combine(m_dir, "QuaroLix.trace.log"));
+            Assert.Contains(lines, l => Regex.IsMatch(l, @"^\d\d:\d\d:\d\d\.\d{3} TRC: CDirectoryTree:MkDir LOGS$"));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -172,6 +173,74 @@ namespace ElveRo.Tests.SNgen
                     Environment.SetEnvironmentVariable("CSC_SDK_PATH_DISABLED", null);
                     Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldData);
                     Environment.CurrentDirectory = oldFolder;
+                }
+            }
+        }
+        /// <summary>
+        /// Images recorded for this version: "/install" ends at once, making none; the window (started without
+        /// argument) offers Remove, and its Help button opens the help dialog with the text of the user's choice.
+        /// </summary>
+        [Fact]
+        public void InstallWithImagesRecordedEndsAtOnceAndHelpOpensTheInfo()
+        {
+            string oldData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            using (var folder = new SNgenFolder())
+            {
+                string module = folder.AddModule("ElveRoPG5UDPTrace.exe", "SDevConf52.exe");
+                try
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder.Data);
+                    new Settings().SetImageGenerationStatus(true);
+                    string recorded = File.ReadAllText(folder.Ini);
+
+                    Assert.True(RunSNgen(folder, 20, "/install"), "/install with images recorded did not end");
+                    Assert.False(File.Exists(module + ".so"));
+                    Assert.Equal(recorded, File.ReadAllText(folder.Ini));
+
+                    NativeImageForm form = null;
+                    bool removeOffered = false, afterHelp = false;
+                    string[] infoShown = null;
+                    var thread = new Thread(() =>
+                    {
+                        form = new NativeImageForm(new Settings());
+                        var timer = new System.Windows.Forms.Timer { Interval = 150 };
+                        DateTime end = DateTime.Now.AddSeconds(20);
+                        timer.Tick += (s, e) =>
+                        {
+                            InfoForm info = Application.OpenForms.OfType<InfoForm>().FirstOrDefault();
+                            if (info != null && info.Visible)
+                            {
+                                infoShown = info.Controls.OfType<Label>().Where(l => l.Visible).Select(l => l.Name).ToArray();
+                                info.CancelButton.PerformClick();
+                            }
+                            else if (infoShown == null && form.Visible && DateTime.Now < end)
+                            {
+                                removeOffered = form.Controls.Find("buttonRemove", false)[0].Enabled;
+                                // outside the tick: Mono's timer does not tick again while its handler runs
+                                form.BeginInvoke((Action)((Button)form.Controls.Find("buttonMoreInfo", false)[0]).PerformClick);
+                            }
+                            else
+                            {
+                                timer.Stop();
+                                afterHelp = form.Visible;
+                                form.Close();
+                            }
+                        };
+                        timer.Start();
+                        form.Show();
+                        Application.Run(form);
+                    });
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.IsBackground = true;
+                    thread.Start();
+                    Assert.True(thread.Join(30000), "the window did not close");
+                    Assert.True(removeOffered);
+                    Assert.True(afterHelp, "the window closed with the help");
+                    Assert.Equal(new[] { "labelInstallUninstall" }, infoShown);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldData);
                 }
             }
         }
