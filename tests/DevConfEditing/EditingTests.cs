@@ -104,6 +104,8 @@ namespace ElveRo.Tests.DevConfEditing
                     };
                     timer.Start();
                     Application.Run(Main);
+                    // the X clipboard is no longer served once this thread ends: a program started later would wait on it
+                    Clipboard.Clear();
                     timer.Dispose();
                     Main.Dispose();
                 }
