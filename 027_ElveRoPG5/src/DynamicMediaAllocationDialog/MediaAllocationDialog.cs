@@ -2,7 +2,7 @@
  * Shows and edits a MediasAllocation object in one modal dialog. The caller sets Medias, and
  * optionally ReadOnly, before showing it. The Load handler then binds each range control to its
  * media and copies the timer and volatile-flag settings into the input controls. OK first asks
- * each range control in the registers, texts and data blocks group to check its entry, then asks
+ * each input control of the three groups to check its entry, then asks
  * the MediasAllocation for an overall overlap check. The dialog closes with DialogResult.OK only
  * when both checks pass. The language manager supplies all labels and error messages by key.
  */
@@ -171,9 +171,10 @@ namespace ElveRo.PG5.DynamicMediaAllocationDialog
 			string sError;
 			ValidationResult vrTmp;
 
-			// Checks each range control in turn and stops at the first failure, so the user sees
-			// one error at a time.
-			foreach (System.Windows.Forms.Control ctrlTmp in groupBoxRegistersTextsDBs.Controls)
+			// Checks each input control of the three groups in turn and stops at the first failure,
+			// so the user sees one error at a time.
+			foreach (System.Windows.Forms.GroupBox groupTmp in new System.Windows.Forms.GroupBox[] { groupBoxRegistersTextsDBs, groupBoxTimersCounters, groupBoxFlags })
+			foreach (System.Windows.Forms.Control ctrlTmp in groupTmp.Controls)
 			{
 				if( ctrlTmp is IMediaControl ) 
 				{
@@ -250,7 +251,6 @@ namespace ElveRo.PG5.DynamicMediaAllocationDialog
 					break;
 				case MediasValidationResults.NonVolatileFlagsOverlappLastVolatileFlag:
 					mediaCtrlFlags.Focus();
-					MessageBox.Show("Non volatile flags overlapp last volatile flag");			
 					languageManager.Show(this, "@Media_NonVolatileFlagsOverlappLastVolatileFlag", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					break;
 
