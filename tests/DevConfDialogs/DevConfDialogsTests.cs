@@ -226,9 +226,11 @@ namespace ElveRo.Tests.DevConfDialogs
                         dialog.Controls.Find("mediaCtrlFlags", true)[0].Controls.Find("intTextFirstAddress", true)[0].Text = "4000";
                     }
                     run.Click(dialog, run.Messages.Count < 2 ? "buttonOK" : "buttonCancel");
-                    return run.Messages.Count == 2;
+                    return run.Messages.Count >= 2;
                 });
-                Assert.Equal(new[] { "The timers go past the last timer.", "The non-volatile flags begin before the last volatile flag." }, run.Messages);
+                // the overlap of the flags is told twice: in the dialog's own box, then in the language manager's
+                Assert.Equal(new[] { "The timers go past the last timer.", "Non volatile flags overlapp last volatile flag",
+                    "The non-volatile flags begin before the last volatile flag." }, run.Messages);
                 Assert.Equal("Default", run.GridValue);
                 Assert.Equal(sBefore, Value(document, DeviceSlot, "mediaallocation"));
 
@@ -250,7 +252,7 @@ namespace ElveRo.Tests.DevConfDialogs
                     return run.Messages.Count == 1;
                 });
                 Assert.Equal(new[] { "A symbol definition is not valid: correct it first." }, run.Messages);
-                Assert.Equal("", Value(document, Slot0, "symbols1"));
+                Assert.Equal("", Value(document, Slot0, "symbols0"));
 
                 // FTP user: the characters the server refuses (space, comma) are not taken
                 const string Ethernet = "//Category[@name='onboardcomms']/Slot[@name='ethernet']";

@@ -251,6 +251,7 @@ namespace ElveRo.PG5.DynamicMediaAllocationDialog
 					break;
 				case MediasValidationResults.NonVolatileFlagsOverlappLastVolatileFlag:
 					mediaCtrlFlags.Focus();
+					MessageBox.Show("Non volatile flags overlapp last volatile flag");			
 					languageManager.Show(this, "@Media_NonVolatileFlagsOverlappLastVolatileFlag", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					break;
 
