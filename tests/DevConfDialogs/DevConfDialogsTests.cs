@@ -83,7 +83,7 @@ namespace ElveRo.Tests.DevConfDialogs
                     {
                         try
                         {
-                            Form[] open = Application.OpenForms.Cast<Form>().Where(f => f != host).ToArray();
+                            Form[] open = Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired && f != host).ToArray();
                             if (DateTime.Now > end)
                             {
                                 failure = new TimeoutException(sProperty + ", still open: " + string.Join(", ", open.Select(f => f.Text)) + " " + iPhase + " " + Messages.Count);
@@ -126,7 +126,7 @@ namespace ElveRo.Tests.DevConfDialogs
                         catch (Exception ex)
                         {
                             failure = ex;
-                            Application.OpenForms.Cast<Form>().ToList().ForEach(f => f.Close());
+                            Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList().ForEach(f => f.Close());
                         }
                     };
                     timer.Start();
