@@ -169,7 +169,7 @@ namespace ElveRo.Tests.DevConfEditing
         public void SelectorDoubleClick(string sObjectName)
         {
             Assert.True(Main.selectorWindow2.SelectObject(sObjectName), sObjectName + " not in the selector");
-            TreeView tree = Find<TreeView>(Main.selectorWindow2);
+            TreeView tree = LabelEditor.EditorRun.Find<TreeView>(Main.selectorWindow2);
             typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { EventArgs.Empty });
         }
 
@@ -185,17 +185,6 @@ namespace ElveRo.Tests.DevConfEditing
         {
             ListView list = Main.messageWindow1.Controls.OfType<ListView>().First(l => l.Visible);
             return string.Join("\n", list.Items.Cast<ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(si => si.Text))));
-        }
-
-        public static T Find<T>(Control parent) where T : Control
-        {
-            foreach (Control child in parent.Controls)
-            {
-                T found = child as T ?? Find<T>(child);
-                if (found != null)
-                    return found;
-            }
-            return null;
         }
     }
 
@@ -352,7 +341,7 @@ namespace ElveRo.Tests.DevConfEditing
             {
                 if (!(dialog is NewDeviceForm))
                     return false;
-                Assert.True(Configurator.Find<SelectorWindow>(dialog).SelectObject("pcd3.controller.pcd3m3330"));
+                Assert.True(LabelEditor.EditorRun.Find<SelectorWindow>(dialog).SelectObject("pcd3.controller.pcd3m3330"));
                 ((Button)dialog.Controls.Find("buttonOK", true)[0]).PerformClick();
                 return true;
             };
