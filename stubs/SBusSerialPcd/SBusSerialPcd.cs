@@ -129,8 +129,8 @@ namespace ElveRo.Stubs.SBus
 
         public void Dispose()
         {
+            // the reader ends when the line goes away (no Thread.Abort: Mono may abort the process for a thread in a read)
             line.Close();
-            reader.Abort();
             link.Dispose();
         }
 
