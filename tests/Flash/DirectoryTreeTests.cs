@@ -146,6 +146,34 @@ namespace ElveRo.Tests.Flash
         }
 
         [Fact]
+        public void AddsAfterARemoveOnAReopenedImageGoOnIntoTheNextBlockOfEntries()
+        {
+            string image = Path.Combine(m_dir, "flash.sd");
+            CDirectoryTree tree = FormattedImage(image);
+            for (int i = 0; i < 3; i++)
+                tree.Add("WEBPAGES", "f" + i + ".bin", HostFile("f" + i + ".bin", 100 + i, i), 0, 3, 0);
+            tree.Remove(Path.Combine("WEBPAGES", "F0.BIN"));
+            tree.Save();
+
+            // a block of 512 bytes holds 14 entries: the two folders, three files (one removed) and 12 more don't fit
+            tree = new CDirectoryTree();
+            tree.Open(image);
+            for (int i = 3; i < 15; i++)
+                tree.Add("WEBPAGES", "f" + i + ".bin", HostFile("f" + i + ".bin", 100 + i, i), 0, 3, 0);
+            tree.Save();
+
+            CDirectoryTree reopened = new CDirectoryTree();
+            reopened.Open(image);
+            Assert.True(reopened.IsFsOkToUse, reopened.FsStatusReport());
+            Assert.Equal(14, reopened.GetSubDirs("WEBPAGES", SubDirScanType.SD_FILES).Count);
+            string dst = Path.Combine(m_dir, "out");
+            reopened.Extract("", "WEBPAGES", dst, true);
+            Assert.False(File.Exists(Path.Combine(dst, "WEBPAGES", "F0.BIN")));
+            for (int i = 1; i < 15; i++)
+                Assert.Equal(File.ReadAllBytes(Path.Combine(m_dir, "f" + i + ".bin")), File.ReadAllBytes(Path.Combine(dst, "WEBPAGES", "F" + i + ".BIN")));
+        }
+
+        [Fact]
         public void CancelFromOnProgressStopsAnAdd()
         {
             CDirectoryTree tree = FormattedImage(Path.Combine(m_dir, "flash.sd"));

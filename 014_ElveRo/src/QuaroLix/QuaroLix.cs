@@ -450,6 +450,9 @@ namespace ElveRo.QuaroLix
                     if( te.Valid == E_VALIDITY.ENTRY_NOT_WRITTEN ) // end of the entries, filled with FF's
                         return;
 
+                    if( te.Valid == E_VALIDITY.ENTRY_CLEANED ) // a removed entry keeps its slot in the block
+                        currentList.FileEntryList.Add( new CEntryDef( ( uint ) offset, te ) );
+
                     if( te.Valid == E_VALIDITY.ENTRY_VALID )
                     {
                         if( te.EntryType == E_ENTRY_TYPE.NEXT_BLOCK_ENTRY_TYPE )
