@@ -203,6 +203,39 @@ namespace ElveRo.Tests.DevConfDialogs
         }
 
         [Fact]
+        public void DynamicResourcesDialogShowsTheMediaTheLastBuildUsed()
+        {
+            string sFolder = Path.Combine(Path.GetTempPath(), "dialogs-" + Guid.NewGuid().ToString("N"));
+            string sDevice = Path.Combine(sFolder, "plc.saiadev");
+            Directory.CreateDirectory(sFolder);
+            try
+            {
+                // the program built for the device beside it: 150 registers and 12 timers used
+                File.WriteAllText(Path.Combine(sFolder, "plc.pcd"), "5 0 4095 150\n18 0 99 12\n");
+                DevDocument document = new ElveRo.PG5.DevConfAuto.DevConfAuto().CreateDevice(M5540);
+                foreach (string[] expected in new[] { new[] { "150", "12", "0" }, new[] { "unknown", "unknown", "unknown" } })
+                {
+                    var used = new List<string>();
+                    var run = new GridRun();
+                    run.Open(document, DeviceSlot, "Dynamic resources", sDevice, dialog =>
+                    {
+                        foreach (string sMedia in new[] { "mediaCtrlRegisters", "mediaCtrlTimers", "mediaCtrlCounters" })
+                            used.Add(dialog.Controls.Find(sMedia, true)[0].Controls.Find("labelUsed", true)[0].Text);
+                        run.Click(dialog, "buttonCancel");
+                        return true;
+                    });
+                    Assert.Equal(expected, used);
+                    // not built: no program file
+                    File.Delete(Path.Combine(sFolder, "plc.pcd"));
+                }
+            }
+            finally
+            {
+                Directory.Delete(sFolder, true);
+            }
+        }
+
+        [Fact]
         public void TheDialogsRefuseAWrongEntry()
         {
             string sFolder = Path.Combine(Path.GetTempPath(), "dialogs-" + Guid.NewGuid().ToString("N"));
