@@ -292,8 +292,8 @@ public class TreeListView : ListView
 			set { focusRectanglePen = new Pen(value); }
 		}
 
-		protected SolidBrush backBrush;
-		protected SolidBrush foreBrush;
+		protected SolidBrush backBrush = new SolidBrush(SystemColors.Window);
+		protected SolidBrush foreBrush = new SolidBrush(SystemColors.WindowText);
 		protected Pen gridPen;
 		protected Pen treePen;
 		protected SolidBrush selectionForeBrush;
@@ -1292,6 +1292,14 @@ public class TreeListView : ListView
 
 		// ====================================================================== keyboard
 
+		// Mono's ListView moves the selection on End, Home and the arrow keys before KeyDown, and gives them to the
+		// form as dialog keys when Ctrl is held: OnKeyDown alone handles them, as on Windows
+		protected override void OnPreviewKeyDown(PreviewKeyDownEventArgs e)
+		{
+			if (!e.Alt && !e.Shift && e.KeyCode >= Keys.End && e.KeyCode <= Keys.Down) e.IsInputKey = true;
+			base.OnPreviewKeyDown(e);
+		}
+
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             StatusBarMessage(null,false);
@@ -1667,6 +1675,7 @@ public class TreeListView : ListView
 			ExpandNode(nodes[0]);
 			if (oldItem != null) EnsureVisible(oldItem.Index);
 			EndUpdate();
+			if (oldItem != null) oldItem.Focused = true; // Mono's ListView keeps the focus by index, not by item
 			Cursor = Cursors.Default;
 		}
 
@@ -1674,6 +1683,7 @@ public class TreeListView : ListView
 		{
 			if (nodes == null || nodes.Count == 0) return;
 			Cursor = Cursors.WaitCursor;
+			ListViewItem focusedItem = FocusedItem; // Mono's ListView keeps the focus by index, not by item
 			BeginUpdate();
 			Node parent = Nodes[0];
 			parent.Expanded = true;
@@ -1686,6 +1696,7 @@ public class TreeListView : ListView
 				}
 			}
 			EndUpdate();
+			if (focusedItem != null) focusedItem.Focused = true;
 			Cursor = Cursors.Default;
 		}
 
@@ -1697,6 +1708,7 @@ public class TreeListView : ListView
 				Bug();
 				return;
 			}
+			ListViewItem focusedItem = FocusedItem; // Mono's ListView keeps the focus by index, not by item
 			BeginUpdate();
 			int index = node.Item.Index + 1; // after the parent node
 			for (int i=0; i<node.ChildNodes.Count; i++)
@@ -1708,11 +1720,13 @@ public class TreeListView : ListView
 			}
 			if (SelectedItems.Count == 0 && FocusedItem != null) FocusedItem.Selected = true;
 			EndUpdate();
+			if (focusedItem != null) focusedItem.Focused = true;
 		}
 
 		public void collapse(Node node)
 		{
 			if (node.ChildNodes == null) return;
+			ListViewItem focusedItem = FocusedItem; // Mono's ListView keeps the focus by index, not by item
 			BeginUpdate();
 			for (int i=0; i<node.ChildNodes.Count; i++)
 			{
@@ -1726,6 +1740,7 @@ public class TreeListView : ListView
 			}
 			if (SelectedItems.Count == 0 && FocusedItem != null) FocusedItem.Selected = true;
 			EndUpdate();
+			if (focusedItem != null) focusedItem.Focused = true;
 		}
 
 		public void ExpandNode(Node node)
