@@ -9,6 +9,7 @@ using System.IO;
 using ElveRo.PG5.DevConfAuto;
 using ElveRo.PG5.DeviceConfigurator;
 using ElveRo.PG5.IOMap;
+using ElveRo.PG5.Messages;
 using ElveRo.PG5.XMLTools;
 
 class Program
@@ -31,7 +32,9 @@ class Program
         bOK &= Step("S-Bus on, station 12", auto.SetSBusSettings(device, true, 12));
         bOK &= Step("S-Bus PGU on the RS-232 port", auto.SetSerialPGU(device, "onboardcomms", "rs232", true));
         bOK &= Step("RS-232 S-Bus timing: data mode, 115200 baud", auto.SetSerialCommunicationTiming(device, "onboardcomms", "rs232", "data", 115200, 0, 0, 0));
-        bOK &= Step("validation", auto.ValidateConfiguration(device).Count == 0);
+        // null: the device type has no validation script, nothing to report
+        MessageList messages = auto.ValidateConfiguration(device);
+        bOK &= Step("validation", messages == null || messages.Count == 0);
         bOK &= Step("save " + sFile, auto.Save(device, sFile, true, true));
         Console.WriteLine("settings file: " + Path.ChangeExtension(sFile, ".5hw") + (File.Exists(Path.ChangeExtension(sFile, ".5hw")) ? "" : " (missing)"));
 

@@ -50,6 +50,16 @@ namespace ElveRo.Tests.DevConf
                 Assert.True(File.Exists(dc.In("__plc.src")));
                 Assert.Contains("PcdType EQU __PCD3_M5540__", File.ReadAllText(dc.In("__plc.inc")));
                 Assert.Contains("SystemID=42", File.ReadAllText(dc.In("plc.5hw")));
+
+                // a PCD3.M3330's, with S-Bus station 9 and the PGU on its RS-232 port: the settings are kept
+                File.WriteAllText(dc.In("m3330.5hw"), SettingsFile.Replace("PCD3.M5540", "PCD3.M3330")
+                    .Replace("Station=3\r\nSerialUsed=0\r\nPguPorts=-1", "Station=9\r\nSerialUsed=1\r\nPguPorts=0"));
+                Assert.Equal(0, dc.Run(dc.In("m3330.saiadev"), "/create"));
+                device = new DevConfAuto().Open(dc.In("m3330.saiadev"));
+                Assert.Equal(M3330, device.DeviceName);
+                Assert.Equal("9", Property(device, "this", "this", "sbus", "sbusstation"));
+                Assert.Equal("1", Property(device, "onboardcomms", "rs232", "serialsbus", "enabledserialsbus"));
+                Assert.Contains("Station=9", File.ReadAllText(dc.In("m3330.5hw")));
             }
         }
 
