@@ -35,13 +35,23 @@ namespace ElveRo.Tests.UpDownload
             Directory.Delete(sDir, true);
         }
 
-        /// <summary>A device saved with its settings file (.5hw): a card, S-Bus station and PGU port set.</summary>
+        /// <summary>
+        /// A device saved with its settings file (.5hw) and DB source: an E110 in slot 0, S-Bus station and PGU port set; with
+        /// a station, the E110's input delay 0.2 ms and an A460 in slot 2, its outputs not mapped.
+        /// </summary>
         private string SaveDevice(string sName, int iStation)
         {
             DevDocument device = auto.CreateDevice(sDEVICE);
             Assert.True(auto.PutObjectInSlot(device, "pcd3.io.pcd3e110", "onboardslots.slot0"));
             Assert.True(auto.SetSBusSettings(device, true, iStation));
             Assert.True(auto.SetSerialPGU(device, "onboardcomms", "rs232", iStation != 0));
+            if (iStation != 0)
+            {
+                Assert.True(auto.PutObjectInSlot(device, "pcd3.io.pcd3a460", "onboardslots.slot2"));
+                DevTool.xDeviceRoot = device.GetDeviceElement();
+                Assert.True(DevTool.SetPropertyValueStringOfSlot(DevTool.GetSlotObject("onboardslots", "slot0"), "inputdelay", "0.2"));
+                Assert.True(DevTool.SetPropertyValueStringOfSlot(DevTool.GetSlotObject("onboardslots", "slot2"), "enabledmediamapping0", "0"));
+            }
             string sFile = Path.Combine(sDir, sName + ".saiadev");
             Assert.True(auto.Save(device, sFile, true, true));
             return sFile;
@@ -64,22 +74,26 @@ namespace ElveRo.Tests.UpDownload
         }
 
         [Fact]
-        public void DownloadedSettingsComeBackOnUpload()
+        public void DownloadedDeviceComesBackOnUpload()
         {
             string sDevice = SaveDevice("plc", 12);
             Download(sDevice);
 
-            // into another device: its settings are replaced by the controller's
+            // into another device: its settings are replaced by the controller's, its cards by those of the controller's
+            // IO configuration block (DBX 13, built from the DB source saved with the device)
             DevDocument uploaded;
-            int iResult = Upload(SaveDevice("other", 0), out uploaded);
-
-            // the controller holds no IO configuration data block: the document comes without it (-9)
-            Assert.Equal(UDL_Global.iUPLOAD_NOCONFIGURATIONINDBX, iResult);
+            Assert.Equal(UDL_Global.iUPLOAD_OK, Upload(SaveDevice("other", 0), out uploaded));
             Assert.Equal(sDEVICE, uploaded.DeviceName);
             DevTool.xDeviceRoot = uploaded.GetDeviceElement();
             Assert.True(DevTool.GetBoolProperty("this", "this", "sbus", "sbusenabled"));
             Assert.Equal(12, DevTool.GetIntProperty("this", "this", "sbus", "sbusstation"));
             Assert.True(DevTool.GetBoolProperty("onboardcomms", "rs232", "serialsbus", "enabledserialsbus"));
+            Assert.Equal("pcd3.io.pcd3e110", DevTool.GetSlotContents("onboardslots.slot0"));
+            Assert.Equal("0.2", DevTool.GetStringProperty("onboardslots", "slot0", "inputs", "inputdelay"));
+            Assert.True(DevTool.GetBoolProperty("onboardslots", "slot0", "mediamapping0", "enabledmediamapping0"));
+            Assert.Equal("", DevTool.GetSlotContents("onboardslots.slot1"));
+            Assert.Equal("pcd3.io.pcd3a460", DevTool.GetSlotContents("onboardslots.slot2"));
+            Assert.False(DevTool.GetBoolProperty("onboardslots", "slot2", "mediamapping0", "enabledmediamapping0"));
         }
 
         /// <summary>

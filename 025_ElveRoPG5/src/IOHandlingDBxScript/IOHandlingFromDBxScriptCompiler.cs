@@ -23,12 +23,12 @@ namespace ElveRo.PG5.IOHandlingDBxScript
 										  "System.Xml.dll",
 										  "System.Data.dll",
 										  "System.Windows.Forms.dll",
-										  "LanverexLib52.dll",
+										  "TalbeNor.dll",
 										  "SDevConf52.exe"};
-			// The last two references are program files, so they get the application's startup
-			// folder prefixed; the framework references stay as bare file names.
-			references[4] = Application.StartupPath + @"\" + references[4];
-			references[5] = Application.StartupPath + @"\" + references[5];
+			// The last two references are program files, so they get the program's folder (where the
+			// library is loaded from) prefixed; the framework references stay as bare file names.
+			references[4] = System.IO.Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), references[4]);
+			references[5] = System.IO.Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), references[5]);
 		}
 
 		public Assembly Check(string sCode)

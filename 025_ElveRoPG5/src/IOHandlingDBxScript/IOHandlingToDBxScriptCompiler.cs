@@ -27,9 +27,9 @@ namespace ElveRo.PG5.IOHandlingDBxScript
                     "System.Xml.dll",
                     "System.Data.dll",
                     "System.Windows.Forms.dll",
-                    "LanverexLib52.dll"
+                    "TalbeNor.dll"
                 };
-            references[4] = System.Windows.Forms.Application.StartupPath + @"\" + references[4];
+            references[4] = System.IO.Path.Combine(LanverexLib.GetLanverexPG5ApplicationDirectory(), references[4]);
         }
         public Assembly Check(string sCode)
         {
