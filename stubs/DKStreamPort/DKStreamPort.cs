@@ -1,6 +1,8 @@
 // Stand-in for the serial port under 005's DKConnection: Mono's SerialPort cannot open a pseudo-terminal (setting
 // DTR fails with "Inappropriate ioctl for device"), so this port reads and writes the device file (e.g. one end of
-// a socat pty pair in raw mode) as a plain stream, through 005's own internal port interface IPort.
+// a socat pty pair in raw mode) as a plain stream, through 005's own internal port interface IPort. It reads and
+// writes through two streams: Mono gives a FileStream one buffer for reads and writes, so a write from one thread
+// while the reader thread waits in a read can send the bytes just read back out.
 using System;
 using System.IO;
 using System.Threading;
@@ -31,6 +33,7 @@ namespace ElveRo.LibDK3964
 
         private readonly string path;
         private FileStream stream;
+        private FileStream output;
         private Thread reader;
 
         internal DKStreamPort(string path)
@@ -52,7 +55,8 @@ namespace ElveRo.LibDK3964
         {
             if (stream != null)
                 throw new InvalidOperationException("Port is already open");
-            stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+            stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+            output = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
             reader = new Thread(Reader);
             reader.IsBackground = true;
             reader.Start(stream);
@@ -65,6 +69,8 @@ namespace ElveRo.LibDK3964
             FileStream s = stream;
             stream = null;
             s.Close();
+            output.Close();
+            output = null;
             reader.Abort();
             reader = null;
         }
@@ -103,8 +109,8 @@ namespace ElveRo.LibDK3964
         {
             if (stream == null)
                 throw new InvalidOperationException("Port not open");
-            stream.Write(data, index, count);
-            stream.Flush();
+            output.Write(data, index, count);
+            output.Flush();
         }
 
         public void DiscardInBuffer()

@@ -34,15 +34,17 @@ namespace ElveRo.Tests.DK3964
         }
     }
 
-    /// <summary>One end of the pair written and read byte by byte, as a peer that speaks the procedure by hand.</summary>
+    /// <summary>One end of the pair written and read byte by byte, as a peer that speaks the procedure by hand (a stream
+    /// for each way: one stream's buffer, shared by reads and writes under Mono, would send a byte just read back out).</summary>
     sealed class RawEnd : IDisposable
     {
-        readonly FileStream stream;
+        readonly FileStream stream, output;
         readonly BlockingCollection<byte> received = new BlockingCollection<byte>();
 
         public RawEnd(string path)
         {
-            stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+            stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+            output = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
             var reader = new Thread(() =>
             {
                 try
@@ -57,7 +59,7 @@ namespace ElveRo.Tests.DK3964
             reader.Start();
         }
 
-        public void Write(params byte[] data) { stream.Write(data, 0, data.Length); stream.Flush(); }
+        public void Write(params byte[] data) { output.Write(data, 0, data.Length); output.Flush(); }
 
         public byte[] Read(int count, int timeoutMs = 5000)
         {
@@ -68,7 +70,7 @@ namespace ElveRo.Tests.DK3964
             return data.ToArray();
         }
 
-        public void Dispose() { stream.Close(); }
+        public void Dispose() { stream.Close(); output.Close(); }
     }
 
     /// <summary>A DKConnection on one end with what its DataEvent reports.</summary>
