@@ -130,12 +130,22 @@ namespace ElveRo.Tests.SBMaster
 
         public static void CopyPlugin(Type plugin, string folder)
         {
+            CopyPlugin(plugin.Assembly.Location, folder);
+        }
+
+        public static void CopyPlugin(string file, string folder)
+        {
             string dir = Path.Combine(ElveRo.CALLAREL.Core.Util.Environment.AppPath, folder);
             Directory.CreateDirectory(dir);
-            string target = Path.Combine(dir, Path.GetFileName(plugin.Assembly.Location));
-            // a plug-in that a server of an earlier test loaded can't be overwritten under Mono; it is the same file
-            if (!File.Exists(target) || File.GetLastWriteTimeUtc(target) != File.GetLastWriteTimeUtc(plugin.Assembly.Location))
-                File.Copy(plugin.Assembly.Location, target, true);
+            string target = Path.Combine(dir, Path.GetFileName(file));
+            // a plug-in (or libCoreDll.so) that a server of an earlier test loaded is mapped by this process: copying
+            // over it truncates the file, and the kernel drops the mapped pages, the relocated ones too (calls then
+            // jump to the file's unrelocated addresses). The same file stays; a changed one goes in as a new file.
+            if (!File.Exists(target) || File.GetLastWriteTimeUtc(target) != File.GetLastWriteTimeUtc(file))
+            {
+                File.Delete(target);
+                File.Copy(file, target);
+            }
         }
 
         public static PcdOpenData Link(string address, int port, int station, int timeout = 1000, int retry = 3)

@@ -36,7 +36,7 @@ namespace ElveRo.Tests.SBMasterPlugins
             MasterRig.CopyPlugin(typeof(SerialPlugin), "SBMaster Plugins");
             MasterRig.CopyPlugin(typeof(CSCProfiPlugin), "SBMaster Plugins");
             MasterRig.CopyPlugin(typeof(CSCUsbPlugin), "SBMaster Plugins");
-            File.Copy(Path.Combine(ElveRo.CALLAREL.Core.Util.Environment.AppPath, "libCoreDll.so"), Path.Combine(PluginFolder, "libCoreDll.so"), true);
+            MasterRig.CopyPlugin(Path.Combine(ElveRo.CALLAREL.Core.Util.Environment.AppPath, "libCoreDll.so"), "SBMaster Plugins");
         }
 
         public IPEndPoint SlaveEndPoint => new IPEndPoint(IPAddress.Loopback, Master.Slave.UdpPort);

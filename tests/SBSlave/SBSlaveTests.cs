@@ -44,10 +44,7 @@ namespace ElveRo.Tests.SBSlave
 
         public SlaveRig()
         {
-            string plugins = Path.Combine(ElveRo.CALLAREL.Core.Util.Environment.AppPath, "SBSlave Plugins");
-            Directory.CreateDirectory(plugins);
-            string plugin = typeof(UdpPlugin).Assembly.Location;
-            File.Copy(plugin, Path.Combine(plugins, Path.GetFileName(plugin)), true);
+            ElveRo.Tests.SBMaster.MasterRig.CopyPlugin(typeof(UdpPlugin), "SBSlave Plugins");
 
             int driverPort = FreePort(SocketType.Stream, ProtocolType.Tcp);
             UdpPort = FreePort(SocketType.Dgram, ProtocolType.Udp);
