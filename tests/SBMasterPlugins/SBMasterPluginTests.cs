@@ -29,7 +29,6 @@ namespace ElveRo.Tests.SBMasterPlugins
     public sealed class PluginRig : IDisposable
     {
         public readonly MasterRig Master = new MasterRig();
-        public readonly string PluginFolder = Path.Combine(ElveRo.CALLAREL.Core.Util.Environment.AppPath, "SBMaster Plugins");
 
         public PluginRig()
         {
