@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ElveRo.PG5.Printing;
 
@@ -10,8 +11,8 @@ namespace ElveRo.Tests.UpDownload
 {
     /// <summary>
     /// Plays the user of the print commands (Page Setup, Print Preview) while a command runs on an STA thread: a timer
-    /// answers the page setup dialog and reads the preview's pages (its document run through a PreviewPrintController,
-    /// as the preview does) before closing it. Bounded: dialogs still open after 30 s are closed and the run fails.
+    /// answers the page setup dialog and reads the pages the preview shows before closing it. Bounded: dialogs still open
+    /// after 30 s are closed and the run fails.
     /// </summary>
     sealed class PrintUser
     {
@@ -64,14 +65,12 @@ namespace ElveRo.Tests.UpDownload
                     PrintPreviewDialog preview = open.OfType<PrintPreviewDialog>().FirstOrDefault();
                     if (preview != null)
                     {
-                        PrintDocument document = preview.Document;
-                        var controller = new PreviewPrintController();
-                        PrintController previous = document.PrintController;
-                        document.PrintController = controller;
-                        document.Print();
-                        document.PrintController = previous;
-                        Pages = controller.GetPreviewPageInfo().Length;
-                        Margins = document.DefaultPageSettings.Margins;
+                        // the pages the preview shows (Mono's control keeps them once it has drawn them)
+                        var shown = (PreviewPageInfo[])typeof(PrintPreviewControl).GetField("page_infos", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(preview.PrintPreviewControl);
+                        if (shown == null)
+                            return;
+                        Pages = shown.Length;
+                        Margins = preview.Document.DefaultPageSettings.Margins;
                         preview.Close();
                         return;
                     }

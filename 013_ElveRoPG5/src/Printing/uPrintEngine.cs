@@ -181,6 +181,10 @@ namespace ElveRo.PG5.Printing
 				return;
 			PrintPreviewDialog previewDlg = new PrintPreviewDialog();
 			try {
+				// Mono's preview and Print keep the controller an earlier preview left on the document, and its preview
+				// asks for a file name while the last print went to a file
+				PrintController = new StandardPrintController();
+				PrinterSettings.PrintToFile = false;
 				previewDlg.Document = this;
 
 				previewDlg.Icon = parentForm.Icon;
@@ -276,6 +280,7 @@ namespace ElveRo.PG5.Printing
 				if (printDlg.ShowDialog() == DialogResult.OK) {
 					// Only an OK result copies the chosen printer back and starts printing.
 					DefaultPageSettings.PrinterSettings = printDlg.PrinterSettings;
+					PrintController = new PrintControllerWithStatusDialog(new StandardPrintController());
 					Print();
 				}
 
