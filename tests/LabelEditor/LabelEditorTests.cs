@@ -141,6 +141,9 @@ namespace ElveRo.Tests.LabelEditor
                 TypeDescriptor.GetProperties(grid.SelectedObject)["Line 4 visible"].SetValue(grid.SelectedObject, "No");
                 Assert.Equal("Pump 3", Item(((ElveRo.PG5.ModuleLabelEditor.Label)editor.CurrentViewForm.Controls[0]).XmlLabel, "texthtextinput3"));
                 Assert.True(editor.CurrentViewForm.WorkingDocumentModified);
+                // the close box Mono shows for the maximized view: the view stays open with its edits
+                editor.CurrentViewForm.Close();
+                Assert.False(editor.CurrentViewForm.IsDisposed);
             };
             run.Show(document.XmlDoc, manager, sFile, false);
 

@@ -196,6 +196,8 @@ namespace ElveRo.PG5.ModuleLabelEditor
             // InitializeComponent must run first so the form's properties are set before labels
             // are added to Controls.
             InitializeComponent();
+            // Mono shows a close box for the maximized MDI child despite ControlBox = false: the view stays open
+            this.FormClosing += (sender, e) => { if (e.CloseReason == CloseReason.UserClosing) e.Cancel = true; };
  
             this.mainForm = mainForm;
             this.sDeviceDataFileName = sDeviceFileName;
