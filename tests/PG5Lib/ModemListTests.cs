@@ -42,6 +42,10 @@ namespace ElveRo.Tests.PG5Lib
             var steps = new List<KeyValuePair<string, Action<Form>>>
             {
                 new KeyValuePair<string, Action<Form>>("ModemListDialog", f => Find<Button>(f, "buttonNew").PerformClick()),
+                // no name: refused with two boxes, the dialog stays open for the name
+                new KeyValuePair<string, Action<Form>>("EditModemDialog", f => Find<Button>(f, "buttonOK").PerformClick()),
+                new KeyValuePair<string, Action<Form>>("MessageBoxForm", f => f.DialogResult = DialogResult.OK),
+                new KeyValuePair<string, Action<Form>>("MessageBoxForm", f => f.DialogResult = DialogResult.OK),
                 new KeyValuePair<string, Action<Form>>("EditModemDialog", f =>
                 {
                     Find<TextBox>(f, "textBox1").Text = "Test GSM";
@@ -76,9 +80,9 @@ namespace ElveRo.Tests.PG5Lib
                 Form top = Top();
                 if (time.Elapsed.TotalSeconds > 30)
                 {
-                    timer.Stop();
+                    // cancelled, not closed (a dialog closing with OK asks again for what it refused), till all have ended
                     foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToArray())
-                        form.Close();
+                        form.DialogResult = DialogResult.Cancel;
                     return;
                 }
                 if (iStep < steps.Count && top != null && top.Visible && top.GetType().Name == steps[iStep].Key)

@@ -101,6 +101,7 @@ namespace ElveRo.PG5.ModemDialogs
 				this.languageManager.Show( this, "@Modem_MissingName", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning );
 				MessageBox.Show("Missing modem name." , this.Text );
 				// Cancelling the close keeps the dialog open so the name can be corrected.
+				this.DialogResult = DialogResult.None;
 				e.Cancel = true;
 				return;
 			}
@@ -118,6 +119,7 @@ namespace ElveRo.PG5.ModemDialogs
 					if ( String.Compare( item.Text, sModemName, true ) == 0 )
 					{
 						this.languageManager.Show( this, "@Modem_AlreadyDefined", sModemNameOriginal, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning );
+						this.DialogResult = DialogResult.None;
 						e.Cancel = true;
 						return;
 					}
@@ -244,7 +246,8 @@ namespace ElveRo.PG5.ModemDialogs
 			// 
 			// buttonOK
 			// 
-			this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
+			// buttonOK_Click gives OK: Mono closes at each DialogResult set, a refused name was told twice
+			this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonOK.Location = new System.Drawing.Point(208, 188);
 			this.buttonOK.Name = "buttonOK";
 			this.buttonOK.Size = new System.Drawing.Size(75, 23);
