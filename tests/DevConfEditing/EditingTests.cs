@@ -335,6 +335,25 @@ namespace ElveRo.Tests.DevConfEditing
         }
 
         [Fact]
+        public void ANewDeviceShowsItsOwnPropertiesNotThoseOfTheViewBefore()
+        {
+            ui.OnDialog = dialog =>
+            {
+                if (!(dialog is NewDeviceForm))
+                    return false;
+                Assert.True(LabelEditor.EditorRun.Find<SelectorWindow>(dialog).SelectObject("pcd3.controller.pcd3m3330"));
+                ((Button)dialog.Controls.Find("buttonOK", true)[0]).PerformClick();
+                return true;
+            };
+            Func<string> shown = () => ui.Main.xmlPropertyGrid1.label_Item.Text;
+            ui.Run(Device(M5540, "onboardslots.slot1=pcd3.io.pcd3w340"),
+                () => { ui.Select("onboardslots.slot1"); return true; },
+                () => shown() == "Slot 1 : PCD3.W340, 8 analog inputs",
+                () => { ui.Menu("New"); return true; },
+                () => shown() == "Device properties : PCD3.M3330 settings");
+        }
+
+        [Fact]
         public void ChangedDeviceTypeKeepsTheCardsThatFitAndTellsTheOthers()
         {
             ui.OnDialog = dialog =>

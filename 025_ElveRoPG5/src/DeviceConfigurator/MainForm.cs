@@ -210,7 +210,6 @@ namespace ElveRo.PG5.DeviceConfigurator
 			document.SendFileModified = new DevDocument.SendFileStatusDelegate(SendFileModifiedToSPM);
 			document.SendFileSaved = new DevDocument.SendFileStatusDelegate(SendFileSavedToSPM);
 			ViewForm view = new ViewForm(this, document, sViewTitle);
-			view.Activate();
 			return view;
 		}
 

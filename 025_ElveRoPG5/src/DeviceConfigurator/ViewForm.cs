@@ -405,6 +405,8 @@ namespace ElveRo.PG5.DeviceConfigurator
 			base.Show();
 
 			this.timer1.Interval = 1;
+			// Mono raises Leave of the focused list view while it shows an MDI child: SaveProperties stopped the timer
+			this.timer1.Start();
 		}
 
 		/// <summary>
