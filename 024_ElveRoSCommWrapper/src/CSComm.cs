@@ -2036,7 +2036,7 @@ namespace ElveRo.SCommWrapper
         }
         public void RWPCDBLOCK_NOTIFY(ref byte lpData, uint sizeData, uint cookie, uint lParam)
         {
-            // the block functions' notify type, not a DLL export: the wrapper's own notify accepts each block
+            PStatus( "RWPCDBLOCK_NOTIFY", Helper<LP_RWPCDBLOCK_NOTIFY>("RWPCDBLOCK_NOTIFY", ref m_RWPCDBLOCK_NOTIFY, DLL).Invoke(ref lpData, sizeData, cookie, lParam));
         }
 
         /// <summary>
