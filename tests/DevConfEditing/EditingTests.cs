@@ -334,17 +334,20 @@ namespace ElveRo.Tests.DevConfEditing
             Assert.Contains("The modules draw more current than the controller supplies.", sMessages);
         }
 
+        // The new device dialog (File > New, Change device type) answered with a PCD3.M3330
+        private static bool ChooseM3330(Form dialog)
+        {
+            if (!(dialog is NewDeviceForm))
+                return false;
+            Assert.True(LabelEditor.EditorRun.Find<SelectorWindow>(dialog).SelectObject("pcd3.controller.pcd3m3330"));
+            ((Button)dialog.Controls.Find("buttonOK", true)[0]).PerformClick();
+            return true;
+        }
+
         [Fact]
         public void ANewDeviceShowsItsOwnPropertiesNotThoseOfTheViewBefore()
         {
-            ui.OnDialog = dialog =>
-            {
-                if (!(dialog is NewDeviceForm))
-                    return false;
-                Assert.True(LabelEditor.EditorRun.Find<SelectorWindow>(dialog).SelectObject("pcd3.controller.pcd3m3330"));
-                ((Button)dialog.Controls.Find("buttonOK", true)[0]).PerformClick();
-                return true;
-            };
+            ui.OnDialog = ChooseM3330;
             Func<string> shown = () => ui.Main.xmlPropertyGrid1.label_Item.Text;
             ui.Run(Device(M5540, "onboardslots.slot1=pcd3.io.pcd3w340"),
                 () => { ui.Select("onboardslots.slot1"); return true; },
@@ -356,14 +359,7 @@ namespace ElveRo.Tests.DevConfEditing
         [Fact]
         public void ChangedDeviceTypeKeepsTheCardsThatFitAndTellsTheOthers()
         {
-            ui.OnDialog = dialog =>
-            {
-                if (!(dialog is NewDeviceForm))
-                    return false;
-                Assert.True(LabelEditor.EditorRun.Find<SelectorWindow>(dialog).SelectObject("pcd3.controller.pcd3m3330"));
-                ((Button)dialog.Controls.Find("buttonOK", true)[0]).PerformClick();
-                return true;
-            };
+            ui.OnDialog = ChooseM3330;
             ui.Run(Device(M5540, "onboardslots.slot0=pcd3.io.pcd3e110", "onboardslots.slot3=pcd3.io.pcd3a460", "slots.expansion=pcd3.expansion.pcd3c100"),
                 () => { ui.Select("this.this"); ui.Menu("ChangeDeviceType"); return true; },
                 () =>
