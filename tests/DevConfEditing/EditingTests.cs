@@ -334,12 +334,14 @@ namespace ElveRo.Tests.DevConfEditing
             Assert.Contains("The modules draw more current than the controller supplies.", sMessages);
         }
 
-        // The new device dialog (File > New, Change device type) answered with a PCD3.M3330
-        private static bool ChooseM3330(Form dialog)
+        // The new device dialog (File > New, Change device type) answered with a device type (a PCD3.M3330 by default)
+        private static bool ChooseM3330(Form dialog) => Choose(dialog, "pcd3.controller.pcd3m3330");
+
+        private static bool Choose(Form dialog, string sType)
         {
             if (!(dialog is NewDeviceForm))
                 return false;
-            Assert.True(LabelEditor.EditorRun.Find<SelectorWindow>(dialog).SelectObject("pcd3.controller.pcd3m3330"));
+            Assert.True(LabelEditor.EditorRun.Find<SelectorWindow>(dialog).SelectObject(sType));
             ((Button)dialog.Controls.Find("buttonOK", true)[0]).PerformClick();
             return true;
         }
@@ -353,7 +355,15 @@ namespace ElveRo.Tests.DevConfEditing
                 () => { ui.Select("onboardslots.slot1"); return true; },
                 () => shown() == "Slot 1 : PCD3.W340, 8 analog inputs",
                 () => { ui.Menu("New"); return true; },
-                () => shown() == "Device properties : PCD3.M3330 settings");
+                () => shown() == "Device properties : PCD3.M3330 settings",
+                // a PCD2.M5540 after the card of the first view is selected again: its own device slot is shown
+                () => { ui.Select("onboardslots.slot1"); return true; },
+                () => shown() == "Slot 1 : PCD3.W340, 8 analog inputs",
+                () => { ui.OnDialog = dialog => Choose(dialog, "pcd2.controller.pcd2m5540"); ui.Menu("New"); return true; },
+                () => shown() == "Device properties : PCD2.M5540 settings",
+                // back to the first view as a click on its title bar activates it
+                () => { ui.View.Activate(); return true; },
+                () => shown() == "Slot 1 : PCD3.W340, 8 analog inputs");
         }
 
         [Fact]

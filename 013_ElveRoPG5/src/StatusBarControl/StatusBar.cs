@@ -143,6 +143,15 @@ namespace ElveRo.PG5.StatusBarControl
             }
         }
 
+        /// <summary>Sets a panel's text when it changes (each set repaints the bar, and under Mono the repaint raises the next idle).</summary>
+        private static void SetPanelText(StatusBarPanel panel, string sText)
+        {
+            if (panel.Text != sText)
+            {
+                panel.Text = sText;
+            }
+        }
+
         protected void OnIdle(object sender, System.EventArgs e)
         {
             // user32 has no key states under Mono: the indicators then stay as they are
@@ -158,15 +167,15 @@ namespace ElveRo.PG5.StatusBarControl
 
             if (!(capsLockPanel == null))
             {
-                capsLockPanel.Text = bcl ? panelTexts[0] : "";
+                SetPanelText(capsLockPanel, bcl ? panelTexts[0] : "");
             }
             if (!(numLockPanel == null))
             {
-                numLockPanel.Text = bnl ? panelTexts[1] : "";
+                SetPanelText(numLockPanel, bnl ? panelTexts[1] : "");
             }
             if (!(insertPanel == null))
             {
-                insertPanel.Text = bIns ? panelTexts[2] : panelTexts[3];
+                SetPanelText(insertPanel, bIns ? panelTexts[2] : panelTexts[3]);
             }
             }
             catch (EntryPointNotFoundException)

@@ -130,6 +130,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 		public bool PropertiesModified;
 		protected bool hasNewProperties;
 		protected ViewData newSlotData;
+		private bool bActive;
 
 		private static TraceSwitch ViewFormTraceSwitch =
 			new TraceSwitch("ViewFormTraceSwitch", "ViewFormTraceSwitch");
@@ -165,6 +166,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 				this.Load -= new System.EventHandler(this.ViewForm_Load);
 				this.Closed -= new System.EventHandler(this.viewForm_Closed);
 				this.Activated -= new System.EventHandler(this.viewForm_Activated);
+				Application.Idle -= new System.EventHandler(this.ViewForm_Idle);
 				this.Closing -= new System.ComponentModel.CancelEventHandler(this.viewForm_Closing);
 				this.HelpRequested -= new System.Windows.Forms.HelpEventHandler(this.ViewForm_HelpRequested);
 				this.DragOver -= new System.Windows.Forms.DragEventHandler(this.OnViewForm_DragOver);
@@ -404,6 +406,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			this.DragOver += new System.Windows.Forms.DragEventHandler(this.OnViewForm_DragOver);
 			base.Show();
 
+			Application.Idle += new System.EventHandler(this.ViewForm_Idle);
 			this.timer1.Interval = 1;
 			// Mono raises Leave of the focused list view while it shows an MDI child: SaveProperties stopped the timer
 			this.timer1.Start();
@@ -1369,6 +1372,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 		public void viewForm_Activated(object sender, System.EventArgs e)
 		{
 			Trace.WriteLineIf(ViewFormTraceSwitch.TraceVerbose, string.Format("Verbose: ViewForm activated '{0}'.", this.Text));
+			bActive = true;
 
 			MainForm parentForm = (MainForm)MdiParent;
 			parentForm.selectorWindow2.BeginUpdate();
@@ -1412,6 +1416,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 		private void ViewForm_Deactivate(object sender, System.EventArgs e)
 		{
 			Trace.WriteLineIf(ViewFormTraceSwitch.TraceVerbose, string.Format("Verbose: ViewForm deactivate '{0}'.", this.Text));
+			bActive = false;
 
 			SaveProperties();
 
@@ -1420,6 +1425,24 @@ namespace ElveRo.PG5.DeviceConfigurator
 			parentForm.messageWindow1.MWMessageSelected -= new MessageWindow.MessageWindow.DelegateMessageSelected(this.On_MWMessageSelected);
 		}
 
+		/// <summary>
+		/// Mono raises neither Deactivate nor Activated when a click on a view's title bar makes it the active MDI child:
+		/// the view that became or stopped being the active one is told on the next idle.
+		/// </summary>
+		private void ViewForm_Idle(object sender, System.EventArgs e)
+		{
+			if(MdiParent != null && (MdiParent.ActiveMdiChild == this) != bActive)
+			{
+				if(bActive)
+				{
+					OnDeactivate(EventArgs.Empty);
+				}
+				else
+				{
+					OnActivated(EventArgs.Empty);
+				}
+			}
+		}
 		#endregion
 
 		#region slot management
