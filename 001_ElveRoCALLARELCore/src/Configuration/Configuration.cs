@@ -292,7 +292,7 @@ namespace ElveRo.CALLAREL.Core.Configuration
 		{
 			loader.Logger.Log(this, LogMessageType.Debug, "Restarting auto settings DOM unload timer.");
 			// set interval to be used next time
-			unloadTimer.Change( settings.AutoUnloadTime, Timeout.Infinite );
+			unloadTimer.Change( settings.AutoUnloadTime == 0 ? Timeout.Infinite : settings.AutoUnloadTime, Timeout.Infinite );
 		}
 
 		/// <summary>
@@ -332,9 +332,11 @@ namespace ElveRo.CALLAREL.Core.Configuration
 
 			try
 			{
-				StreamReader sr = new StreamReader(settingsFile);
-				doc.Load(sr);
-				sr.Close();
+				using (StreamReader sr = new StreamReader(settingsFile))
+				{
+					doc.Load(sr);
+					sr.Close();
+				}
 				string docNName = doc.DocumentElement.Name;
 				string docVersion = doc.DocumentElement.GetAttribute("version");
 				if (doc.DocumentElement != null &&
@@ -372,17 +374,21 @@ namespace ElveRo.CALLAREL.Core.Configuration
 			{
 				try
 				{
-					StreamWriter sw = new StreamWriter(settingsFile);
-					doc.Save(sw);
-					sw.Flush();
-					sw.Close();
+					using (StreamWriter sw = new StreamWriter(settingsFile))
+					{
+						doc.Save(sw);
+						sw.Flush();
+						sw.Close();
+					}
 					loader.Logger.Log(this, LogMessageType.Entry, 
 						"Successfully saved settings to file '{0}'", settingsFile);
 				}
 				catch(Exception ex)
 				{
-					loader.Logger.Log(this, LogMessageType.Entry, 
+					loader.Logger.Log(this, LogMessageType.Error, 
 						"Failed to save settings to file '{0}'. Error: {1}", settingsFile, ex.Message);
+					// keep the changed settings in memory so a later unload can save them
+					return;
 				}
 			}else if( dirty ) 
 			{
