@@ -179,8 +179,10 @@ namespace ElveRo.CALLAREL.Core.Loader
 			{
 				Start(this);
 			}
-			catch
+			catch(Exception ex)
 			{
+				Console.WriteLine("Startup failed: " + ex.Message);
+				return;
 			}
 			while(!shutdownMainLoop)
 			{
@@ -589,8 +591,15 @@ namespace ElveRo.CALLAREL.Core.Loader
 					System.Threading.Interlocked.Increment(ref remoteClientCount);
 					return "pong";
 				case "shutdown":
-					System.Threading.Interlocked.Decrement(ref remoteClientCount);
-					if(startedRemotely && remoteClientCount == 0)
+					int count, remaining;
+					do
+					{
+						count = remoteClientCount;
+						if(count <= 0)
+							return "OK";
+						remaining = count - 1;
+					} while(System.Threading.Interlocked.CompareExchange(ref remoteClientCount, remaining, count) != count);
+					if(startedRemotely && remaining == 0)
 						Stop();
 					return "OK";
 				default:
