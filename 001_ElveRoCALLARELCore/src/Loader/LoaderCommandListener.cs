@@ -177,6 +177,19 @@ namespace ElveRo.CALLAREL.Core.Loader
             }
             catch
             {
+                lock (this.socketLock)
+                {
+                    if (this.listener != null)
+                    {
+                        try
+                        {
+                            this.listener.BeginAccept(this.AcceptCallback, this.listener);
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
             }
         }
 
@@ -222,9 +235,14 @@ namespace ElveRo.CALLAREL.Core.Loader
                         handler.BeginReceive(so.buffer, 0, StateObject.BufferSize, 0, this.ReadCallback, so);
                     }
                 }
+                else
+                {
+                    handler.Close();
+                }
             }
             catch
             {
+                ((StateObject)ar.AsyncState).workSocket.Close();
             }
         }
 
@@ -275,6 +293,7 @@ namespace ElveRo.CALLAREL.Core.Loader
                     "CommandListener, Error, sending to {0} failed: {1}",
                     handler.RemoteEndPoint,
                     e.Message);
+                handler.Close();
             }
         }
 
@@ -312,6 +331,7 @@ namespace ElveRo.CALLAREL.Core.Loader
                     "CommandListener, Error while sending to {0}: {1}",
                     handler.RemoteEndPoint,
                     e.Message);
+                handler.Close();
             }
         }
 
