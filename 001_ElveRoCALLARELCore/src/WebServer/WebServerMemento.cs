@@ -146,7 +146,7 @@ namespace ElveRo.CALLAREL.Core.WebServer
                 {
                     int port = int.Parse(portSetting.Value);
 
-                    if (port < 0 || port > 65536)
+                    if (port < 0 || port > 65535)
                     {
                         this.loader.Logger.Log(this.logSrc, LogMessageType.Warning, "Restoring settings: Found invalid webserver port value ({0}). Using default.", port);
                     }
