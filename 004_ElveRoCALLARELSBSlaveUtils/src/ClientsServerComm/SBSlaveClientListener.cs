@@ -132,9 +132,20 @@ namespace ElveRo.CALLAREL.SBSlaveUtils.ClientsServerComm
             LogMessageType.ERROR,
             "SBSlaveConnectionListerner.AcceptEventHandler: Error while creating SBSlaveStubClient: {0}",
             ex.Message);
+          remoteSocket.Close();
         }
         //accept the next connection
-        workSocket.BeginAccept(new AsyncCallback(AcceptEventHandler), workSocket);
+        try
+        {
+          workSocket.BeginAccept(new AsyncCallback(AcceptEventHandler), workSocket);
+        }
+        catch(Exception)
+        {
+          if(m_OnTerminate!=null)
+          {
+            m_OnTerminate(this);
+          }
+        }
       }
       else
       {
