@@ -294,8 +294,8 @@ namespace ElveRo.CALLAREL.SBSlaveUtils.ClientsServerComm
       aAsyncResult.CallCB(ex);
     }
     /// <summary>
-    /// Unregisters before sending CLOSE_REQ and clears the id only after SendRequest returns; if
-    /// the send throws, the id stays set although the connection is already unregistered. Throws
+    /// Unregisters before sending CLOSE_REQ and clears the id once SendRequest returns or throws,
+    /// so a failed send still leaves the connection closed locally. Throws
     /// ERR_CLOSED when no id is held.
     /// </summary>
     public void PcdComClose(int flags)
@@ -307,8 +307,14 @@ namespace ElveRo.CALLAREL.SBSlaveUtils.ClientsServerComm
       SBSlaveClient.UnregisterConnection(this,m_Pcdconn);
       SBSlaveClient.Logger.Log(LogMessageType.TRACE,"{0} pcdconn={1} flags={2:X}","PcdComClose",PcdConn,flags);
       IRequest request=new CRequest(RequestType.CLOSE_REQ,PcdConn,(RequestFlags)flags,new byte[0]);
-      SBSlaveClient.SendRequest(this,request);      
-      m_Pcdconn=0;
+      try
+      {
+        SBSlaveClient.SendRequest(this,request);
+      }
+      finally
+      {
+        m_Pcdconn=0;
+      }
     }
     /// <summary>
     /// Same pattern as BeginPcdComOpen, with flags as the only parameter.
