@@ -33,6 +33,8 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
             lock (m_pcdConnList)
             {
                 rval = m_nextIndex;
+                if (rval > m_maxIndex)
+                    rval = 1;
                 while (m_pcdConnList.Contains(rval))
                 {
                     if (rval == m_maxIndex)
