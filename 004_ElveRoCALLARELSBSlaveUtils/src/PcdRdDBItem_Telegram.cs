@@ -89,7 +89,7 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
                 // For example, a count byte of 9 asks the callback for 10 items.
                 byte nbr = (byte)(noOfItems + 1);
 
-                int[] values = m_OnPcdRdDBItem(dbNumber, dbOffset, nbr);
+                int[] values = m_OnPcdRdDBItem((ushort)dbNumber, (ushort)dbOffset, nbr);
 
                 if(values != null && nbr == values.Length)
                 {
@@ -184,6 +184,9 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
             // Integer division turns the count into items: 7 gives 1 item, 131 gives 32, and 10
             // also gives 1 because the remainder is dropped.
             byte noOfDbnbrs = (byte)((noOfItems - 3)/4);
+            if (iRequest.DataSize < 1 + 1 + 2 + 2 + noOfDbnbrs * 4)
+                return PcdUtils.CreateNakResponse(iRequest);
+
             int[] dbItems = new int[noOfDbnbrs];
             
             decoder.pop(ref dbItems, 0, noOfDbnbrs);
@@ -194,7 +197,7 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
             {
                 // The whole decoded array is handed over at once; an exception from the callback
                 // yields a negative acknowledge instead of an acknowledge.
-                m_OnPcdWrDBItem(dbNumber, dbOffset, dbItems);
+                m_OnPcdWrDBItem((ushort)dbNumber, (ushort)dbOffset, dbItems);
                 response = PcdUtils.CreateAckResponse( iRequest );
             }
             catch(Exception)
