@@ -100,7 +100,7 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
           case 0x07: type = 'T'; break; /* Timer status TMIN */        
         }
         byte nbr=(byte)(nbr_1+1);
-        int[] data=m_OnPcdRdRTC(type,addr,nbr);
+        int[] data=m_OnPcdRdRTC(type,addr&0xFFFF,nbr);
         // Example: D1=4 gives nbr 5, so the hook must return exactly 5 values and the reply holds
         // 5*4=20 bytes; a null array or any other length is answered with a NAK.
         if(null!=data&&nbr==data.Length)
