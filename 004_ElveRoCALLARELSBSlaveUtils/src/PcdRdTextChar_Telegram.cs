@@ -95,7 +95,7 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
                 // of 4 asks for 5 characters.
                 byte noOfTexts = (byte)(noOfTextChar + 1);
 
-                string text = m_OnPcdRdTextChar(textNr, offset, noOfTexts);
+                string text = m_OnPcdRdTextChar(textNr, (ushort)offset, noOfTexts);
 
                 // Both the length and the ASCII byte count must equal the requested number, so the
                 // payload has exactly that many bytes; a null, shorter or longer string is
