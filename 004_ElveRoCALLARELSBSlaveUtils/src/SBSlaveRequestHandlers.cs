@@ -462,7 +462,7 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
             request.pop(ref maxAddress);
                         
             // check blockLen.
-            if (blockLen < 3 || blockLen > 18 || maxAddress > 127 || iRequest.DataSize != (blockLen + 3))
+            if (blockLen < 3 || blockLen > 18 || maxAddress > 127 || iRequest.DataSize != (blockLen + 3) || maxAddress >= (blockLen - 2) * 8)
             {
                 return PcdUtils.CreateNakResponse(iRequest);
             }
@@ -476,9 +476,9 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
             // The BitArray byte constructor puts the least significant bit of each byte first, so
             // bit 0 of the first raw byte becomes index 0.
             BitArray values = new BitArray(rawValues);
-            // Setting Length trims the bit array or pads it with false bits. For example, blockLen
+            // Setting Length trims the bit array to the bits sent. For example, blockLen
             // 4 gives 2 bytes, which is 16 bits, and a maxAddress of 9 keeps 10 of them. A
-            // maxAddress of 20 would add 5 false bits to those 16.
+            // maxAddress of 20 asks for more bits than those 16 and is rejected above.
             values.Length = maxAddress + 1;
 
             #endregion
