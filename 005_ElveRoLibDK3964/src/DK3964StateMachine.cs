@@ -125,6 +125,7 @@ namespace ElveRo.LibDK3964
 			if (this.port == null)
 				return;
 			this.port.DataReceived -= new DataReceivedHandler(this.OnDataReceived);
+			this.StopTimer();
 			this.port = null;
 		}
 
@@ -578,6 +579,12 @@ namespace ElveRo.LibDK3964
 
 				byte oldBCC = this.bcc;
 				this.StopTimer();
+				if (evnt.Timeout)
+				{
+					this.RecvSendNAKState();
+					this.FireErrorEvent("Timeout while receiving data.");
+					return;
+				}
 				this.bcc ^= evnt.DataByte;
 				if (this.bcc != 0)
 					conn.Log(LogMessageType.dkInfo1, "LibDK: BCC failure, should be {0} is {1}", oldBCC, evnt.DataByte);
@@ -693,7 +700,16 @@ namespace ElveRo.LibDK3964
 			e.Timeout = true;
 			try
 			{
-				this.Dispatch(e);
+				this.stateMutex.WaitOne();
+				try
+				{
+					if (o == this.timer)
+						this.Dispatch(e);
+				}
+				finally
+				{
+					this.stateMutex.ReleaseMutex();
+				}
 			}
 			catch
 			{
@@ -703,7 +719,8 @@ namespace ElveRo.LibDK3964
 
 		private void StartTimer(int msec)
 		{
-			this.timer = new Timer(new TimerCallback(this.OnTimeout), null, msec, Timeout.Infinite);
+			this.timer = new Timer(new TimerCallback(this.OnTimeout));
+			this.timer.Change(msec, Timeout.Infinite);
 		}
 
 		private void StopTimer()
