@@ -162,11 +162,13 @@ namespace ElveRo.LibDK3964
         public void Close()
         {
             // clean up
-            dkStateMachine.DataReceived -= dkStateMachine_DataReceived;
-            dkStateMachine.Error -= dkStateMachine_Error;
-            dkStateMachine.Progress -= dkStateMachine_Progress;
-
-            dkStateMachine.Dispose();
+            if (dkStateMachine != null)
+            {
+                dkStateMachine.DataReceived -= dkStateMachine_DataReceived;
+                dkStateMachine.Error -= dkStateMachine_Error;
+                dkStateMachine.Progress -= dkStateMachine_Progress;
+                dkStateMachine.Dispose();
+            }
             dkStateMachine = null;
 
             try
