@@ -89,7 +89,7 @@ namespace ElveRo.CALLAREL.SBMasterUtils
 					m_pcdConnList.Add(idx, p);
 				}
 
-				m_nextIndex = idx + 1;
+				m_nextIndex = (idx >= m_maxIndex) ? 1 : idx + 1;
 			}
 
 			return idx;
