@@ -241,6 +241,10 @@ namespace ElveRo.CALLAREL.SBMasterUtils
                 iRequest.RxCount = (int)nbrChars; 	// expected answer length
 
                 IRequest iRequestResp = iISBMasterConnection.SBMasterClient.SendRequest(iISBMasterConnection, iRequest );
+                if (iRequestResp.Command == RequestType.AcknowledgeNegative)
+                {
+                    PcdUtils.ProcessAckNak( "PcdRdIOF", iRequestResp );
+                }
                 CRequestDecoder reqDecoder = new CRequestDecoder(iRequestResp);
 
                 reqDecoder.pop(ref allBytes, ofs, nbrChars);
@@ -330,6 +334,10 @@ namespace ElveRo.CALLAREL.SBMasterUtils
             int ofs = 0;
             foreach (IRequest iRequest in iRequestList)
             {
+                if (iRequest.Command == RequestType.AcknowledgeNegative)
+                {
+                    PcdUtils.ProcessAckNak("PcdRdIOF", iRequest);
+                }
                 CRequestDecoder reqDecoder = new CRequestDecoder(iRequest);
                 int cChunk = iRequest.DataSize;
                 reqDecoder.pop(ref allBytes, ofs, cChunk);
