@@ -81,7 +81,8 @@ namespace ElveRo.CALLAREL.SBSlaveDll
                 this.m_Settings      = null;
                 this.m_Logger        = null;
 
-                m_RemoteLoader.Stop();
+                if (null != m_RemoteLoader)
+                    m_RemoteLoader.Stop();
                 this.m_RemoteLoader  = null;
 
                 // Set last so that repeated calls do nothing.
