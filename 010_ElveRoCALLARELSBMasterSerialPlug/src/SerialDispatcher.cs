@@ -219,7 +219,7 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin {
 				m_DispatchPhase = (int)EDispatchPhases.DISP_ACKNAK2;
 			}
 			catch(Exception ex) {
-				Globals.Logger.Log(LogMessageType.Error, "{AckNak1Byte -> Error:{0}", ex.Message);
+				Globals.Logger.Log(LogMessageType.Error, "AckNak1Byte -> Error:{0}", ex.Message);
 			}
 			return true;
 		}
