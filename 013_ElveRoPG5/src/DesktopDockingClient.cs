@@ -59,8 +59,8 @@ namespace ElveRo.PG5
 		[StructLayout(LayoutKind.Sequential, Pack=4)]
 		public struct WINDOWPOS
 		{
-			public uint hwnd;
-			public uint hwndInsertAfter;
+			public IntPtr hwnd;
+			public IntPtr hwndInsertAfter;
 			public int  x;
 			public int  y;
 			public int  cx;
@@ -193,12 +193,13 @@ namespace ElveRo.PG5
 				case DESKTOPDOCKPOS.TOP:
 					wp.x = rDesktop.Left;
 					wp.cx = rDesktop.Right - rDesktop.Left ;
-					if (wp.y < nMinClientHeight) 
+					wp.cy = rDesktop.Bottom - wp.y - 1;
+					if (wp.cy < nMinClientHeight) 
 					{
 						wp.cy = nMinClientHeight;
 						wp.y = rDesktop.Bottom - nMinClientHeight;
 					} 
-					if (wp.y > nMaxHeight) 
+					if (wp.cy > nMaxHeight) 
 					{
 						wp.cy = nMaxHeight;
 						wp.y = nMinClientHeight + rDesktop.Top - 1;
