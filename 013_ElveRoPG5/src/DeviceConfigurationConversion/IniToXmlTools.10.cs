@@ -53,7 +53,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 							objectManager.SetObjectInSlotNode(DevTool.GetSlotObject("onboardcomms", "socketB1"), "pcd2.commsmodule.pcd2f520");
 						}	
 						bReturn &= SetSerialGateway22("onboardcomms","socketB1",parameters);
-						bReturn &= SetSerialTiming2("onboardcomms","socketB2",parameters.timing);
+						bReturn &= SetSerialTiming2("onboardcomms","socketB1",parameters.timing);
 						break;
 					}
 				case 4:
