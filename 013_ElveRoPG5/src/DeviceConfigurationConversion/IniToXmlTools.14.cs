@@ -202,21 +202,21 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                         // Check if the slot2 hs been set by Bluetooth
                         if (String.IsNullOrEmpty(DevTool.GetSlotContents("onboardslots.slot2")))
                         {
-                            if (IsBluetoothUsedOnPort(btParams, 101))
+                            if (IsBluetoothUsedOnPort(btParams, 121))
                             {
-                                objectManager.SetObjectInSlotNode(DevTool.GetSlotObject("onboardslots", "slot0"), "pcd2.commsmodule.pcd2f2210f160");
+                                objectManager.SetObjectInSlotNode(DevTool.GetSlotObject("onboardslots", "slot2"), "pcd2.commsmodule.pcd2f2210f160");
                             }
                             else
                             {
-                                objectManager.SetObjectInSlotNode(DevTool.GetSlotObject("onboardslots", "slot0"), "pcd2.commsmodule.pcd2f2210f121");
-                                bSucceed &= DevTool.SetStringProperty("onboardslots", "slot0", "modem2", "portmodem2", "101");
+                                objectManager.SetObjectInSlotNode(DevTool.GetSlotObject("onboardslots", "slot2"), "pcd2.commsmodule.pcd2f2210f121");
+                                bSucceed &= DevTool.SetStringProperty("onboardslots", "slot2", "modem2", "portmodem2", "121");
                             }
-                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot0", "serialsbus", "port", "100");
-                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot0", "modem", "portmodem", "100");
-                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot0", "gatewayserialsbus", "portgateway", "100");
-                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot0", "serialsbus2", "port2", "101");
-                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot0", "gatewayserialsbus2", "portgateway2", "101");
-                            IniToXmlTools.UpdateLabelText("onboardslots", "slot0", 0);
+                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot2", "serialsbus", "port", "120");
+                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot2", "modem", "portmodem", "120");
+                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot2", "gatewayserialsbus", "portgateway", "120");
+                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot2", "serialsbus2", "port2", "121");
+                            bSucceed &= DevTool.SetStringProperty("onboardslots", "slot2", "gatewayserialsbus2", "portgateway2", "121");
+                            IniToXmlTools.UpdateLabelText("onboardslots", "slot2", 2);
                         }
                         break;
                     }
