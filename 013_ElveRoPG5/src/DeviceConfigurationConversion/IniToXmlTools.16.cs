@@ -336,7 +336,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 			ProfiSBusParametersProperties profiSBusParaProp = GetProfiSBusParametersProperties("ProfiSbus1");
 			bool ok;
 			ok = SetProfiSBusProperties("rs485/snet","2",profiSBusProp);
-			ok = ok & SetProfiSBusParametersProperties("snet",profiSBusParaProp);
+			ok = ok & SetProfiSBusParametersProperties("rs485/snet",profiSBusParaProp);
 			return ok;
 		}
 		public static bool SetProfiSBus1_PCD2M5440_PCD2M5540_PCD3M5440_PCD3M5540()
