@@ -46,6 +46,12 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 					bResult &= DevTool.SetStringProperty("onboardcomms", "rs232rs485", "general", "porttype", iniSBusSerialSettings.bPGUIsRS485 ? "rs485" : "rs232");
 
 					bResult &= SetSerialTiming("onboardcomms", "rs232rs485", iniSBusSerialSettings.timing);
+					if (iniModemSettings.bModemUsed)
+					{
+						if (iniModemSettings.iModemPort == 2)
+							goto case 2;
+						goto case 1;
+					}
 					break;
 				}
 
@@ -186,6 +192,12 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 					bResult &= DevTool.SetStringProperty("onboardcomms", "rs232rs485", "general", "porttype", iniSBusSerialSettings.bPGUIsRS485 ? "rs485" : "rs232");
 
 					bResult &= SetSerialTiming("onboardcomms", "rs232rs485", iniSBusSerialSettings.timing);
+					if (iniModemSettings.bModemUsed)
+					{
+						if (iniModemSettings.iModemPort == 2)
+							goto case 2;
+						goto case 1;
+					}
 					break;
 				}
 
