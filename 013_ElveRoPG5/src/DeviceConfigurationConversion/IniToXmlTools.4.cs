@@ -1030,6 +1030,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                     // Invalid S-Bus port
                     default:
                         Trace.WriteLineIf(DCC_Global.ConfConvSwitch.TraceInfo, $"Info : Invalid S-Bus port number '{sbusParam.iPort.ToString()}'");
+                        bResult = false;
                         break;
                 }
             }
