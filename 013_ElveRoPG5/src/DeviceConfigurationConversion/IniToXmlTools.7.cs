@@ -112,7 +112,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 						bSuccess &= DevTool.SetStringProperty("onboardslots", "slot1", "serialsbus2", "port2", "111");
                         bSuccess &= DevTool.SetStringProperty("onboardslots", "slot1", "gatewayserialsbus2", "portgateway2", "111");
 
-                        UpdateLabelText("onboardslots", "slot0", 0); // 0 => specific
+                        UpdateLabelText("onboardslots", "slot1", 1); // 1 => specific
 
                         bSuccess &= SetModem("onboardslots", "slot1", modemParameters);
                         bSuccess &= SetSerialTiming("onboardslots", "slot1", modemParameters.timing);
@@ -133,7 +133,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 						bSuccess &= DevTool.SetStringProperty("onboardslots", "slot1", "modem2", "portmodem2", "111");
                         bSuccess &= DevTool.SetStringProperty("onboardslots", "slot1", "gatewayserialsbus2", "portgateway2", "111");
 
-                        UpdateLabelText("onboardslots", "slot0", 0); // 0 => specific
+                        UpdateLabelText("onboardslots", "slot1", 1); // 1 => specific
 
                         bSuccess &= SetModem22("onboardslots", "slot1", modemParameters);
                         bSuccess &= SetSerialTiming2("onboardslots", "slot1", modemParameters.timing);
@@ -159,7 +159,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 						bSuccess &= DevTool.SetStringProperty("onboardslots", "slot2", "serialsbus2", "port2", "121");
                         bSuccess &= DevTool.SetStringProperty("onboardslots", "slot2", "gatewayserialsbus2", "portgateway2", "121");
 
-                        UpdateLabelText("onboardslots", "slot0", 0); // 0 => specific
+                        UpdateLabelText("onboardslots", "slot2", 2); // 2 => specific
 
                         bSuccess &= SetModem("onboardslots", "slot2", modemParameters);
                         bSuccess &= SetSerialTiming("onboardslots", "slot2", modemParameters.timing);
@@ -180,7 +180,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 						bSuccess &= DevTool.SetStringProperty("onboardslots", "slot2", "modem2", "portmodem2", "121");
                         bSuccess &= DevTool.SetStringProperty("onboardslots", "slot2", "gatewayserialsbus2", "portgateway2", "121");
 
-                        UpdateLabelText("onboardslots", "slot0", 0); // 0 => specific
+                        UpdateLabelText("onboardslots", "slot2", 2); // 2 => specific
 
                         bSuccess &= SetModem22("onboardslots", "slot2", modemParameters);
                         bSuccess &= SetSerialTiming2("onboardslots", "slot2", modemParameters.timing);
@@ -206,7 +206,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 						bSuccess &= DevTool.SetStringProperty("onboardslots", "slot3", "serialsbus2", "port2", "131");
                         bSuccess &= DevTool.SetStringProperty("onboardslots", "slot3", "gatewayserialsbus2", "portgateway2", "131");
 
-                        UpdateLabelText("onboardslots", "slot0", 0); // 0 => specific
+                        UpdateLabelText("onboardslots", "slot3", 3); // 3 => specific
 
                         bSuccess &= SetModem("onboardslots", "slot3", modemParameters);
                         bSuccess &= SetSerialTiming("onboardslots", "slot3", modemParameters.timing);
@@ -227,7 +227,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
 						bSuccess &= DevTool.SetStringProperty("onboardslots", "slot3", "modem2", "portmodem2", "131");
                         bSuccess &= DevTool.SetStringProperty("onboardslots", "slot3", "gatewayserialsbus2", "portgateway2", "131");
 
-                        UpdateLabelText("onboardslots", "slot0", 0); // 0 => specific
+                        UpdateLabelText("onboardslots", "slot3", 3); // 3 => specific
 
                         bSuccess &= SetModem22("onboardslots", "slot3", modemParameters);
                         bSuccess &= SetSerialTiming2("onboardslots", "slot3", modemParameters.timing);
