@@ -1397,7 +1397,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
             bOk &= SetProfiSbusParameters("ProfiSbus3", "0", "0", "0", "1", "0", "0", "5", "1", "3000", "980",
                                             "150", "0", "240", "50", "126", "1", 6, string.Empty);
 
-            bOk = iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
+            bOk &= iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
 
             return bOk;
         }
@@ -1521,7 +1521,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                             "150", "0", "240", "50", "126", "1", 6, string.Empty);
             }
 
-            bOk = iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
+            bOk &= iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
 
             return bOk;
 
@@ -1610,7 +1610,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
                                             "150", "0", "240", "50", "126", "1", 6, string.Empty);
             }
 
-            bOk = iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
+            bOk &= iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
 
             return bOk;
         }
@@ -1661,7 +1661,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
             bOk &= SetProfiSbusParameters("ProfiSbus3", "0", "0", "0", "1", "0", "0", "5", "1", "3000", "980",
                                             "150", "0", "240", "50", "126", "1", 6, string.Empty);
 
-            bOk = iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
+            bOk &= iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
 
             return bOk;
 
@@ -1713,7 +1713,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
             bOk &= SetProfiSbusParameters("ProfiSbus3", "0", "0", "0", "1", "0", "0", "5", "1", "3000", "980",
                                             "150", "0", "240", "50", "126", "1", 6, string.Empty);
 
-            bOk = iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
+            bOk &= iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
 
             return bOk;
         }
@@ -1799,7 +1799,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
             bOk &= SetProfiSbusParameters("ProfiSbus3", "0", "0", "0", "1", "0", "0", "5", "1", "3000", "980",
                                             "150", "0", "240", "50", "126", "1", 6, string.Empty);
 
-            bOk = iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
+            bOk &= iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
 
             return bOk;
         }
@@ -1850,7 +1850,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
             bOk &= SetProfiSbusParameters("ProfiSbus3", "0", "0", "0", "1", "0", "0", "5", "1", "3000", "980",
                                             "150", "0", "240", "50", "126", "1", 6, string.Empty);
 
-            bOk = iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
+            bOk &= iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
 
             return bOk;
         }
@@ -1901,7 +1901,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
             bOk &= SetProfiSbusParameters("ProfiSbus3", "0", "0", "0", "1", "0", "0", "5", "1", "3000", "980",
                                             "150", "0", "240", "50", "126", "1", 6, string.Empty);
 
-            bOk = iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
+            bOk &= iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", sSlaveAddress, true);
 
             return bOk;
         }
@@ -1916,7 +1916,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
             bOk &= SetProfiSbusParameters("ProfiSbus3", "0", "0", "0", "1", "0", "0", "5", "1", "3000", "980",
                                                 "150", "0", "240", "50", "126", "1", 6, string.Empty);
 
-            bOk = iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", string.Empty, true);
+            bOk &= iniConfig.ModifyValue("DevConfSettings", "devConf_Profi_Station", string.Empty, true);
 
             return bOk;
         }
