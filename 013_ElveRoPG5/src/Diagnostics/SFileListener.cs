@@ -94,6 +94,23 @@ namespace ElveRo.PG5.Diagnostics
 			fstream.Write( buffer, 0, buffer.Length );
 		}
 		
+		public override void Flush()
+		{
+			if ( fstream != null )
+				fstream.Flush();
+		}
+
+		protected override void Dispose( bool disposing )
+		{
+			if ( disposing && fstream != null )
+			{
+				fstream.Flush();
+				fstream.Close();
+				fstream = null;
+			}
+			base.Dispose( disposing );
+		}
+
 		private static byte[] ConvertStringToByteArray(string sStringToConvert)
 		{
 			// ASCII encoding turns every character above 127 into '?', so accented text in
