@@ -27,7 +27,7 @@ namespace ElveRo.PG5.Diagnostics
 		[StructLayout(LayoutKind.Sequential)]
 		private struct COPYDATASTRUCT
 		{
-			public int dwData;
+			public IntPtr dwData;
 			public int cbData;
 			[MarshalAs(UnmanagedType.LPStr)]
 			public string lpData;
@@ -55,7 +55,7 @@ namespace ElveRo.PG5.Diagnostics
 				int S_NET_TRACE1 = 0x6E697774;
 
 				COPYDATASTRUCT cds = new COPYDATASTRUCT();
-				cds.dwData = S_NET_TRACE1;
+				cds.dwData = new IntPtr(S_NET_TRACE1);
 				// cbData is the string's character length, with no terminating null counted.
 				cds.cbData = sbTraceMessage.ToString().Length;
 				cds.lpData = sbTraceMessage.ToString();
