@@ -91,6 +91,8 @@ namespace ElveRo.PG5.Diagnostics
 				catch (Exception e)
 				{
 					ipEndPoint = null;
+					if (udpClient != null)
+						udpClient.Close();
 					throw new Exception("UDP trace listener initialization error :" + e.Message);
 				}
 			} // if (sParams.Length == 1)
@@ -105,6 +107,8 @@ namespace ElveRo.PG5.Diagnostics
 				catch (Exception e)
 				{
 					ipEndPoint = null;
+					if (udpClient != null)
+						udpClient.Close();
 					throw new Exception("UDP trace listener initialization error :" + e.Message);
 				}
 			} // if (sParams.Length == 2)
@@ -113,6 +117,8 @@ namespace ElveRo.PG5.Diagnostics
 				// Input with two or more semicolons, giving three or more parts, is rejected. A
 				// single trailing semicolon gives two parts with an empty port, which int.Parse
 				// rejects above.
+				if (udpClient != null)
+					udpClient.Close();
 				throw new Exception("UDP trace listener initialization parameter not valid");
 			} // if (sParams.Length == X) else ...
 
@@ -126,6 +132,8 @@ namespace ElveRo.PG5.Diagnostics
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
+			lock (this)
+			{
 			if (!bDisposed)
 			{
 				bDisposed = true;
@@ -135,6 +143,7 @@ namespace ElveRo.PG5.Diagnostics
 					udpClient = null;
 				} // if (udpClient != null)
 			} // if (!bDisposed)
+			} // end lock
 		} // end Dispose(bool disposing)
 
 		public override void Write(string sMessage)
@@ -149,21 +158,21 @@ namespace ElveRo.PG5.Diagnostics
 
 		protected void Send(byte[] buffer)
 		{
-			// Not allowed to send if we have previously been disposed
-			if (bDisposed)
-				return;
-
-			// Not allowed to send if we don't have a client
-			if (udpClient == null)
-				return;
-
-			// Not allowed to send if we don't have an endpoint
-			if (ipEndPoint == null)
-				return;
-			
 			// The lock serializes sends from several threads that share the one UdpClient.
 			lock (this)
 			{
+				// Not allowed to send if we have previously been disposed
+				if (bDisposed)
+					return;
+
+				// Not allowed to send if we don't have a client
+				if (udpClient == null)
+					return;
+
+				// Not allowed to send if we don't have an endpoint
+				if (ipEndPoint == null)
+					return;
+
 				try
 				{
 					udpClient.Send(buffer, buffer.Length, ipEndPoint);
