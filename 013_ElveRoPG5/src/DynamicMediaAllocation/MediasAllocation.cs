@@ -81,6 +81,16 @@ namespace ElveRo.PG5.DynamicMediaAllocation
                                                                       sDefaultMediaAllocationArray[18], sDefaultMediaAllocationArray[19]);
             newMediasAllocation.nonVolatileFlags = MediaAllocation.Parse(sMediaAllocationArray[20], sMediaAllocationArray[21],
                                                                          sDefaultMediaAllocationArray[20], sDefaultMediaAllocationArray[21]);
+            if ((newMediasAllocation.timerTimebase == null) ||
+                (newMediasAllocation.texts == null) ||
+                (newMediasAllocation.dataBlocks == null) ||
+                (newMediasAllocation.ramTexts == null) ||
+                (newMediasAllocation.ramDataBlocks == null))
+            {
+                Trace.WriteLineIf(MA_Global.MediaAllocSwitch.TraceWarning,
+                                  String.Format("Warning : media allocation ini string  expressions not valid ('{0}').", sMediaAllocation));
+                return null;
+            }
             newMediasAllocation.timerTimebase.Range.FirstValue = 10;
             newMediasAllocation.timerTimebase.Range.LastValue = 10000;
             newMediasAllocation.texts.ValueNotInRange = 4000;
