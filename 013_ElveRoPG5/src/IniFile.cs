@@ -98,7 +98,7 @@ namespace ElveRo.PG5
 								int		ixFormula	 = m_sLine.IndexOf('=', ix);
 								if (ixFormula > 0 || m_sLine[ix] == '[')
 								{
-										sr.BaseStream.Seek(position, SeekOrigin.Begin);
+										m_bLinePending = true;
 										break;							//		- next line has '=' or "[" and hence reads into next section [...]
 								}
 
@@ -129,6 +129,7 @@ namespace ElveRo.PG5
 						m_sbTemp.Length										 = 0;
 						//Clear() area
 						m_listSections.Clear();
+						m_bLinePending = false;
 
 						try
 						{
@@ -138,7 +139,8 @@ namespace ElveRo.PG5
 										bool	bFileCommentStarted		 = true;
 										while (true)
 										{
-												m_sLine	 = sr.ReadLine();
+												if (m_bLinePending) m_bLinePending = false;
+												else m_sLine	 = sr.ReadLine();
 												if (m_sLine == null) break;
 												m_nLine++;
 
@@ -617,6 +619,7 @@ namespace ElveRo.PG5
 				protected string							m_sPath;
 				protected string							m_sLine;
 				protected int									m_nLine;
+				private bool									m_bLinePending;
 
 		}
 		#endregion
