@@ -287,7 +287,7 @@ namespace ElveRo.PG5.LanguageManagement
                 str = GetLanguageString(sCategory, sMessage, DictionarySource.Assembly);
                 if (str == null)
                 {
-                    str = sMessage.Remove(0, 1);
+                    str = sMessage;
                 }
             }
 
