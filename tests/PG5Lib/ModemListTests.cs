@@ -42,9 +42,8 @@ namespace ElveRo.Tests.PG5Lib
             var steps = new List<KeyValuePair<string, Action<Form>>>
             {
                 new KeyValuePair<string, Action<Form>>("ModemListDialog", f => Find<Button>(f, "buttonNew").PerformClick()),
-                // no name: refused with two boxes, the dialog stays open for the name
+                // no name: refused with one box, the dialog stays open for the name
                 new KeyValuePair<string, Action<Form>>("EditModemDialog", f => Find<Button>(f, "buttonOK").PerformClick()),
-                new KeyValuePair<string, Action<Form>>("MessageBoxForm", f => f.DialogResult = DialogResult.OK),
                 new KeyValuePair<string, Action<Form>>("MessageBoxForm", f => f.DialogResult = DialogResult.OK),
                 new KeyValuePair<string, Action<Form>>("EditModemDialog", f =>
                 {

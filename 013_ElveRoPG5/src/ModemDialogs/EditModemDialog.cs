@@ -99,7 +99,6 @@ namespace ElveRo.PG5.ModemDialogs
 			if ( sModemNameOriginal.Length == 0 )
 			{
 				this.languageManager.Show( this, "@Modem_MissingName", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning );
-				MessageBox.Show("Missing modem name." , this.Text );
 				// Cancelling the close keeps the dialog open so the name can be corrected.
 				this.DialogResult = DialogResult.None;
 				e.Cancel = true;
