@@ -114,7 +114,7 @@ namespace ElveRo.PG5.ModemDialogs {
 		protected bool WritePcdModemFile(string modemFilePath) {
 			// A read-only file is reported and left untouched; returning false makes the closing
 			// handler keep the dialog open.
-			if((File.GetAttributes(modemFilePath) & FileAttributes.ReadOnly) != 0) {
+			if(File.Exists(modemFilePath) && (File.GetAttributes(modemFilePath) & FileAttributes.ReadOnly) != 0) {
 				languageManager.Show(this, "@Modem_IniProtected", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return false;
 			}
