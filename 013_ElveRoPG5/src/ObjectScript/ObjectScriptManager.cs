@@ -157,6 +157,8 @@ namespace ElveRo.PG5.ObjectScript
 
                     bReadyToRun = true;
                 }
+                else
+                    bReadyToRun = false;
             }
             catch (Exception e)
             {
