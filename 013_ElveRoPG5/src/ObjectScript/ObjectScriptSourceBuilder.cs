@@ -48,6 +48,7 @@ namespace ElveRo.PG5.ObjectScript
 			// Validation function
 			scriptSource.Append("public static MessageList ObjectValidation(XmlElement xDeviceRoot)\r\n{\r\nDevTool.xDeviceRoot = xDeviceRoot;\r\nMessageList messageList = new MessageList();\r\n");
 			scriptSource.Append("\r\nElveRo.PG5.Version firmwareVersion = new ElveRo.PG5.Version();\r\nif ( DevTool.IsPropertyDefined( ElveRo.PG5.XmlPropertyGrid.XPG_Global.sPROP_THIS, ElveRo.PG5.XmlPropertyGrid.XPG_Global.sPROP_THIS, ElveRo.PG5.XmlPropertyGrid.XPG_Global.sPROP_FIRMWARE, ElveRo.PG5.XmlPropertyGrid.XPG_Global.sPROP_FIRMWAREVERSION ) )\r\n\tfirmwareVersion = new ElveRo.PG5.Version( DevTool.GetStringProperty( ElveRo.PG5.XmlPropertyGrid.XPG_Global.sPROP_THIS, ElveRo.PG5.XmlPropertyGrid.XPG_Global.sPROP_THIS, ElveRo.PG5.XmlPropertyGrid.XPG_Global.sPROP_FIRMWARE, ElveRo.PG5.XmlPropertyGrid.XPG_Global.sPROP_FIRMWAREVERSION ) );\r\n");
+			scriptSource.Append("\r\n#line 1 \"Template File -> Object Validation Script\"\r\n");
 			scriptSource.Append(sValidationScriptCode);
 			scriptSource.Append("\r\nreturn messageList;\r\n}\r\n");
 
