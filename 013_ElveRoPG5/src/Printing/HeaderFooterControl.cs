@@ -66,6 +66,11 @@ namespace ElveRo.PG5.Printing
 				{
 					components.Dispose();
 				}
+				if (headFootFont != null)
+				{
+					headFootFont.Dispose();
+					headFootFont = null;
+				}
 			}
 			base.Dispose( disposing );
 		}
@@ -174,6 +179,8 @@ namespace ElveRo.PG5.Printing
 			this.checkBoxSeparator.Checked = config.bPrintSeparator;
 			// ToFont creates a fresh Font each time a configuration is assigned, and that font is
 			// where the font dialog starts.
+			if (this.headFootFont != null)
+				this.headFootFont.Dispose();
 			this.headFootFont = config.textFont.ToFont();
 		}
 
@@ -194,13 +201,18 @@ namespace ElveRo.PG5.Printing
 		/// <param name="e">System.EventArgs</param>
 		private void buttonFont_Click(object sender, System.EventArgs e)
 		{
-			FontDialog fontDlg = new FontDialog();
-			// Preselecting the current font opens the dialog on it; Cancel leaves headFootFont
-			// unchanged.
-			fontDlg.Font=this.headFootFont;
-			if(fontDlg.ShowDialog() == DialogResult.OK)
+			using (FontDialog fontDlg = new FontDialog())
 			{
-				this.headFootFont=fontDlg.Font;
+				// Preselecting the current font opens the dialog on it; Cancel leaves headFootFont
+				// unchanged.
+				fontDlg.Font=this.headFootFont;
+				if(fontDlg.ShowDialog() == DialogResult.OK)
+				{
+					Font oldFont = this.headFootFont;
+					this.headFootFont=fontDlg.Font;
+					if (oldFont != null && !object.ReferenceEquals(oldFont, this.headFootFont))
+						oldFont.Dispose();
+				}
 			}
 		}
 
