@@ -135,6 +135,7 @@ namespace ElveRo.PG5.Printing
 			// Resetting the start index makes a new print run begin with the first primitive and
 			// not where an earlier run stopped.
 			iPrimitiveStartNumber = 0;
+			this.fit = DrawWithinBounds.FullFit;
 			foreach( IPrintPrimitive primitive in printPrimitives )
 			{
 				primitive.OnBeginDraw();
