@@ -27,10 +27,12 @@ namespace ElveRo.PG5.Printing
 		public void Draw(PrintEngine engine, float yPos, Graphics graphics, RectangleF elementBounds)
 		{
 			// -- Draw line in middle of rule
-			Pen pen = new Pen(engine.PrintBrush, 1);
-			// The offset of two puts the line near the middle of the five-unit height: a yPos of
-			// 100 draws the line at 102.
-			graphics.DrawLine(pen, elementBounds.Left, (float)(yPos + 2), elementBounds.Right, (float)(yPos + 2));
+			using (Pen pen = new Pen(engine.PrintBrush, 1))
+			{
+				// The offset of two puts the line near the middle of the five-unit height: a yPos of
+				// 100 draws the line at 102.
+				graphics.DrawLine(pen, elementBounds.Left, (float)(yPos + 2), elementBounds.Right, (float)(yPos + 2));
+			}
 		}
 
 		#endregion
