@@ -53,7 +53,7 @@ namespace ElveRo.PG5.Printing
                             // Example: 100 characters remain and 60 fit in 3 lines. The fitted
                             // part is printed now, and the overflow becomes characters 60 to 99
                             // for the next page's call.
-                            this.sPrintText = this.sOverflowText.Substring(0, nChars - 1);
+                            this.sPrintText = this.sOverflowText.Substring(0, nChars);
                             this.sOverflowText = this.sOverflowText.Substring(nChars);
                             fHeight = size.Height;
                             return fHeight;
