@@ -226,6 +226,7 @@ namespace ElveRo.PG5.Printing
 				previewDlgSettings.printPreviewLocation = previewDlg.RestoreBounds.Location;
 				previewDlgSettings.printPreviewSize = previewDlg.RestoreBounds.Size;
 			}
+			previewDlg.Dispose();
 		}
 
 		/// <summary>
