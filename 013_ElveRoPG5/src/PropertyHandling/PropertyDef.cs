@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace ElveRo.PG5.PropertyHandling
 {
@@ -243,6 +244,13 @@ namespace ElveRo.PG5.PropertyHandling
         public float Min { get { return fMinValue; } }
         public float Max { get { return fMaxValue; } }
 
+        private static float ParseFloat(string s)
+        {
+            float f;
+            // template text uses a dot; values saved by the property grid use the machine's culture
+            return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : float.Parse(s);
+        }
+
         static public PropertyDefFloat Parse(XmlElement xProperty, PropertyCategoryDef category)
         {
             PropertyDefFloat newProperty = new PropertyDefFloat();
@@ -256,7 +264,7 @@ namespace ElveRo.PG5.PropertyHandling
 
             try
             {
-                newProperty.fDefaultValue = float.Parse(xProperty.SelectSingleNode("Default").InnerText);
+                newProperty.fDefaultValue = ParseFloat(xProperty.SelectSingleNode("Default").InnerText);
             }
             catch
             {
@@ -264,7 +272,7 @@ namespace ElveRo.PG5.PropertyHandling
             }
             try
             {
-                newProperty.fValue = float.Parse(xProperty.SelectSingleNode("Value").InnerText);
+                newProperty.fValue = ParseFloat(xProperty.SelectSingleNode("Value").InnerText);
             }
             catch
             {
@@ -274,7 +282,7 @@ namespace ElveRo.PG5.PropertyHandling
 
             try
             {
-                newProperty.fMinValue = float.Parse(xProperty.SelectSingleNode("Range").Attributes["min"].InnerText);
+                newProperty.fMinValue = ParseFloat(xProperty.SelectSingleNode("Range").Attributes["min"].InnerText);
             }
             catch
             {
@@ -282,7 +290,7 @@ namespace ElveRo.PG5.PropertyHandling
             }
             try
             {
-                newProperty.fMaxValue = float.Parse(xProperty.SelectSingleNode("Range").Attributes["max"].InnerText);
+                newProperty.fMaxValue = ParseFloat(xProperty.SelectSingleNode("Range").Attributes["max"].InnerText);
             }
             catch
             {
