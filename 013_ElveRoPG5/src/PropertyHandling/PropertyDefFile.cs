@@ -120,7 +120,7 @@ namespace ElveRo.PG5.PropertyHandling
 			// get file exist flag
 			try
 			{
-				prop.bFileExist = xProperty.SelectSingleNode ("Settings").Attributes["mask"].Value == "true";
+				prop.bFileExist = xProperty.SelectSingleNode ("Settings").Attributes["fileexist"].Value == "true";
 			}
 			catch
 			{
