@@ -86,11 +86,11 @@ namespace ElveRo.PG5.PropertyScript
 			+                                                  "}\r\n";
 		/// <summary>
 		/// A format string in which {{ becomes a single opening brace that starts a block;
-		/// sSCRIPT_VERSIONTEST_RET closes that block. The argument is inserted as source text, so a
-		/// string must arrive already quoted.
+		/// sSCRIPT_VERSIONTEST_RET closes that block. {0} is the lower bound and {1} the upper bound.
+		/// Each argument is inserted as source text, so a string must arrive already quoted.
 		/// </summary>
 		public const string sSCRIPT_VERSIONTESTMINMAX      = "\r\n"
-			+                                                  "if ( (new ElveRo.PG5.Version({0}) <= firmwareVersion) && (firmwareVersion < new ElveRo.PG5.Version({0})) ) {{\r\n";
+			+                                                  "if ( (new ElveRo.PG5.Version({0}) <= firmwareVersion) && (firmwareVersion < new ElveRo.PG5.Version({1})) ) {{\r\n";
 		/// <summary>
 		/// The lower bound is inclusive: a firmware version equal to the argument passes.
 		/// </summary>
