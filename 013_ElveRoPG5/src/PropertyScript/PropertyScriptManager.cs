@@ -43,6 +43,7 @@ namespace ElveRo.PG5.PropertyScript
 			source.Name=sName;
 			compiler.Name=sName;
 			runner.Name=sName;
+			bReadyToRun=false;
 			try
 			{
 				string sCode=source.GetSourceCodeFromXmlProperty(xPropertyList);
