@@ -69,6 +69,8 @@ namespace ElveRo.PG5.SNetConfigReading
 		{
             // sSNetProjectPath should be the path of the .snet file, not the whole networks file
             string sSNetFile = LanverexLib.ChangeFileExtension(sSNetProjectPath, ".txt");
+            bConfigValid = false;
+            slaveList.Clear();
 
             snetIni = new IniFile();
             if(snetIni.Read(sSNetFile) == false)
