@@ -411,6 +411,8 @@ namespace ElveRo.PG5.SelectorWindow
 			{
 				if(components != null)
 						components.Dispose();
+				if(largeFont != null)
+						largeFont.Dispose();
 			}
 			base.Dispose( disposing );
 		}
