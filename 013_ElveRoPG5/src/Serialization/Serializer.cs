@@ -16,9 +16,11 @@ namespace ElveRo.PG5.Serialization
 			try
 			{
 				IFormatter formatter=new SoapFormatter();
-				Stream stream=new FileStream(sFileName,FileMode.Create,FileAccess.Write,FileShare.None);
-				formatter.Serialize(stream,objectToSerialize);
-				stream.Close();
+				using(Stream stream=new FileStream(sFileName,FileMode.Create,FileAccess.Write,FileShare.None))
+				{
+					formatter.Serialize(stream,objectToSerialize);
+					stream.Close();
+				}
 			}
 			catch(Exception e)
 			{
@@ -33,9 +35,11 @@ namespace ElveRo.PG5.Serialization
 			try
 			{
 				IFormatter formatter=new SoapFormatter();
-				Stream stream=new FileStream(sFileName,FileMode.Open,FileAccess.Read,FileShare.Read);
-				objectDeserialized=formatter.Deserialize(stream);
-				stream.Close();
+				using(Stream stream=new FileStream(sFileName,FileMode.Open,FileAccess.Read,FileShare.Read))
+				{
+					objectDeserialized=formatter.Deserialize(stream);
+					stream.Close();
+				}
 			}
 			catch(Exception e)
 			{
