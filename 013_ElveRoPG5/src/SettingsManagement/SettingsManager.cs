@@ -129,6 +129,10 @@ namespace ElveRo.PG5.SettingsManagement
 					Trace.WriteLineIf(SettingsManagerSwitch.TraceError,string.Format("Error: unable to store the settings file in '{0}' ('{1}').",sSettingsFilePath,e.Message));
 					return false;
 				}
+				finally
+				{
+					streamSchema.Dispose();
+				}
 			}
 			else
 			{
