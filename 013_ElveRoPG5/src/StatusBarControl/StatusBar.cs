@@ -30,6 +30,7 @@ namespace ElveRo.PG5.StatusBarControl
         {
             if (disposing)
             {
+                Application.Idle -= new System.EventHandler(OnIdle);
                 if (components != null)
                 {
                     components.Dispose();
@@ -100,6 +101,7 @@ namespace ElveRo.PG5.StatusBarControl
                 }
             }
 
+            graphics.Dispose();
             int mptw = System.Convert.ToInt32(maxPanelTextWidth + 2.5f);
             Size = new System.Drawing.Size(300, FontHeight + 7);
 
@@ -243,6 +245,7 @@ namespace ElveRo.PG5.StatusBarControl
             {
                 graphics.DrawString(panel.Text, Font, SystemBrushes.ControlText, statusBarDrawItemEventArgs.Bounds, formatter);
             }
+            formatter.Dispose();
 
         }
 
@@ -274,7 +277,7 @@ namespace ElveRo.PG5.StatusBarControl
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         protected override void OnResize(System.EventArgs e)
         {
-            if (!(Parent == null))
+            if (Parent is Form)
             {
                 SizingGrip = !(((Form)Parent).WindowState == FormWindowState.Maximized);
             }
