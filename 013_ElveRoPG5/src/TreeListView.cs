@@ -34,7 +34,7 @@ public class TreeListView : ListView
 		private struct NMHDR
 		{
 			 public IntPtr hwndFrom;
-			 public Int32 idFrom;
+			 public IntPtr idFrom;
 			 public Int32 code;
 		}
 
@@ -342,6 +342,7 @@ public class TreeListView : ListView
 		{
 			if (node.Item == null || node.LastChild) return null;
 			int index = node.Item.Index + 1;
+			while (index < node.OwnerView.Items.Count && node.OwnerView.Items[index].Tag is Node descendant && descendant.NestingLevel > node.NestingLevel) index++;
 			if (index >= node.OwnerView.Items.Count) return null;
 			ListViewItem sibItem = node.OwnerView.Items[index];
 			if (sibItem == null) return null;
@@ -670,7 +671,7 @@ public class TreeListView : ListView
 
 					Font font = cell.Font;
 					if (font == null) font = node.Font;
-					if (font == null) font = node.OwnerView.Font;
+					if (font == null) font = node.OwnerView.textFont;
 
 					Rectangle textRect;
 					if (bLastItem) 
@@ -733,7 +734,7 @@ public class TreeListView : ListView
 
 					// Draw the text
 
-					e.Graphics.DrawString(cell.Text,node.OwnerView.textFont,cellForeBrush,textRect,node.OwnerView.stringFormat);
+					e.Graphics.DrawString(cell.Text,font,cellForeBrush,textRect,node.OwnerView.stringFormat);
 				}
 
 				// Draw a vertical line separating this cell from the cell to the right.
@@ -1101,7 +1102,7 @@ public class TreeListView : ListView
 					if (cell.ButtBox.PressedMethod != null)
 					{
 						object Value = cell.ButtBox.Checked;
-						string sError = cell.ButtBox.PressedMethod(ref Value,cell.Tag,cellIndex);
+						string sError = cell.ButtBox.PressedMethod(ref Value,node.Tag,cellIndex);
 						cell.ButtBox.Checked = (bool) Value;
 						Invalidate(buttBoxRect);
 						if (sError != null)
@@ -1181,7 +1182,7 @@ public class TreeListView : ListView
 		{
 			if (!node.Expandable) return false;
 			ListViewItem item = node.Item;
-			int x  = buttonColumnWidth + item.Bounds.X + offsetA + offsetB * node.NestingLevel;
+			int x  = (bNoButtonColumn ? 0 : buttonColumnWidth) + item.Bounds.X + offsetA + offsetB * node.NestingLevel;
 			int y = item.Bounds.Y + item.Bounds.Height/2 - halfButtonSize;
 			Rectangle r = new Rectangle(x-3,y-3,buttonSize+5,buttonSize+5);
 			return r.Contains(location);
@@ -1320,12 +1321,12 @@ public class TreeListView : ListView
             {
                 case Keys.Tab:
 					if (tabExits) return false;
-					if (EndEditing(true)) SelectNextPrevCell(FocusedItem,1);
+					if (EndEditing(true) && FocusedItem != null) SelectNextPrevCell(FocusedItem,1);
                     return true;
 
                 case Keys.Tab | Keys.Shift:
 					if (tabExits) return false;
-					if (EndEditing(true)) SelectNextPrevCell(FocusedItem,-1);
+					if (EndEditing(true) && FocusedItem != null) SelectNextPrevCell(FocusedItem,-1);
 					return true;
 
                 case Keys.Return:
@@ -1546,7 +1547,7 @@ public class TreeListView : ListView
 		protected void SelectNextPrevCell(ListViewItem item, int columnChange)
 		{
 			Node node = (Node) item.Tag;
-			int newColumnIndex = selectedCellIndex;
+			int newColumnIndex = Math.Min(selectedCellIndex,node.Cells.Count - 1);
 			int newItemIndex = item.Index;
 			bool bCrossedRows = false;
 			bool bAtEdge = false;
@@ -1762,7 +1763,7 @@ public class TreeListView : ListView
 			Node savedFocusedNode = FocusedNode;
 			ExpandAll();
 			for (int i=0; i<Nodes.Count; i++) selectNodes(Nodes[i]);
-			savedFocusedNode.Selected = true; // so the focus won't shift to Nodes[0]
+			if (savedFocusedNode != null) savedFocusedNode.Selected = true; // so the focus won't shift to Nodes[0]
 			EndUpdate();
 		}
 
@@ -2086,6 +2087,9 @@ public class TreeListView : ListView
 						{
 							SystemSounds.Hand.Play();
 						}
+						edControl.Leave += new EventHandler(edControlLeave);
+						bEndingEditing = false;
+						return false;
 					}
 					else
 					{
@@ -2496,7 +2500,7 @@ public class TreeListView : ListView
 					get
 					{
 						TreeListView tlv = OwnerNode.OwnerView;
-						return tlv.FocusedCell.Equals(this);
+						return ReferenceEquals(tlv.FocusedCell,this);
 					}
 					set
 					{
@@ -2627,12 +2631,19 @@ public class TreeListView : ListView
 				list.Add(node);
 				if (parentNode == null || parentNode.Expanded) 
 				{
-					node.Item = ownerView.Items.Add("");
+					Node prevSoFar = (list.Count > 1) ? list[list.Count - 2] : parentNode;
+					while (list.Count > 1 && prevSoFar.Expanded && prevSoFar.ChildNodes != null && prevSoFar.ChildNodes.Count > 0)
+					{
+						prevSoFar = prevSoFar.ChildNodes[prevSoFar.ChildNodes.Count - 1];
+					}
+					ListViewItem focusedItem = ownerView.FocusedItem; // Mono's ListView keeps the focus by index, not by item
+					node.Item = (prevSoFar != null && prevSoFar.Item != null) ? ownerView.Items.Insert(prevSoFar.Item.Index + 1,"") : ownerView.Items.Add("");
 					node.Item.Tag = node;
 					for (int i=1; i<ownerView.Columns.Count; i++) 
 					{
 						node.Item.SubItems.Add("");
 					}
+					if (focusedItem != null && focusedItem != node.Item) focusedItem.Focused = true;
 				}
 				return node;
 			}
@@ -2650,7 +2661,7 @@ public class TreeListView : ListView
 			public Node Insert(int index,Node node) 
 			{
 				if (list == null || index > list.Count) return null;
-				if (parentNode == null) return node;
+				if (parentNode == null && index == list.Count) return Add(node);
 				node.ParentNode = parentNode;
 				node.SetOwnerView_NestingLevel(ownerView);
 				int viewIndex = -1;
@@ -2679,7 +2690,7 @@ public class TreeListView : ListView
 					if (cellItem != null) viewIndex = cellItem.Index;
 				}
 				list.Insert(index,node);
-				if (!parentNode.Expanded) return node;
+				if (parentNode != null && !parentNode.Expanded) return node;
 				if (viewIndex < 0 || viewIndex >= ownerView.Items.Count + 1) return node;
 				node.Item = ownerView.Items.Insert(viewIndex,"");
 				node.Item.Tag = node;
@@ -2772,7 +2783,8 @@ public class TreeListView : ListView
 
 			public void Clear() 
 			{
-				if (list != null) list.Clear();
+				if (ownerView != null) RemoveAll();
+				else if (list != null) list.Clear();
 			}
 		}
 
