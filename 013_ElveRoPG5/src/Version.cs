@@ -280,7 +280,10 @@ namespace ElveRo.PG5
 		/// <returns>HashCode</returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			int hash = 17;
+			// Absent parts hash like 0, matching the comparison.
+			for(int i=0;i<4;i++) hash = unchecked(hash * 31 + Math.Max(version[i], 0));
+			return hash;
 		}
 
 		/// <summary>operator ==</summary>
@@ -371,7 +374,7 @@ namespace ElveRo.PG5
 				// with minorSize 2 throws.
 				if(j >= pow[i]) throw new Exception("Version value to big to convert in float, or size to small.");
 				f /= pow[i];
-				val += j / f;
+				val += j * f;
 			}
 			return val;
 		}
