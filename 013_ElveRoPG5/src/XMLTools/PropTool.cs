@@ -1155,7 +1155,7 @@ namespace ElveRo.PG5.XMLTools
 			XmlNodeList xList = xPropertiesRoot.SelectNodes(sXPath);
 			if (xList != null && xList.Count > 0)
 			{
-				if (xList.Count > 1)
+				if (xList.Count > 1 || xList[0].SelectSingleNode("Desc") != xDesc)
 				{
 					Trace.WriteLineIf(PropToolSwitch.TraceWarning, string.Format(
 						"Warning: property description of '{0}' not set (multi-defined description '{1}').",sPropertyName,sDesc));
@@ -1339,6 +1339,7 @@ namespace ElveRo.PG5.XMLTools
 			if (!bBaudrate)
 			{
 				Trace.WriteLineIf(PropToolSwitch.TraceWarning,"Warning: Baudrate index not found.");
+				return false;
 			}
 
 			string sPBP = GetPropertyValueString("busprofile");
