@@ -136,9 +136,9 @@ namespace ElveRo.PG5.XmlPropertyGrid {
 		public static string FontObjectToString(Font font) {
 			StringBuilder sBuilder = new StringBuilder(font.Name);
 
-			// The size uses the current culture's number format, matching the float.Parse in
+			// The size uses the invariant number format, matching the float.Parse in
 			// FontObjectFromString.
-			sBuilder.Append(","+font.Size.ToString());
+			sBuilder.Append(","+font.Size.ToString(CultureInfo.InvariantCulture));
 			if (font.Bold) sBuilder.Append(",bold");
 			if (font.Italic) sBuilder.Append(",italic");
 			if (font.Underline) sBuilder.Append(",underline");
@@ -160,7 +160,7 @@ namespace ElveRo.PG5.XmlPropertyGrid {
 			// Fewer than two parts gives a warning and null. Unknown style words are ignored
 			// without a warning, and a size that does not parse makes float.Parse throw.
 			if (sFontParameters.Length > 1) {
-				size = float.Parse(sFontParameters[1]);
+				size = float.Parse(sFontParameters[1], CultureInfo.InvariantCulture);
 
 				for(int i = 2; i < sFontParameters.Length; ++i) {
 					if (sFontParameters[i] == "bold")		style |= FontStyle.Bold;
