@@ -48,6 +48,7 @@ namespace ElveRo.PG5.XmlPropertyGrid {
 				FontDialog		fDialog;
 
 				fDialog = new FontDialog();
+				using (fDialog) {
                 fDialog.Font = FontPropConverter.FontObjectFromString(FontPropConverter.FontStringFromLanguageDependentString((string)value, languageManager));
 				fDialog.FontMustExist = true;
 				fDialog.AllowScriptChange = false;
@@ -57,6 +58,7 @@ namespace ElveRo.PG5.XmlPropertyGrid {
 				if (fDialog.ShowDialog() == DialogResult.OK) 
 				{
                     return FontPropConverter.FontStringToLanguageDependentString(FontPropConverter.FontObjectToString(fDialog.Font), languageManager);
+				}
 				}
 			}
 			// Cancelling the dialog also returns the original value.
