@@ -156,7 +156,8 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			if (spec != null)
 			{
 				// create an open file dialog box
-				OpenFileDialog dlg = new OpenFileDialog();
+				using (OpenFileDialog dlg = new OpenFileDialog())
+				{
 				// set window title
 				dlg.Title = spec.dialogParameters.WindowTitle;
 				// set the default filename
@@ -169,6 +170,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 				dlg.ShowDialog(parent);
 				// return the file name
 				return dlg.FileName;
+				}
 			} else
 			{
 				// return the orignal value
