@@ -32,9 +32,9 @@ namespace ElveRo.PG5.XmlPropertyGrid {
 			if (String.IsNullOrEmpty(this.sValue)) {
 				System.Diagnostics.Trace.WriteLineIf(XPG_Global.XPG_Switch.TraceInfo,
 					String.Format("Info: '{0}' value of string list not valid => get the first item of the list.", this.Name));
-				// An unmatched current value falls back to GetFirstValue, and an unmatched default
+				// An unmatched current value falls back to the first item, and an unmatched default
 				// then falls back to the current value.
-				this.sValue = stringList.GetFirstValue();
+				this.sValue = stringList.GetItemFromValue(stringList.GetFirstValue());
 			}
 			if (String.IsNullOrEmpty(this.defaultValue.ToString())) {
 				if (!this.bReadOnly)
