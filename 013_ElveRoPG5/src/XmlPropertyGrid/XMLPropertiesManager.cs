@@ -1187,14 +1187,14 @@ namespace ElveRo.PG5.XmlPropertyGrid
 
                     //Get max firmware version
                     XmlNode xSetNode = PropTool.GetPropertyNode("firmwareversion");
-                    XmlNode xNextElement = xSetNode.SelectSingleNode(string.Format("//StringItem[@value='{0}']", fwVer));
+                    XmlNode xNextElement = xSetNode.SelectSingleNode(string.Format(".//StringItem[@value='{0}']", fwVer));
                     if (xNextElement == null)
                     {
                         //Oops, the firmware version is not defined anymore because combolist has been change. 
                         //Use the first entry
                         PropTool.SetDefaultPropertyValueToCategory("firmware", false);
                         fwVer = PropTool.GetPropertyValueString("firmwareversion");
-                        xNextElement = xSetNode.SelectSingleNode(string.Format("//StringItem[@value='{0}']", fwVer));
+                        xNextElement = xSetNode.SelectSingleNode(string.Format(".//StringItem[@value='{0}']", fwVer));
                     }
 
                     xNextElement = xNextElement.SelectSingleNode("following-sibling::StringItem");
@@ -1504,12 +1504,12 @@ namespace ElveRo.PG5.XmlPropertyGrid
                             && s.TrimEnd() != propCback.callbackParameters.PropertyValue)
                         {
                             //no check for fixed text
-                            nodeValue.InnerXml = s.TrimEnd();
+                            nodeValue.InnerText = s.TrimEnd();
                         }
                         else
                         {
                             //no modification
-                            nodeValue.InnerXml = propCback.callbackParameters.PropertyValue;
+                            nodeValue.InnerText = propCback.callbackParameters.PropertyValue;
                         }
                     }
                     else if (property is PropertySpecColor)
