@@ -260,13 +260,15 @@ namespace ElveRo.PG5.XmlPropertyGrid
             PropertySpecFolder folderProperty = table.Properties[index] as PropertySpecFolder;
             if (folderProperty != null)
             {
-                FolderBrowserDialog folderBrowse = new FolderBrowserDialog();
+                using (FolderBrowserDialog folderBrowse = new FolderBrowserDialog())
+                {
                 folderBrowse.SelectedPath = (string)value;
                 folderBrowse.Description = folderProperty.Description;
                 folderBrowse.ShowNewFolderButton = folderProperty.browserParameters.AddNew;
                 folderBrowse.ShowDialog(parent);
 
                 return folderBrowse.SelectedPath;
+                }
             }
             return value;
         }
