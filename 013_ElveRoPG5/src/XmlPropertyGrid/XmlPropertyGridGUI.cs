@@ -457,6 +457,8 @@ namespace ElveRo.PG5.XmlPropertyGrid
                         try
                         {
                             string sValue = (string)localEditorType.InvokeMember(propertySpecCallback.callbackParameters.DialogMethodName, BindingFlags.Static | BindingFlags.Public | BindingFlags.InvokeMethod, null, null, parameters);
+                            if (sValue == null)
+                                return value;
 
                             //
                             // Update only if value changed
@@ -613,16 +615,18 @@ namespace ElveRo.PG5.XmlPropertyGrid
 				//
 				if ( localEditorType.GetMethod( sMethodCheckName ) != null )
 				{
+					bool bValid = true;
 					try
 					{
 						// Let's call the method and get the bool
-						if ( !(bool) localEditorType.InvokeMember( sMethodCheckName, BindingFlags.Static | BindingFlags.Public | BindingFlags.InvokeMethod, null, null, parameters ) )
-							throw new Exception( "Value not valid" );
+						bValid = (bool) localEditorType.InvokeMember( sMethodCheckName, BindingFlags.Static | BindingFlags.Public | BindingFlags.InvokeMethod, null, null, parameters );
 					}
 					catch (Exception e)
 					{
 						System.Diagnostics.Trace.WriteLineIf( XPG_Global.XPG_Switch.TraceError, "Error: check method error (" + e.Message + ")." );
                     }
+					if ( !bValid )
+						throw new Exception( "Value not valid" );
                 }
 				else
 				{
