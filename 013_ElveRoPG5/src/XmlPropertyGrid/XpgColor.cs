@@ -33,6 +33,10 @@ namespace ElveRo.PG5.XmlPropertyGrid
 				try
 				{
 					Col = Color.FromName(sDefaultValue);
+					if (!Col.IsKnownColor)
+					{
+						Col = Color.Black;
+					}
 				}
 				catch
 				{
@@ -72,7 +76,8 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			{
 				try
 				{
-					return Color.FromName(sColor);
+					Color namedColor = Color.FromName(sColor);
+					return namedColor.IsKnownColor ? namedColor : defaultColor;
 				}
 				catch
 				{
