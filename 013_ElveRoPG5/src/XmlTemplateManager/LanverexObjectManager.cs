@@ -1194,7 +1194,8 @@ namespace ElveRo.PG5.XmlTemplateManager
             // increment the number of reference, correct reference bug problem 
 
             template.ReferenceCount++;
-            templateArray.Add(template);
+            if (!templateArray.Contains(template))
+                templateArray.Add(template);
 
             xMessagesNode = findMessageNode(template.XmlDoc);
             findTemplateVersions(template.XmlDoc, out sVersionStructure, out sVersionContent);
@@ -2092,6 +2093,9 @@ namespace ElveRo.PG5.XmlTemplateManager
         {
             ObjectTableData objectTableData = getObjectTableData(objectName);
 
+            if (objectTableData == null)
+                return true;
+
             string[] categoryAndSlot = slotName.Split('.');
 
             string sFindPath = String.Format("descendant::SlotList/Category[@name='{0}']/Slot[@name='{1}']/ObjList",
@@ -2446,7 +2450,9 @@ namespace ElveRo.PG5.XmlTemplateManager
                     {
                         string sJoker = childNames[2].TrimEnd('*');
 
-                        string sComparedPart = insertNames[2].Substring(0, sJoker.Length);
+                        string sComparedPart = insertNames[2].Length < sJoker.Length
+                            ? insertNames[2]
+                            : insertNames[2].Substring(0, sJoker.Length);
                         if (sJoker == sComparedPart)
                         {
                             if (!bAllowed)
@@ -3884,7 +3890,7 @@ namespace ElveRo.PG5.XmlTemplateManager
             if (xOldPropNode != null)
             {
                 // properties exists -> delete it
-                objectNode.RemoveChild(xOldPropNode);
+                xOldPropNode.ParentNode.RemoveChild(xOldPropNode);
             }
 
             // create default properties
