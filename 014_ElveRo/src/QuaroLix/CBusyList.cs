@@ -137,7 +137,7 @@ namespace ElveRo.QuaroLix
             ushort first = 0xffff;
             lastBlock = 0xffff;
             int realCount = count;
-            if (count == 0 || count >= FreeSpace)
+            if (count == 0 || count > FreeSpace)
             {
                 CBrariFen.Instance.TraceError(string.Format("CBusyList:Insert no room for {0} blocks free={1}\n", realCount, FreeSpace));
                 return first;
