@@ -69,6 +69,7 @@ namespace ElveRo.QuaroLix
                         {
                             // this is the next block
                             uint nextBlock = Utils.Swap_4(e.EOFMark);
+                            eofMarkList.EofMarkList.Add(new CEofMark(e));
                             eofMarkList = new CEofMarkList(nextBlock);
                             m_eofMarkListOfLists.Add(eofMarkList);
                             fp.Seek((long)nextBlock, SeekOrigin.Begin);
@@ -108,8 +109,8 @@ namespace ElveRo.QuaroLix
             foreach (var marker in m_eofMarkListOfLists)
             {
                 eofMarkTblOffset = marker.EofMarkTableOffset;
-                // leave space at the end for the NEXT_BLOCK_ENTRY_TYPE marker
-                if (marker.EofMarkList.Count < m_maxEntries - 1)
+                // leave space at the end for the NEXT_BLOCK_ENTRY_TYPE marker; only the last block has no link
+                if (marker.EofMarkList.Count < m_maxEntries - 1 && marker == m_eofMarkListOfLists[m_eofMarkListOfLists.Count - 1])
                 {
                     var e = new CEofMark(eofMark);
                     CBrariFen.Instance.TraceTrace(string.Format("CEofMarkTable:Add EOF Mark {0}\n", e.ToString(m_blockSize)));
@@ -208,7 +209,7 @@ namespace ElveRo.QuaroLix
                 }
                 // fill up the rest of marker block after the write
                 CEofMark empty = CEofMark.Empty();
-                for ( ;n < m_maxEntries - 1; n++)
+                for ( ;n < m_maxEntries; n++)
                 {
                     empty.Write(bw);
                 }
