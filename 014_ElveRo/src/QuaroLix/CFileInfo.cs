@@ -120,10 +120,14 @@ namespace ElveRo.QuaroLix
 					throw new CUsrAbortException("Abort");
 				}
 				m_info.OnProgress += m;
-                bool rc = (m_info as CFile).Extract(dstFile);
-				m_info.OnProgress -= m;
-
-                return rc;
+                try
+                {
+                    return (m_info as CFile).Extract(dstFile);
+                }
+                finally
+                {
+                    m_info.OnProgress -= m;
+                }
             }
             return false;
         }
@@ -138,9 +142,14 @@ namespace ElveRo.QuaroLix
 					throw new CUsrAbortException("Abort");
 				}
 				m_info.OnProgress += m;
-                bool rc = (m_info as CFile).Extract(fp_writer);
-				m_info.OnProgress -= m;
-                return rc;
+                try
+                {
+                    return (m_info as CFile).Extract(fp_writer);
+                }
+                finally
+                {
+                    m_info.OnProgress -= m;
+                }
             }
             return false;
         }
