@@ -18,6 +18,7 @@ namespace ElveRo.QuaroLix
 		/// </summary>
 		public CFileInfoCollection()
 		{
+			m_fileInfoList = new List<ICFileInfo>();
 		}
 
 		internal CFileInfoCollection(List<ICFileInfo> p)
