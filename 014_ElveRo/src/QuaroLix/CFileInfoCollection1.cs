@@ -14,6 +14,8 @@ namespace ElveRo.QuaroLix
     {
         public CFileInfoCollection1()
         {
+            m_fileInfoList = new List<ICFileInfo>();
+            m_current = -1;
         }
 
         internal CFileInfoCollection1(List<ICFileInfo> p)
