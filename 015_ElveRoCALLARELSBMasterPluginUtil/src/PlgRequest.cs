@@ -126,8 +126,11 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
         {
             // Updates both the event used by waiting threads and the flag read by IsReady, so the
             // two stay in step.
+            lock (this)
+            {
+                m_IsReady = true;
+            }
             m_IsReadyEvent.Set();
-            m_IsReady = true;
         }
 
         //--------------------------------------------------------------------------
