@@ -117,11 +117,11 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 
 		public void CloseSocket()
 		{
-			if (m_Socket != null) {
-				m_Socket.Close();
+			Socket socket = Interlocked.Exchange(ref m_Socket, null);
+			if (socket != null) {
+				socket.Close();
 				// Nulling the field makes CheckSocketConnection build a new socket on the next
 				// call, because a closed Socket cannot be reopened.
-				m_Socket = null;
 			}
 		}
 		
@@ -215,6 +215,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 			
 			try {
 				CheckSocketConnection();
+				IsDispatching = true;
 				// Each call queues a new ReceiverRun loop on the thread pool and returns at once.
 				System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(ReceiverRun));
 			} catch ( Exception e ) {
@@ -265,7 +266,6 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 		{
 			int num = 0;	
 			try {
-				IsDispatching = true;
 				while (IsDispatching) {		// continue as long as we are dispatching
 					// Only setup a receive thread if poll socket indicates a read (or we're about to stop!)
 					// OR we receive no response at all from the PCD!
@@ -310,8 +310,8 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 								}
 							} catch ( Exception e ) {
 								// The reference Pcd is no longer valid - get it to try again.
-								CloseSocket();
 								Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.Error, "Socket Receive Error! Socket:{0}; Msg:{1}", m_Socket.Handle, e.Message);
+								throw;
 							}
 						} else {
 							// ReceiveFrom fills this with the sender's address; it starts as any
@@ -326,10 +326,13 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 									Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.KeyDataDetails, "Receive UDP, no bytes received");									
 								}
 							} catch (Exception e) {
-								CloseSocket();
 								Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.Error, "Socket ReceiveFrom Error! Socket:{0}; Msg:{1}", m_Socket.Handle, e.Message);
+								CloseSocket();
 								IsDispatching = false;
-								m_OnSocketError(0, "Receive UDP SocketError");
+								if (m_OnSocketError != null) {
+									m_OnSocketError(0, "Receive UDP SocketError");
+								}
+								return;
 							}
 						}					
 						
@@ -355,7 +358,9 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 			} catch ( Exception e ) {
 				CloseSocket();
 				Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.Error, "ReceiverRun -> Error:{0}", e.Message);
-				m_OnSocketError(0, "Receive SocketError");
+				if (m_OnSocketError != null) {
+					m_OnSocketError(0, "Receive SocketError");
+				}
 			}
 		}
 		
@@ -370,7 +375,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 				IPEndPoint aRemoteIP = new IPEndPoint(IPAddress.Any, 0);
 				EndPoint aRemoteEndPoint = (EndPoint)aRemoteIP;	
 				CheckSocketConnection();
-				if ( m_Socket.Available > 0 ) {
+				while ( m_Socket.Available > 0 ) {
 					byte[] buffer = new byte[m_Socket.Available];
 					if ( m_IsTcp ) {
 						Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.OtherDetails, "Flushing TCP");
