@@ -544,6 +544,10 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
 								--Retry;
 							}
 						}
+						else
+						{
+							--Retry;
+						}
 					}
 					else
 					{
@@ -558,6 +562,10 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
       catch (Exception Ex)
       {
         Globals.Logger.Log(LogMessageType.Error, "PcdFdlActivateSap -> Error:{0}", Ex.Message);
+        if (lTemp != null)
+          m_PlgRequest = lTemp;
+        m_IsActivateSap = false;
+        m_FdlConnected = false;
       }
     }
     //-------------------------
@@ -587,6 +595,7 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
       catch (Exception Ex)
       {
         Globals.Logger.Log(LogMessageType.Error, "PcdFdlCloseSap -> Error:{0}", Ex.Message);
+        m_IsCloseSap = false;
       }
     }
     #endregion
