@@ -156,7 +156,7 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
         /// </summary>
         ~CEUsbPort()
         {
-            // nothing to do if finalizer is called
+            // the finalizer releases only the native handle
             Dispose(false);
         }
 
@@ -177,8 +177,8 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            // Only the explicit Dispose path closes the handle; when the finalizer calls with
-            // disposing false, nothing is released. Any exception from Close is swallowed, so
+            // The explicit Dispose path closes the port through Close; when the finalizer calls
+            // with disposing false, the native handle is closed directly. Any exception from Close is swallowed, so
             // Dispose never throws even when closing fails.
             if (disposing)
             {
@@ -193,6 +193,11 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                 {
                     /* Should never be thrown, but suppress if code is evolved later */
                 }
+            }
+            else if (IsOpen)
+            {
+                CloseHandle(handle);
+                handle = new IntPtr(INVALID_HANDLE_VALUE);
             }
         }
 
