@@ -228,7 +228,7 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
 			catch (Exception ex)
 			{
 				Globals.Logger.Log( LogMessageType.Error, 
-					"{AckNak1Byte -> Error:{0}", ex.Message);
+					"AckNak1Byte -> Error:{0}", ex.Message);
 			}
 
 			// no exceptions received call next phase
