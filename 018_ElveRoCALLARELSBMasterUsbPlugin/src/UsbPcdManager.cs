@@ -146,6 +146,25 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                 {
                     // We clean up and rethrow. The instance is set to null so that another
                     // instance can attempt to initialize the manager.
+                    if ( devNotification != null )
+                    {
+                        devNotification.Notification -= new DevNotificationHandler( OnDevNotification );
+                    }
+                    if ( devicePortTable != null )
+                    {
+                        foreach ( AbstractUsbPort port in devicePortTable.Values )
+                        {
+                            try
+                            {
+                                port.Dispose();
+                            }
+                            catch ( Exception )
+                            {
+                                // Ignore
+                            }
+                        }
+                    }
+                    disposed = true;
                     instance = null;
                     throw e;
                 }
@@ -197,6 +216,11 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                 disposing,
                 disposed );
 
+            if ( tableMutex == null )
+            {
+                return;
+            }
+
             lock ( tableMutex )
             {
                 // The disposed flag, read and set under tableMutex, turns a second call into a
@@ -230,9 +254,13 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                     devicePortTable.Clear();
                     serialPortTable.Clear();
 
-                    // Clearing the static instance lets a new manager be constructed, and makes
-                    // both claim methods and UpdateAvailablePorts treat this one as disposed.
-                    instance = null;
+                    // Clearing the static instance when it refers to this manager lets a new manager
+                    // be constructed, and makes both claim methods and UpdateAvailablePorts treat this
+                    // one as disposed.
+                    if ( instance == this )
+                    {
+                        instance = null;
+                    }
                 }
             }
         }
@@ -328,8 +356,8 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                 if ( waiting < timeout )
                 {
                     // Sleeps in steps of at most RETRY_SLEEP_TIME ms, with the last step trimmed
-                    // to land on the timeout. For timeout 50 it scans at 0, 20 and 40 ms, sleeps a
-                    // final 10 ms and gives up without scanning again. A timeout of 0 or less
+                    // to land on the timeout. For timeout 50 it scans at 0, 20, 40 and 50 ms and
+                    // then gives up. A timeout of 0 or less
                     // gives one pass and no sleep.
                     sleep = Math.Min( timeout - waiting, RETRY_SLEEP_TIME );
                     Thread.Sleep( sleep );
@@ -337,9 +365,13 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                     // elapsed time can be longer than timeout.
                     waiting += sleep;
                 }
-            } while ( waiting < timeout );
+                else
+                {
+                    break;
+                }
+            } while ( true );
 
-            // Reached after the last sleep; out waiting then equals timeout, or 0 when timeout was
+            // Reached after the last pass; out waiting then equals timeout, or 0 when timeout was
             // 0 or less.
             Globals.Logger.Log( LogMessageType.Debug, "UsbPlugin UsbPcdManager.ClaimPort: Timed out.. Return null" );
             return null;
@@ -414,8 +446,12 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                     Thread.Sleep( sleep );
                     waiting += sleep;
                 }
+                else
+                {
+                    break;
+                }
 
-            } while ( waiting < timeout );
+            } while ( true );
 
             Globals.Logger.Log( LogMessageType.Debug,
                 "UsbPlugin UsbPcdManager.ClaimPortBySerial: Timed out.. Return null" );
@@ -669,6 +705,7 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
                                 newPort.Dispose();
                                 devicePortTable.Remove( reported );
                             }
+                            nameDeviceTable.Remove( reported.Name );
                         }
                     }
                 }
