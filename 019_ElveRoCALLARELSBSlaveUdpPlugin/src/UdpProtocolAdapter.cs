@@ -113,7 +113,15 @@ namespace ElveRo.CALLAREL.SBSlave_UdpPlugin
                 }
 
                 // bind the socket...
-                m_UdpSocket.Bind(new IPEndPoint(lAddress, (int)iIPcdOpenData.TcpPort));
+                try
+                {
+                    m_UdpSocket.Bind(new IPEndPoint(lAddress, (int)iIPcdOpenData.TcpPort));
+                }
+                catch
+                {
+                    CloseSocket();
+                    throw;
+                }
 
                 // start receiving on the socket...
                 StartReceiving();
@@ -252,8 +260,7 @@ namespace ElveRo.CALLAREL.SBSlave_UdpPlugin
                 {
                     Globals.Logger.Log(ElveRo.CALLAREL.Core.Interfaces.Logging.LogMessageType.Error, "AsyncReceiveCallback -> connection closed by the server: {0}", e.Message);
 
-                    //  and close the socket if anything went wrong...
-                    CloseSocket();
+                    //  keep the socket open, the next receive is started below...
                 }
 
                 // start a new receive...
@@ -263,8 +270,11 @@ namespace ElveRo.CALLAREL.SBSlave_UdpPlugin
             {
                 Globals.Logger.Log(ElveRo.CALLAREL.Core.Interfaces.Logging.LogMessageType.Error, "AsyncReceiveCallback -> connection closed by the server: {0}", e.Message);
 
-                //  and close the socket if anything went wrong...
-                CloseSocket();
+                //  keep listening for the other clients unless the socket has been closed...
+                if (!(e is ObjectDisposedException) && m_UdpSocket != null)
+                {
+                    StartReceiving();
+                }
             }
         }
 
@@ -286,8 +296,7 @@ namespace ElveRo.CALLAREL.SBSlave_UdpPlugin
             {
                 Globals.Logger.Log(LogMessageType.Error, "AsyncSendCallback -> failed to send data: {0}", e.Message);
 
-                //  and close the socket if anything went wrong...
-                CloseSocket();
+                //  the socket stays open for the other clients...
             }
         }
 
