@@ -104,7 +104,8 @@ namespace ElveRo.CALLAREL.SBSlaveDrv
 					return;
 			
 				m_DriverIpAddress = value;
-				m_Configuration.SetSettings(m_Component, this);
+				if(m_Configuration != null)
+					m_Configuration.SetSettings(m_Component, this);
 			}
 		}
 		public ushort DriverPort
@@ -116,7 +117,8 @@ namespace ElveRo.CALLAREL.SBSlaveDrv
 					return;
 			
 				m_DriverPort = value;
-				m_Configuration.SetSettings(m_Component, this);
+				if(m_Configuration != null)
+					m_Configuration.SetSettings(m_Component, this);
 			}
 		}
 		public string PluginPath
@@ -128,7 +130,8 @@ namespace ElveRo.CALLAREL.SBSlaveDrv
 					return;
 			
 				m_PluginPath = value;
-				m_Configuration.SetSettings(m_Component, this);
+				if(m_Configuration != null)
+					m_Configuration.SetSettings(m_Component, this);
 			}
 		}
 		#endregion
