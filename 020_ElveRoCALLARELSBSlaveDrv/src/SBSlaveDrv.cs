@@ -506,7 +506,15 @@ namespace ElveRo.CALLAREL.SBSlaveDrv
                 PcdConnection pcdConn = m_RoutingTable[key];
                 if (pcdConn != null)
                 {
-                    comClose(pcdConn);
+                    try
+                    {
+                        comClose(pcdConn);
+                    }
+                    catch (Exception e)
+                    {
+                        Globals.Logger.Log(LogMessageType.Error, "{0} failed to close pcdconn={1}, error: {2}",
+                                           "ForceCloseAllCom", key, e.ToString());
+                    }
                 }
             }
         }
