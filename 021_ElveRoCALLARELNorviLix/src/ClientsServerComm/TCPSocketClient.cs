@@ -125,11 +125,19 @@ namespace ElveRo.CALLAREL.NorviLix.ClientsServerComm
         /// <param name="iStartReceiving">true for start receiving data immediately</param>
         public TCPSocketClient(IPEndPoint iRemoteEndPoint, OnDataReceived iOnDataReceived, OnConnectionClosed iOnConnectionClosed, int iBufferSize, bool iStartReceiving)
         {
-            // Options and Connect are not wrapped here, so a failed connect throws out of the
-            // constructor. Connect blocks until the connection is made or fails.
+            // A failed connect closes the new socket and then throws out of the constructor.
+            // Connect blocks until the connection is made or fails.
             m_ConnectionSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             m_ConnectionSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);                        
-            m_ConnectionSocket.Connect(iRemoteEndPoint);
+            try
+            {
+                m_ConnectionSocket.Connect(iRemoteEndPoint);
+            }
+            catch
+            {
+                m_ConnectionSocket.Close();
+                throw;
+            }
 
             m_OnDataReceived = iOnDataReceived;
             m_OnConnectionClosed = iOnConnectionClosed;
@@ -217,9 +225,15 @@ namespace ElveRo.CALLAREL.NorviLix.ClientsServerComm
                 {
                     try
                     {
-                        // If Shutdown throws, for example on an already reset socket, Close and
-                        // the closed callback are skipped, but the flag below is still set.
-                        m_ConnectionSocket.Shutdown(SocketShutdown.Both);
+                        // If Shutdown throws, for example on an already reset socket, the socket
+                        // is still closed and the closed callback still runs.
+                        try
+                        {
+                            m_ConnectionSocket.Shutdown(SocketShutdown.Both);
+                        }
+                        catch (Exception)
+                        {
+                        }
                         m_ConnectionSocket.Close();
                         // The callback runs while m_SyncObject is held, so it must not wait on
                         // another thread that needs this lock, such as a pending receive
