@@ -44,8 +44,11 @@ namespace ElveRo.CALLAREL.NorviLix.ClientsServerComm
 		public virtual void Clear()
 		{
 			// Resets numbering so the next ID handed out is 1.
-			mTransactionID_Counter = TRANSACTIONID_COUNTER_INIT;
-			mTransactions.Clear();
+			lock(mTransactions)
+			{
+				mTransactionID_Counter = TRANSACTIONID_COUNTER_INIT;
+				mTransactions.Clear();
+			}
 		}
 
 		public virtual Int32 AddTransaction(ITransaction iTransaction)
