@@ -42,7 +42,7 @@ namespace ElveRo.CALLAREL.NorviLix
 				return 0;
 			}
 
-			if (flt == 0.0)					// The easy case
+			if (dbl == 0.0)					// The easy case
 			{
 				status = 0;
 				return 0;					// zero value
