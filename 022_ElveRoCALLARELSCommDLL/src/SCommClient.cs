@@ -83,7 +83,8 @@ namespace ElveRo.CALLAREL.SCommDLL
                     {
                         continue;
                     }
-                    break;
+                    if (m_SCommNativeClient != null)
+                        break;
                 }
             }
 
@@ -103,7 +104,7 @@ namespace ElveRo.CALLAREL.SCommDLL
         public SCommConnection GetConnection()
         {
             if (m_SCommNativeClient == null)
-                m_SCommNativeClient = GetSCommNativeClient("");
+                m_SCommNativeClient = GetSCommNativeClient(m_SCommDllPath);
             SCommConnection conn = null;
             if(m_SCommNativeClient != null)
                 conn = new SCommConnection(this);
@@ -221,7 +222,8 @@ namespace ElveRo.CALLAREL.SCommDLL
             {
                 value = (String)sk.GetValue(valueName);
             }
-            catch { return null; };
+            catch { return null; }
+            finally { sk.Close(); }
             return value;
         }
 
