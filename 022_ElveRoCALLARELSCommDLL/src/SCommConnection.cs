@@ -672,7 +672,7 @@ namespace ElveRo.CALLAREL.SCommDLL
                 throw new SCommException("PcdWrTextChar", SCommComStatus.ComNoError, "Connection closed");
             }
 
-            string ascii = Encoding.ASCII.GetString(text, 0, text.Length); //Marshal don't know what encoding to use as we may be passing binary data. Do the conversion here
+            string ascii = Encoding.GetEncoding(28591).GetString(text, 0, text.Length); //Marshal don't know what encoding to use as we may be passing binary data. Do the conversion here
 
             SCommComStatus status = m_SCommClient.SCommNativeClient.PcdWrTextChar (m_Pcdconn, (uint)number, (uint)offset, (uint)ascii.Length, ascii);
             if (status != SCommComStatus.ComNoError)
@@ -728,7 +728,7 @@ namespace ElveRo.CALLAREL.SCommDLL
                 throw new SCommException("PcdRdTextChar", status, "");
             }
 
-            byte[] retVal = Encoding.ASCII.GetBytes(text); //Marshal don't know what encoding to use as we may be passing binary data. So do the conversion here
+            byte[] retVal = Encoding.GetEncoding(28591).GetBytes(text); //Marshal don't know what encoding to use as we may be passing binary data. So do the conversion here
 
             return retVal;
         }

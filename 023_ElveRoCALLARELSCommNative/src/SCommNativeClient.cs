@@ -184,10 +184,10 @@ namespace ElveRo.CALLAREL.SCommNative {
                 private static extern SCommComStatus SPcdWrClock(int aPcdConn, ref SCommPcdClock lpClock);
 
                 [DllImport(@'__SCOMMDLL__', EntryPoint = 'PcdRdTextChar')]
-                private static extern SCommComStatus SPcdRdTextChar(int aPcdConn, UInt32 Number, UInt32 Offset, ref UInt32 lpLength, StringBuilder lpszText);
+                private static extern SCommComStatus SPcdRdTextChar(int aPcdConn, UInt32 Number, UInt32 Offset, ref UInt32 lpLength, [Out] byte[] lpszText);
                 
                 [DllImport(@'__SCOMMDLL__', EntryPoint = 'PcdWrTextChar')]
-                private static extern SCommComStatus SPcdWrTextChar(int aPcdConn, UInt32 Number, UInt32 Offset, UInt32 Length, string lpszText);
+                private static extern SCommComStatus SPcdWrTextChar(int aPcdConn, UInt32 Number, UInt32 Offset, UInt32 Length, byte[] lpszText);
                 
                 [DllImport(@'__SCOMMDLL__', EntryPoint = 'PcdRdDBItem')]
                 private static extern SCommComStatus SPcdRdDBItem(int aPcdConn, UInt32 Number, UInt32 Item, ref UInt32 lpItems, [In, Out] Int32[] lpData);
@@ -333,9 +333,9 @@ namespace ElveRo.CALLAREL.SCommNative {
                     SCommComStatus aResult;
                     lpszText = null;
                     try {
-                        StringBuilder aText = new StringBuilder((int)lpLength);
+                        byte[] aText = new byte[lpLength + 1];
                         aResult = SPcdRdTextChar(aPcdConn, Number, Offset, ref lpLength, aText);
-                        lpszText = aText.ToString();
+                        lpszText = Encoding.GetEncoding(28591).GetString(aText, 0, (int)Math.Min(lpLength, (uint)aText.Length));
                     } catch {
                         aResult = SCommComStatus.DRV_SCOMMDLL_NOTAVAILABLE;
                     }
@@ -345,7 +345,7 @@ namespace ElveRo.CALLAREL.SCommNative {
                 public SCommComStatus PcdWrTextChar(int aPcdConn, UInt32 Number, UInt32 Offset, UInt32 Length, string lpszText) {
                     SCommComStatus aResult; 
                     try {
-                        aResult = SPcdWrTextChar(aPcdConn, Number, Offset, Length, lpszText);
+                        aResult = SPcdWrTextChar(aPcdConn, Number, Offset, Length, Encoding.GetEncoding(28591).GetBytes(lpszText + (char)0));
                     } catch {
                         aResult = SCommComStatus.DRV_SCOMMDLL_NOTAVAILABLE;
                     }
