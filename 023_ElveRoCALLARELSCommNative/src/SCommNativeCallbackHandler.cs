@@ -76,7 +76,7 @@ namespace ElveRo.CALLAREL.SCommNative
                     pData += Marshal.SizeOf(nPacketLen);
 
                     ComCallbackCode eCallbackCode = (ComCallbackCode)Marshal.ReadInt32((IntPtr)pData);
-                    pData += Marshal.SizeOf(eCallbackCode);
+                    pData += sizeof(int);
 
                     int nCallbackData = Marshal.ReadInt32((IntPtr)pData);
                     pData += Marshal.SizeOf(nCallbackData);
