@@ -79,9 +79,9 @@ namespace ElveRo.CALLAREL.SCommNative
         /// </summary>
         protected struct COPYDATASTRUCT
         {
-            public int dwData;		// function identifier
+            public IntPtr dwData;		// function identifier
             public int cbData;		// size of data
-            public int lpData;		// data structure
+            public IntPtr lpData;		// data structure
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace ElveRo.CALLAREL.SCommNative
                 // everything is read before WndProc returns.
                 COPYDATASTRUCT c = (COPYDATASTRUCT)m.GetLParam(typeof(COPYDATASTRUCT));
 
-                if (c.dwData == (int)CallbackCode.DRV_CALLBACK)
+                if (c.dwData == (IntPtr)(int)CallbackCode.DRV_CALLBACK)
                 {
                     PCALLBACKSTRUCT cs = (PCALLBACKSTRUCT)Marshal.PtrToStructure((System.IntPtr)c.lpData,typeof(PCALLBACKSTRUCT));
 
@@ -277,7 +277,7 @@ namespace ElveRo.CALLAREL.SCommNative
                     if (size > 0)
                     {
                         // Get Text string
-                        IntPtr offset = (System.IntPtr)(c.lpData + Marshal.SizeOf(typeof(PCALLBACKSTRUCT)));
+                        IntPtr offset = new System.IntPtr(c.lpData.ToInt64() + Marshal.SizeOf(typeof(PCALLBACKSTRUCT)));
                         // The text starts right after the header. With size 5, the five bytes at
                         // lpData+12 become a 5-character string. ASCII decoding turns bytes above
                         // 0x7F into '?', and a zero byte, if the block contains one, stays in text
