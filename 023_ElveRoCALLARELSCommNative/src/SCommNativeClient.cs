@@ -33,7 +33,7 @@ namespace ElveRo.CALLAREL.SCommNative {
 
                 String aPath = System.Environment.GetEnvironmentVariable("Path") ?? "";
 
-                if (aPath.IndexOf(dllPath) < 0) {
+                if (Array.IndexOf(aPath.Split(';'), dllPath) < 0) {
                     aPath = dllPath + ";" + aPath;
                     System.Environment.SetEnvironmentVariable("Path", aPath);
                 }
