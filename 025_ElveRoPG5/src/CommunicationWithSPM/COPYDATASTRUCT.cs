@@ -10,7 +10,12 @@ namespace ElveRo.PG5.CommunicationWithSPM
 		[StructLayout(LayoutKind.Sequential,CharSet=CharSet.Auto)]
 		public struct COPYDATASTRUCT
 		{
-			public uint dwData;  // typedef ULONG_PTR 
+			private IntPtr dwDataPtr;  // typedef ULONG_PTR 
+			public uint dwData
+			{
+				get { return unchecked((uint)dwDataPtr.ToInt64()); }
+				set { dwDataPtr = IntPtr.Size == 8 ? new IntPtr((long)value) : new IntPtr(unchecked((int)value)); }
+			}
 			public uint cbData;  // uint type, size in bytes of the lpData member.
 			public IntPtr lpData;
 		}
