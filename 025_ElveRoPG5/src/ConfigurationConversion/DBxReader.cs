@@ -148,6 +148,7 @@ namespace ElveRo.PG5.ConfigurationConversion
     {
       // Init member lists
       InitList();
+      moduleConfigurationList = null;
 
       // Read the DBx file.
       OpenBinFile(sFilePath);
@@ -569,6 +570,7 @@ namespace ElveRo.PG5.ConfigurationConversion
         catch (Exception exception)
         {
           Trace.WriteLineIf(DBxReaderSwitch.TraceWarning, string.Format("Warning : unable to read transfer definition (destination address: flag) ('{0}').", exception.Message));
+          return false;
         }
       }
       else
