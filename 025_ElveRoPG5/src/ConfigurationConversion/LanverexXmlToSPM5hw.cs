@@ -194,6 +194,10 @@ namespace ElveRo.PG5.ConfigurationConversion
         public string GetOnlineChannel(string sIniDataFilePath)
         {
             IniStructure iniConfig = IniStructure.ReadIni(sIniDataFilePath);
+            if (iniConfig is null)
+            {
+                return null;
+            }
 
             return iniConfig.GetValue("GoOnline", "Channel");
         }
