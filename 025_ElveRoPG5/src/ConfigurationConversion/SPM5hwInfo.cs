@@ -13,6 +13,8 @@ namespace ElveRo.PG5.ConfigurationConversion
 		public static string GetOnlineChannel(string sDeviceFilePath)
 		{
 			IniStructure iniStructure = IniStructure.ReadIni(sDeviceFilePath);
+			if (iniStructure == null)
+				return string.Empty;
 			string sOnlineChannel = iniStructure.GetValue("GoOnline", "Channel");
 			string sAutoStation = iniStructure.GetValue("GoOnline", "AutoStation");
 			// A file without a channel gives an empty string.
