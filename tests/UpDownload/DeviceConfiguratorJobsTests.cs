@@ -126,7 +126,7 @@ namespace ElveRo.Tests.UpDownload
             Assert.Equal(string.Format("{0}.{1}.{2:D3}", version.Major, version.Minor, version.Build), sVersion);
             Assert.Equal("http://www.vendor.example", sShownLink);
             Assert.Equal("IExplore.exe", sBrowser);
-            Assert.True(bVisited);
+            Assert.False(bVisited);
             Assert.Contains("Error: Cannot open Lanverex Home link", trace.ToString());
         }
 

@@ -118,6 +118,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 				catch(Exception el)
 				{
 					System.Diagnostics.Trace.WriteLine(string.Format("Error: Cannot open Lanverex Home link ({0})", el.Message));
+					return;
 				}			
 
 				linkLabelMain.LinkVisited = true;
