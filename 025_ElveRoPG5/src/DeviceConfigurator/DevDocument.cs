@@ -888,7 +888,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 					return string.Empty;
 				typeAttr = schemaPropItemNode.Attributes["type"].Value;
 
-				if (typeAttr == "stringlist")
+				if (typeAttr == "stringlist" && desdesNode != null)
 				{
 					query = string.Format("StringItem[@value='{0}']", desdesNode.InnerText);
 					desdesNode = schemaPropItemNode.SelectSingleNode(query);
@@ -1339,7 +1339,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 
 			// Raise the OnCardDeleted event only if the element is an active one, i.e. the slot as an Object node
 			// with at least a PropertyList node in it
-			XmlNode ActiveSlot			= slotNode.SelectSingleNode("//Object[PropertyList]");
+			XmlNode ActiveSlot			= slotNode.SelectSingleNode("Object[PropertyList]");
 			if (ActiveSlot != null)
 				DoDeleteCard(slotNode);
 			
@@ -1507,7 +1507,8 @@ namespace ElveRo.PG5.DeviceConfigurator
 							if (xNextSlot == null)
 							{
 								Trace.WriteLineIf(DevDocTraceSwitch.TraceError, "Error : Next slot is not defined.");
-								continue;
+								bAvailable	= false;
+								break;
 							}
 							XmlNode xNextObjectSlot = xNextSlot.SelectSingleNode("Object");
 							if (xNextObjectSlot == null)
@@ -1784,7 +1785,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 					continue;
 				
 				string sNextSlotPath			= string.Format("{0}.{1}", sExpansionCat, sSlotName);
-				UpdateObjectProperties(xDevice, sObjectName, sSlotFullPath, xSlot);
+				UpdateObjectProperties(xDevice, sObjectName, sNextSlotPath, xSlot);
 
 				// recursive call.
 				if (objectManager.HasSlots(sObjectName))
@@ -1924,7 +1925,8 @@ namespace ElveRo.PG5.DeviceConfigurator
 							if (xNextSlot == null)
 							{
 								Trace.WriteLineIf(DevDocTraceSwitch.TraceError, "Error : Next slot is not defined.");
-								continue;
+								bAvailable	= false;
+								break;
 							}
 							XmlNode xNextObjectSlot = xNextSlot.SelectSingleNode("Object");
 							if (xNextObjectSlot == null)
@@ -2257,7 +2259,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 					XmlNode xOldNode			= DevTool.GetObjectFromSlot(xSlot);
 					XmlNode xNewNode			= xOldNode.Clone();
 					xSlot.ReplaceChild			(xObjectToCopyInNextSlot, xOldNode);
-					UpdateObjectProperties		(xDevice, sObjectToCopyInNextSlot, sSlotCategory, sSlotName, sSlotFullPath, xSlot);
+					UpdateObjectProperties		(xDevice, sObjectToCopyInNextSlot, sSlotCategory, sSlotName, sSlotCatFullPath + "." + sSlotName, xSlot);
 
 					// there is a free slot, ok, we can stop
 					if (string.IsNullOrEmpty(sNextObjectSlotName))
