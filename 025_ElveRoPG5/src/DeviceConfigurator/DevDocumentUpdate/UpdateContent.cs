@@ -261,7 +261,7 @@ namespace ElveRo.PG5.DeviceConfigurator.DevDocumentUpdate
           {
             System.Diagnostics.Trace.WriteLineIf(DevDocument.DevDocTraceSwitch.TraceVerbose, "Update Project: attribute 'visible' missing");
             xSlotObjectVisibilty = ddProject.XmlDoc.CreateAttribute(csVisible);
-            if (xSlotObjectVisibilty != null && xSlotObjectVisibilty.Value == "false")
+            if (currentTemplateNode.Attributes[csVisible] != null && currentTemplateNode.Attributes[csVisible].Value == "false")
               xSlotObjectVisibilty.Value = "false";
             else
               xSlotObjectVisibilty.Value = "true";
@@ -277,7 +277,7 @@ namespace ElveRo.PG5.DeviceConfigurator.DevDocumentUpdate
             if (bSlotObjectVisibilty ^ bTemplateObjectVisibilty)
             {
               System.Diagnostics.Trace.WriteLineIf(DevDocument.DevDocTraceSwitch.TraceVerbose, "Update Project: attribute 'visible' has wrong value");
-              currentProjectNode.Attributes[csVisible].Value = xSlotObjectVisibilty.Value;
+              currentProjectNode.Attributes[csVisible].Value = xSlotObjectVisibilty == null ? "true" : xSlotObjectVisibilty.Value;
               ddProject.IsModified = true;
             }
           }
@@ -555,7 +555,7 @@ namespace ElveRo.PG5.DeviceConfigurator.DevDocumentUpdate
     private static TypeUpdate PostMoveInitOpenDataMode(XmlNode xDeviceRoot, DevDocument ddProject)
     {
       if (!bMoveInitOpenDataMode)
-        return TypeUpdate.MinorUpdate;
+        return TypeUpdate.Null;
       XmlNode xCategoryOpendatamode = xDeviceRoot.SelectSingleNode("//Slot[@name='http']//Category[@name='opendatamode']");
       if (xCategoryOpendatamode == null)
         return TypeUpdate.MinorUpdate;
