@@ -67,7 +67,8 @@ namespace ElveRo.PG5.DeviceConfigurator
         {
             //Update the font used for printing
             ParagraphFormat printFont = specificSettings.paraList[0];
-            printFont.font = new Font(fontComboBox1.Text, 10);
+            if (fontComboBox1.Text.Length > 0)
+                printFont.font = new Font(fontComboBox1.Text, printFont.font.Size, printFont.font.Style, printFont.font.Unit);
 
             //Update the other properties define in the dialog
             specificSettings.bHideDisabled = BtnPrintOnlyEnabledProperties.Checked;
