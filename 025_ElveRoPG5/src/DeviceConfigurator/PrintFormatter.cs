@@ -47,6 +47,13 @@ namespace ElveRo.PG5.DeviceConfigurator
         {
             if ( objectNode == null ) return;
             ProcessSlotCategories(Document.ObjectData.Name, objectNode, 0);
+            if (savePrintParams != null)            // print a deferred slot that no later slot flushed
+            {
+                bReentered = true;
+                CPrintParams pp = savePrintParams;
+                savePrintParams = null;
+                PrintSlotData(pp.slotNode, pp.objectName, pp.slotColumnData, pp.slotData, pp.objectNode, pp.slotCategoryData, pp.identlevel);
+            }
          }
 
 
