@@ -84,6 +84,8 @@ namespace ElveRo.PG5.DeviceConfigurator
 				}
 				parFormat.initStringFormat();
 			}
+			if (tempFont != null)
+				tempFont.Dispose();
 		}
 	}
 }
