@@ -90,6 +90,10 @@ namespace ElveRo.PG5.IOHandlingDBxScript
 						runner.SetClassAssembly(assembly);
 						bReadyToRun = true;
 					}
+					else
+					{
+						bReadyToRun = false;
+					}
 				}
 				catch(Exception e)
 				{
