@@ -67,7 +67,7 @@ namespace ElveRo.PG5.IOHandlingDBxScript
                 }
 
             }
-            Trace.WriteLineIf(IOToDBx_Global.IOToDBx_Switch.TraceError, string.Format("Error: run IO handling from DBx failed for '{0}' (script type is not set).", sName));
+            Trace.WriteLineIf(IOFromDBx_Global.IOFromDBx_Switch.TraceError, string.Format("Error: run IO handling from DBx failed for '{0}' (script type is not set).", sName));
             return false;
         }
         public string Name
