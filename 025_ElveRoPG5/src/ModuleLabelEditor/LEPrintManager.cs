@@ -69,6 +69,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
 
 
 			}
+			pageSetupDlg.Dispose();
 			Cursor.Current = Cursors.Default;
 		}
 
