@@ -134,6 +134,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
 
         protected override void btn_Ok_Click(object sender, System.EventArgs e)
         {
+            int newStartPosition = 0;
             // A hidden field is skipped here, so its stored value is left as it was.
             if (specificPrintSettings.StartPositionParameterIsUsed == true)
             {
@@ -149,10 +150,9 @@ namespace ElveRo.PG5.ModuleLabelEditor
                 }
                 else
                 {
-                    // StartPosition is written before the column is checked. If the column check
-                    // then fails, the new start position stays in the settings even though the
-                    // dialog remains open.
-                    specificPrintSettings.StartPosition = i;
+                    // StartPosition is written only after the column has been checked too, so
+                    // nothing is stored while the dialog remains open.
+                    newStartPosition = i;
                 }
             }
             if (specificPrintSettings.ColumnNumberParameterIsUsed == true)
@@ -168,6 +168,11 @@ namespace ElveRo.PG5.ModuleLabelEditor
                 {
                     specificPrintSettings.ColumnNumber = i;
                 }
+            }
+
+            if (specificPrintSettings.StartPositionParameterIsUsed == true)
+            {
+                specificPrintSettings.StartPosition = newStartPosition;
             }
 
             // Reached only when both visible fields are valid, so the base dialog's own OK
