@@ -173,6 +173,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
                 form.HelpManager = helpManager;
                 form.ShowDialog(this);
                 devices = form.LabelType;
+                form.Dispose();
             }
             labelViewForm = new LabelsViewForm(this, deviceDocument, objectManager, this.sDeviceFileName, 
                 this.bDeviceFileModified, this.bDeviceFileReadOnly, devices);
