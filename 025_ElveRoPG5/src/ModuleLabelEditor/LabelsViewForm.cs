@@ -141,6 +141,11 @@ namespace ElveRo.PG5.ModuleLabelEditor
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                this.mainForm.xmlPropertyGrid1.PropertyValueChanged -=
+                    new XmlPropertyGrid.XmlPropertyGrid.DelegatePropertyValueChanged(xmlPropertyGrid1_PropertyValueChanged);
+            }
             base.Dispose(disposing);
         }
 
@@ -482,9 +487,9 @@ namespace ElveRo.PG5.ModuleLabelEditor
             switch (dialogResult)
             {
                 case DialogResult.Yes:
-                    // After this assignment both fields refer to the same document object, so
-                    // OriginalDocument returns the edited tree.
-                    xOriginalDeviceDocument = xWorkingDeviceDocument;
+                    // The original receives a separate copy of the working document, so
+                    // OriginalDocument returns the edited tree and later edits stay in the copy.
+                    xOriginalDeviceDocument = (XmlDocument) xWorkingDeviceDocument.Clone();
                     bOriginalDocumentModified = true;
                     bWorkingDocumentModified = false;
                     return true;
@@ -632,9 +637,9 @@ namespace ElveRo.PG5.ModuleLabelEditor
             }
             // Later pages start right after the last label printed and always use position 0.
             iIndexOfFirstLabelToPrint = iNumberOfLabelsPrinted;
-            // Block when the remaining labels are fewer than a page; otherwise Move, with the last
-            // index set NumberOfLabelsPerPage past the first.
-            if (printLabelList.Count - iNumberOfLabelsPrinted < LE_Global.NumberOfLabelsPerPage)
+            // Block when the remaining labels fit on one page; otherwise Move, with the range
+            // covering NumberOfLabelsPerPage labels from the first.
+            if (printLabelList.Count - iNumberOfLabelsPrinted <= LE_Global.NumberOfLabelsPerPage)
             {
                 elementDrawWithinBounds = DrawWithinBounds.Block;
                 iIndexOfLastLabelToPrint = printLabelList.Count - 1;
@@ -642,7 +647,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
             else
             {
                 elementDrawWithinBounds = DrawWithinBounds.Move;
-                iIndexOfLastLabelToPrint = iIndexOfFirstLabelToPrint + LE_Global.NumberOfLabelsPerPage;
+                iIndexOfLastLabelToPrint = iIndexOfFirstLabelToPrint + LE_Global.NumberOfLabelsPerPage - 1;
             }
             iPrintPosition = 0;
             return elementBounds.Height;
