@@ -135,9 +135,9 @@ namespace ElveRo.PG5.ModuleLabelEditor
                     {
                         try
                         {
-                            // The content is read as InnerXml, so it is markup rather than decoded
-                            // text.
-                            sText = xNode.InnerXml;
+                            // The content is read as InnerText, so entities are decoded to plain
+                            // characters.
+                            sText = xNode.InnerText;
                             bTextInitialized = true;
                         }
                         catch
