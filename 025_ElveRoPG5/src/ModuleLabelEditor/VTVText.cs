@@ -130,7 +130,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
                     {
                         try
                         {
-                            sText = xNode.InnerXml;
+                            sText = xNode.InnerText;
                             bTextInitialized = true;
                         }
                         catch
