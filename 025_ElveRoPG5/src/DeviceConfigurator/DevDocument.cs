@@ -564,57 +564,65 @@ namespace ElveRo.PG5.DeviceConfigurator
 
 			XmlElement xDeviceNode = GetDeviceElement();
 			CpuFilesGenerator.ControllerCategory cc = CpuFilesGenerator.GetControllerCategory(xDeviceNode);
-			switch(cc)
+			try
 			{
-				case CpuFilesGenerator.ControllerCategory.Classic:
-				case CpuFilesGenerator.ControllerCategory.BuES:
-					if (bGeneratesIni)
-					{
-						// Generate ini file
-						string s5hwFilePath						= LanverexLib.ChangeFileExtension(sDataFilePath, ".5hw");
-						ConfigurationConversion.LanverexXmlToSPM5hw xmlConvert	= new ConfigurationConversion.LanverexXmlToSPM5hw(objectManager);
-						xmlConvert.XmlToIni						(sDataFilePath, s5hwFilePath);
-					}
-					if (bGeneratesSourceFiles)
-					{
-						// Generate SC Source code
-						SourceCodeCreater.ClassicCpuFilesGenerator cg	= new SourceCodeCreater.ClassicCpuFilesGenerator();
-						cg.GenerateFiles								(sDataFilePath, GetDeviceElement(), objectManager);
+				switch(cc)
+				{
+					case CpuFilesGenerator.ControllerCategory.Classic:
+					case CpuFilesGenerator.ControllerCategory.BuES:
+						if (bGeneratesIni)
+						{
+							// Generate ini file
+							string s5hwFilePath						= LanverexLib.ChangeFileExtension(sDataFilePath, ".5hw");
+							ConfigurationConversion.LanverexXmlToSPM5hw xmlConvert	= new ConfigurationConversion.LanverexXmlToSPM5hw(objectManager);
+							xmlConvert.XmlToIni						(sDataFilePath, s5hwFilePath);
+						}
+						if (bGeneratesSourceFiles)
+						{
+							// Generate SC Source code
+							SourceCodeCreater.ClassicCpuFilesGenerator cg	= new SourceCodeCreater.ClassicCpuFilesGenerator();
+							cg.GenerateFiles								(sDataFilePath, GetDeviceElement(), objectManager);
 
-						// re generate all init blocks used some /DEFINE key directive, depends on the plugged modules.
-						SourceCodeCreater.INIFilesGenerator ingen		= new SourceCodeCreater.INIFilesGenerator();
-						ingen.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
-					}
-					break;
-				case CpuFilesGenerator.ControllerCategory.EthernetRIO:
-					if (bGeneratesIni)
-					{
-						// Generate ini file
-						string s5hwFilePath						= LanverexLib.ChangeFileExtension(sDataFilePath, ".5hw");
-						ConfigurationConversion.LanverexXmlToSPM5hw xmlConvert	= new ConfigurationConversion.LanverexXmlToSPM5hw(objectManager);
-						xmlConvert.XmlToIni						(sDataFilePath, s5hwFilePath);
-					}
-					if (bGeneratesSourceFiles)
-					{
-						// Generate SC Source code
-						SourceCodeCreater.EthernetRIOCpuFilesGenerator cg	= new SourceCodeCreater.EthernetRIOCpuFilesGenerator();
-						cg.GenerateFiles									(sDataFilePath, GetDeviceElement(), objectManager);
-					}
-					break;
-				case CpuFilesGenerator.ControllerCategory.XX7:
-					if (bGeneratesSourceFiles)
-					{
-						// Generate SC Source code
-						SourceCodeCreater.XX7CpuFilesGenerator cg	= new SourceCodeCreater.XX7CpuFilesGenerator();
-						cg.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
+							// re generate all init blocks used some /DEFINE key directive, depends on the plugged modules.
+							SourceCodeCreater.INIFilesGenerator ingen		= new SourceCodeCreater.INIFilesGenerator();
+							ingen.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
+						}
+						break;
+					case CpuFilesGenerator.ControllerCategory.EthernetRIO:
+						if (bGeneratesIni)
+						{
+							// Generate ini file
+							string s5hwFilePath						= LanverexLib.ChangeFileExtension(sDataFilePath, ".5hw");
+							ConfigurationConversion.LanverexXmlToSPM5hw xmlConvert	= new ConfigurationConversion.LanverexXmlToSPM5hw(objectManager);
+							xmlConvert.XmlToIni						(sDataFilePath, s5hwFilePath);
+						}
+						if (bGeneratesSourceFiles)
+						{
+							// Generate SC Source code
+							SourceCodeCreater.EthernetRIOCpuFilesGenerator cg	= new SourceCodeCreater.EthernetRIOCpuFilesGenerator();
+							cg.GenerateFiles									(sDataFilePath, GetDeviceElement(), objectManager);
+						}
+						break;
+					case CpuFilesGenerator.ControllerCategory.XX7:
+						if (bGeneratesSourceFiles)
+						{
+							// Generate SC Source code
+							SourceCodeCreater.XX7CpuFilesGenerator cg	= new SourceCodeCreater.XX7CpuFilesGenerator();
+							cg.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
 
-						// re generate all init blocks used some /DEFINE key directive, depends on the plugged modules.
-						SourceCodeCreater.INIFilesGenerator ingen	= new SourceCodeCreater.INIFilesGenerator();
-						ingen.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
-					}
-					break;
-				default:
-					return false;
+							// re generate all init blocks used some /DEFINE key directive, depends on the plugged modules.
+							SourceCodeCreater.INIFilesGenerator ingen	= new SourceCodeCreater.INIFilesGenerator();
+							ingen.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
+						}
+						break;
+					default:
+						return false;
+				}
+			}
+			catch (Exception err)
+			{
+				Trace.WriteLineIf(DevDocTraceSwitch.TraceError, string.Format("Error: generating the files of '{0}' failed ({1}).", sDataFilePath, err.Message));
+				return false;
 			}
 
 			if (bStorePathProperty)

@@ -258,6 +258,7 @@ namespace ElveRo.PG5.SourceCodeCreater
 				catch (Exception ex)
 				{
 					Trace.WriteLineIf(SCC_Global.SourceCodeCreaterSwitch.TraceError, string.Format("Error : unable to copy the file '{0}' into '{1}' ('{2}').", sNewFile, sExistingFile, ex.Message));
+					throw;
 				}
 			}
 	
