@@ -219,6 +219,8 @@ namespace ElveRo.PG5.SourceCodeCreater
                 if(elScfgSlotlist.HasChildNodes == true)
                 {
                     fileWriter = new StreamWriter(sSourceFilePathTemp, false, Encoding.Default);
+                    try
+                    {
                     xQueryNodeList = elScfgSlotlist.SelectNodes(".//section");
                     foreach (XmlNode xSection in xQueryNodeList)
                     {
@@ -235,7 +237,11 @@ namespace ElveRo.PG5.SourceCodeCreater
                         }
                         fileWriter.WriteLine();
                     }
-                    fileWriter.Close();
+                    }
+                    finally
+                    {
+                        fileWriter.Close();
+                    }
                     UpdateFile(sSourceFilePath, sSourceFilePathTemp);
                 }
                 else
