@@ -75,7 +75,7 @@ namespace ElveRo.PG5.SourceCodeCreater
                     slotsConfigurationsList, inputTransferDefinitionsList, outputTransferDefinitionsList, xDevice, ref dbBuilder) + "\r\n";
             }
 
-            symbolDefinitionList = symbolList;
+            symbolDefinitionList = new List<SymbolDefinition>(symbolList);
 
             // CAN DataBus config //
 
