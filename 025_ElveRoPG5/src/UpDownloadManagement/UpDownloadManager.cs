@@ -640,7 +640,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 
                             var xItemsInPPP = xCategory.SelectNodes(String.Format(".//Item[@section='{0}' and @attrib='{1}']", name, entryAttrName));
                             if (xItemsInPPP.Count == 0) {
-                                break;
+                                continue;
                             }
                             else if (xItemsInPPP.Count != 1) {
                                 Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError,
@@ -657,7 +657,7 @@ namespace ElveRo.PG5.UpDownloadManagement
                             xCategory = xItem.ParentNode.ParentNode.ParentNode.ParentNode;
                             var xNonEnableItem = xCategory.SelectSingleNode(".//Item[@section='PPP' and @attrib='Enable' and .!='0']");
                             if (xNonEnableItem != null) {
-                                xNonEnableItem.Value = null;
+                                xNonEnableItem.InnerText = "0";
                             }
                         }
 
@@ -691,7 +691,7 @@ namespace ElveRo.PG5.UpDownloadManagement
                                     name, entryAttrName));
                     }
                     else if (xItemsInPPP.Count == 0) {
-                        break;
+                        continue;
                     }
 
                     var xItemInPPP = xItemsInPPP.Item(0);
