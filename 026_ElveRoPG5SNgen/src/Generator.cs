@@ -96,7 +96,8 @@ namespace ElveRo.PG5.SNgen
             string ngenPath = Path.Combine(runtimeDirectory, "ngen.exe");
 
             // Create new process
-            System.Diagnostics.Process ngenProcess = new System.Diagnostics.Process();
+            using (System.Diagnostics.Process ngenProcess = new System.Diagnostics.Process())
+            {
 
             // arguments
             ngenProcess.StartInfo.FileName = ngenPath;
@@ -117,6 +118,7 @@ namespace ElveRo.PG5.SNgen
 
             // return the exit code
             return ngenProcess.ExitCode;
+            }
         }
         /// <summary>
         /// Mirrors Install but uses the uninstall command. WaitForExit blocks the calling thread
@@ -132,7 +134,8 @@ namespace ElveRo.PG5.SNgen
             string ngenPath = Path.Combine(runtimeDirectory, "ngen.exe");
 
             // Create new process
-            System.Diagnostics.Process ngenProcess = new System.Diagnostics.Process();
+            using (System.Diagnostics.Process ngenProcess = new System.Diagnostics.Process())
+            {
 
             // arguments
             ngenProcess.StartInfo.FileName = ngenPath;
@@ -149,6 +152,7 @@ namespace ElveRo.PG5.SNgen
 
             // return the exit code
             return ngenProcess.ExitCode;
+            }
         }
 
     }
