@@ -261,8 +261,7 @@ namespace ElveRo.Tests.DevConfDialogs
                     run.Click(dialog, run.Messages.Count < 2 ? "buttonOK" : "buttonCancel");
                     return run.Messages.Count >= 2;
                 });
-                // the overlap of the flags is told twice: in the dialog's own box, then in the language manager's
-                Assert.Equal(new[] { "The timers go past the last timer.", "Non volatile flags overlapp last volatile flag",
+                Assert.Equal(new[] { "The timers go past the last timer.",
                     "The non-volatile flags begin before the last volatile flag." }, run.Messages);
                 Assert.Equal("Default", run.GridValue);
                 Assert.Equal(sBefore, Value(document, DeviceSlot, "mediaallocation"));

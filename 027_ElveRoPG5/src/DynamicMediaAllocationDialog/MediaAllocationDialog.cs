@@ -251,7 +251,6 @@ namespace ElveRo.PG5.DynamicMediaAllocationDialog
 					break;
 				case MediasValidationResults.NonVolatileFlagsOverlappLastVolatileFlag:
 					mediaCtrlFlags.Focus();
-					MessageBox.Show("Non volatile flags overlapp last volatile flag");			
 					languageManager.Show(this, "@Media_NonVolatileFlagsOverlappLastVolatileFlag", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					break;
 
@@ -498,6 +497,7 @@ namespace ElveRo.PG5.DynamicMediaAllocationDialog
 			this.boolInVolatileFlags.Size = new System.Drawing.Size(111, 18);
 			this.boolInVolatileFlags.TabIndex = 19;
 			this.boolInVolatileFlags.Value = null;
+			this.boolInVolatileFlags.BoolChange += new BoolChangeEventDelegate(this.boolInVolatileFlags_BoolChange);
 			// 
 			// intInputCtrlLastVolatileFlag
 			// 
