@@ -442,8 +442,8 @@ namespace ElveRo.PG5.FtpServerUserNameDialog
 					NewIndent	-= 5;
 					radioButtonRO.SetBounds(NewIndent, radioButtonRO.Bounds.Y,	radioButtonRO.Bounds.Width, radioButtonRO.Bounds.Height);
 
-			if( textBoxUserName.Text.Length > LengthMax / 2 )	textBoxUserName.Text	= textBoxUserName.Text.Substring(0, LengthMax / 2);
-			if( textBoxPassword.Text.Length > LengthMax / 2 )	textBoxPassword.Text	= textBoxPassword.Text.Substring(0, LengthMax / 2);
+			if( LengthMax > 0 && textBoxUserName.Text.Length > LengthMax / 2 )	textBoxUserName.Text	= textBoxUserName.Text.Substring(0, LengthMax / 2);
+			if( LengthMax > 0 && textBoxPassword.Text.Length > LengthMax / 2 )	textBoxPassword.Text	= textBoxPassword.Text.Substring(0, LengthMax / 2);
 
 			textBoxUserName.MaxLength	= iLengthMax / 2;
 			textBoxPassword.MaxLength	= iLengthMax / 2;
@@ -521,16 +521,12 @@ namespace ElveRo.PG5.FtpServerUserNameDialog
 		private void	On_UserNameChanged(object sender, System.EventArgs e)
 		{
 		int i = textBoxUserName.SelectionStart;
+		string s = StripForbidden(textBoxUserName.Text, ref i);
 
-			if( i > 0 )
+			if( s.Length != textBoxUserName.Text.Length )
 			{
-			char c = textBoxUserName.Text.ToCharArray(i - 1, 1)[0];
-
-				if( c < (char)0x21 || c > (char)0x7E || c == ',' )
-				{
-					textBoxUserName.Text			= textBoxUserName.Text.Substring(0, i - 1) + textBoxUserName.Text.Substring(i);
-					textBoxUserName.SelectionStart	= i - 1;
-				}
+				textBoxUserName.Text			= s;
+				textBoxUserName.SelectionStart	= i;
 			}
 
 			bool bEnabled	= ! (textBoxUserName.Text.Length == 0);
@@ -546,17 +542,31 @@ namespace ElveRo.PG5.FtpServerUserNameDialog
 		private void	On_PasswordChanged(object sender, System.EventArgs e)
 		{
 		int i = textBoxPassword.SelectionStart;
+		string s = StripForbidden(textBoxPassword.Text, ref i);
 
-			if( i > 0 )
+			if( s.Length != textBoxPassword.Text.Length )
 			{
-			char c = textBoxPassword.Text.ToCharArray(i - 1, 1)[0];
+				textBoxPassword.Text			= s;
+				textBoxPassword.SelectionStart	= i;
+			}
+		}
+
+		private static string	StripForbidden(string text, ref int caret)
+		{
+		System.Text.StringBuilder sb = new System.Text.StringBuilder(text.Length);
+		int start = caret;
+
+			for( int j = 0; j < text.Length; j++ )
+			{
+			char c = text[j];
 
 				if( c < (char)0x21 || c > (char)0x7E || c == ',' )
 				{
-					textBoxPassword.Text			= textBoxPassword.Text.Substring(0, i - 1) + textBoxPassword.Text.Substring(i);
-					textBoxPassword.SelectionStart	= i - 1;
+					if( j < start )		caret--;
 				}
+				else					sb.Append(c);
 			}
+			return sb.ToString();
 		}
 
 		private void	On_groupBoxGroupRadioCheckedChanged(object sender, System.EventArgs e)
