@@ -131,8 +131,8 @@ namespace ElveRo.PG5.FtpServerUserNameFullDialog
 			iLeft -= 5;
 			radioButtonRO.SetBounds(iLeft, radioButtonRO.Bounds.Y, radioButtonRO.Bounds.Width, radioButtonRO.Bounds.Height);
 
-			if(textBoxUserName.Text.Length>LengthMax/2) textBoxUserName.Text = textBoxUserName.Text.Substring(0, LengthMax/2);
-			if(textBoxPassword.Text.Length>LengthMax/2) textBoxPassword.Text = textBoxPassword.Text.Substring(0, LengthMax/2);
+			if(LengthMax>0 && textBoxUserName.Text.Length>LengthMax/2) textBoxUserName.Text = textBoxUserName.Text.Substring(0, LengthMax/2);
+			if(LengthMax>0 && textBoxPassword.Text.Length>LengthMax/2) textBoxPassword.Text = textBoxPassword.Text.Substring(0, LengthMax/2);
 			textBoxUserName.MaxLength = iLengthMax/2; textBoxPassword.MaxLength = iLengthMax/2;
 
 			if(textBoxUserName.Text.Length == 0)
@@ -213,15 +213,14 @@ namespace ElveRo.PG5.FtpServerUserNameFullDialog
 		private void On_UserNameChanged(object sender, EventArgs e)
 		{
 			int iIndex = textBoxUserName.SelectionStart;
+			string sText = textBoxUserName.Text;
+			string sFiltered = RemoveForbiddenChars(sText);
 
-			if(iIndex > 0)
+			if(sFiltered.Length != sText.Length)
 			{
-				char cChar = textBoxUserName.Text.ToCharArray(iIndex-1, 1)[0];
-				if(cChar < '!' || cChar > '~' || cChar == ',')
-				{
-					textBoxUserName.Text =	textBoxUserName.Text.Substring(0, iIndex - 1) + textBoxUserName.Text.Substring(iIndex);
-					textBoxUserName.SelectionStart = iIndex - 1;
-				}
+				int iNewIndex = RemoveForbiddenChars(sText.Substring(0, Math.Min(iIndex, sText.Length))).Length;
+				textBoxUserName.Text = sFiltered;
+				textBoxUserName.SelectionStart = iNewIndex;
 			}
 
 			bool bHasText = textBoxUserName.Text.Length != 0;
@@ -235,16 +234,23 @@ namespace ElveRo.PG5.FtpServerUserNameFullDialog
 		private void On_PasswordChanged(object sender, EventArgs e)
 		{
 			int iIndex = textBoxPassword.SelectionStart;
+			string sText = textBoxPassword.Text;
+			string sFiltered = RemoveForbiddenChars(sText);
 
-			if(iIndex > 0)
+			if(sFiltered.Length != sText.Length)
 			{
-				char cChar = textBoxPassword.Text.ToCharArray(iIndex-1, 1)[0];
-				if(cChar < '!' || cChar > '~' || cChar == ',')
-				{
-					textBoxPassword.Text =	textBoxPassword.Text.Substring(0, iIndex - 1) + textBoxPassword.Text.Substring(iIndex);
-					textBoxPassword.SelectionStart = iIndex - 1;
-				}
+				int iNewIndex = RemoveForbiddenChars(sText.Substring(0, Math.Min(iIndex, sText.Length))).Length;
+				textBoxPassword.Text = sFiltered;
+				textBoxPassword.SelectionStart = iNewIndex;
 			}
+		}
+
+		private static string RemoveForbiddenChars(string sText)
+		{
+			string sResult = "";
+			foreach(char cChar in sText)
+				if(!(cChar < '!' || cChar > '~' || cChar == ',')) sResult += cChar;
+			return sResult;
 		}
 
 
