@@ -298,10 +298,12 @@ namespace ElveRo.PG5.IOSymbolEdition
 			filter.Block = -1; // all
 			filter.DataSource    = (UsedDataSource)1;
 			filter.EditOverrides = true;
-			filter.Editable      = true;
+			filter.Editable      = !bReadOnly;
 			filter.Name			 = "";
 			symbolGrid1.Filter	 = (ViewFilter)filter;
 			symbolGrid1.ListMode = true;
+			symbolGrid1.ReadOnly = bReadOnly;
+			buttonSetDefaults.Enabled = !bReadOnly;
 
 			ViewProperties properties = new ViewProperties();
 			// Set the columns shown and their widths.
