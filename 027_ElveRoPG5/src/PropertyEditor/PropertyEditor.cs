@@ -7,6 +7,13 @@ namespace ElveRo.PG5.PropertyEditor
 {
     public sealed class PropertyEditor
     {
+        private static string XPathLiteral(string s)
+        {
+            s = s ?? string.Empty;
+            if (s.IndexOf('"') < 0) return "\"" + s + "\"";
+            if (s.IndexOf('\'') < 0) return "'" + s + "'";
+            return "concat(\"" + s.Replace("\"", "\", '\"', \"") + "\")";
+        }
         /// <summary>
         /// Dialog opened by the editor of ModemName property.
         /// </summary>
@@ -19,7 +26,8 @@ namespace ElveRo.PG5.PropertyEditor
         /// <returns>Updated value of ModemName property</returns>
         public static string ModemNameDialog(IWin32Window parentForm, ElveRo.PG5.HelpManagement.HelpManager helpManager, string sModemName, object DefaultModem, string sDisplayedPropertyName, XmlNode xPropertyNode, string sDeviceFilePath, bool bReadOnly, XmlPropertiesUpdateIndicator xmlUpdateIndicator)
         {
-            ElveRo.PG5.ModemDialogs.ChooseModemDialog chooseModemDlg = new ElveRo.PG5.ModemDialogs.ChooseModemDialog();
+            using (ElveRo.PG5.ModemDialogs.ChooseModemDialog chooseModemDlg = new ElveRo.PG5.ModemDialogs.ChooseModemDialog())
+            {
 
             chooseModemDlg.HelpManager = helpManager;
             chooseModemDlg.ModemName = sModemName;
@@ -31,6 +39,7 @@ namespace ElveRo.PG5.PropertyEditor
                 return chooseModemDlg.ModemName;
             }
             return sModemName;
+            }
         }
 
         /// <summary>
@@ -93,7 +102,8 @@ namespace ElveRo.PG5.PropertyEditor
         /// <returns>Updated value of FtpServerUserNameFull property</returns>
         public static string FtpServerUserNameFullDialog(IWin32Window parentForm, ElveRo.PG5.HelpManagement.HelpManager helpManager, string sFtpServerUserNameFull, object DefaultFtpServerUserNameFull, string sDisplayedPropertyFtpServerUserNameFull, XmlNode xPropertyNode, string sDeviceFilePath, bool bReadOnly, XmlPropertiesUpdateIndicator xmlUpdateIndicator)
         {
-            ElveRo.PG5.FtpServerUserNameFullDialog.FtpServerUserNameFullDialog ftpUserlDlg = new ElveRo.PG5.FtpServerUserNameFullDialog.FtpServerUserNameFullDialog();
+            using (ElveRo.PG5.FtpServerUserNameFullDialog.FtpServerUserNameFullDialog ftpUserlDlg = new ElveRo.PG5.FtpServerUserNameFullDialog.FtpServerUserNameFullDialog())
+            {
 
             ftpUserlDlg.HelpManager = helpManager;
             // Default values from sFtpServerUserName
@@ -130,7 +140,7 @@ namespace ElveRo.PG5.PropertyEditor
             }
 
             // Update FTP MAX length in User dialog
-            string sMAx = string.Format("Category/Item[@type=\"callback\" and Desc=\"{0}\" and Value=\"{1}\" and Settings/@method=\"FtpServerUserNameFull\"]/Length/@max", sDisplayedPropertyFtpServerUserNameFull, sFtpServerUserNameFull);
+            string sMAx = string.Format("Category/Item[@type=\"callback\" and Desc={0} and Value={1} and Settings/@method=\"FtpServerUserNameFull\"]/Length/@max", XPathLiteral(sDisplayedPropertyFtpServerUserNameFull), XPathLiteral(sFtpServerUserNameFull));
             XmlNode xMaxLength = xPropertyNode.SelectSingleNode(sMAx);
             int nMax;
             if (xMaxLength != null && int.TryParse(xMaxLength.Value, out nMax))
@@ -162,6 +172,7 @@ namespace ElveRo.PG5.PropertyEditor
                 }
             }
             return sFtpServerUserNameFull;
+            }
         }
 
         /// <summary>
@@ -224,7 +235,7 @@ namespace ElveRo.PG5.PropertyEditor
             }
 
             // Update FTP MAX length in User dialog
-            string sMAx = string.Format("Category/Item[@type=\"callback\" and Desc=\"{0}\" and Value=\"{1}\" and Settings/@method=\"FtpServerUserName\"]/Length/@max", sDisplayedPropertyFtpServerUserName, sFtpServerUserName);
+            string sMAx = string.Format("Category/Item[@type=\"callback\" and Desc={0} and Value={1} and Settings/@method=\"FtpServerUserName\"]/Length/@max", XPathLiteral(sDisplayedPropertyFtpServerUserName), XPathLiteral(sFtpServerUserName));
             XmlNode xMaxLength = xPropertyNode.SelectSingleNode(sMAx);
             int nMax;
             if (xMaxLength != null && int.TryParse(xMaxLength.Value, out nMax))
@@ -255,6 +266,7 @@ namespace ElveRo.PG5.PropertyEditor
                     }
                 }
             }
+            ftpUserlDlg.Dispose();
             return sFtpServerUserName;
         }
 
