@@ -195,6 +195,7 @@ namespace ElveRo.PG5.SNetConfigFileDlg
                     RelativeFileName = string.Empty;
                 }
             }
+            openFileDialog.Dispose();
         }
 
         /// <summary>
