@@ -106,8 +106,16 @@ namespace ElveRo.UDPTrace
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			if (udpSocket != null && udpSocket.Connected) 
+			if (udpSocket != null && !bSocketClosed) 
+			{
+				bSocketClosed = true;
 				udpSocket.Close();
+			}
+			if (disposing && swLogFile != null)
+			{
+				swLogFile.Close();
+				swLogFile = null;
+			}
 			base.Dispose(disposing);
 		}
 
@@ -362,7 +370,7 @@ namespace ElveRo.UDPTrace
 					FileStream logFileStream = new FileStream(settings.LogFileName, FileMode.Create, FileAccess.ReadWrite );
 					swLogFile = new System.IO.StreamWriter( logFileStream );
 					// Written lines stay in the StreamWriter's buffer and are only sure to reach
-					// disk when menuStop closes the writer.
+					// disk when menuStop or Dispose closes the writer.
 					swLogFile.WriteLine( "Log created " + DateTime.Now.ToString() );
 				} 
 				catch 
@@ -398,6 +406,13 @@ namespace ElveRo.UDPTrace
 			{
 				MessageBox.Show(String.Format("Error on initializing trace capture: {0}",e.Message), "UDP trace capture", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				bSocketClosed = true;
+				if( udpSocket != null )
+					udpSocket.Close();
+				if( swLogFile != null ) 
+				{
+					swLogFile.Close();
+					swLogFile = null;
+				}
 			}
 		}
 		
@@ -409,6 +424,12 @@ namespace ElveRo.UDPTrace
 		public void OnUDPReceive(IAsyncResult aResult)
 		{
 			int nRead = 0;
+
+			if( InvokeRequired )
+			{
+				BeginInvoke(new AsyncCallback(OnUDPReceive), new object[] { aResult });
+				return;
+			}
 		
 			try 
 			{
@@ -448,6 +469,7 @@ namespace ElveRo.UDPTrace
 				// The error line is appended in red to set it apart from trace text.
 				richTextTrace.SelectionColor = Color.Red;
 				richTextTrace.AppendText("==> [UPDTraceView/OnUDPReceive] - Exception: " + e.Message + "\n");
+				menuStop_Click(this, System.EventArgs.Empty);
 			}
 		}
 		
