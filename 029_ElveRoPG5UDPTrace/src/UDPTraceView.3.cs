@@ -74,6 +74,13 @@ namespace ElveRo.PG5.UDPTrace
             }
 			catch (Exception se)
 			{
+				if (udpSocket != null)
+					udpSocket.Close();
+				if (swLogFile != null)
+				{
+					swLogFile.Close();
+					swLogFile = null;
+				}
 				MessageBox.Show(String.Format("Error on initializing trace capture: {0}", se.Message), "UDP trace capture", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				bSocketClosed = true;
 			}
@@ -128,6 +135,7 @@ namespace ElveRo.PG5.UDPTrace
 				// Errors appear inline in red in the trace text rather than in a dialog.
 				richTextTrace.SelectionColor = Color.Red;
 				richTextTrace.AppendText("==> [UPDTraceView/OnUDPReceive] - Exception: " + se.Message + "\n");
+				menuStop_Click(this, System.EventArgs.Empty);
 			}
 		}
 
