@@ -63,7 +63,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
 				{
 					if (sItemName.StartsWith("text"))
 					{
-						sText = childElement.InnerXml;
+						sText = childElement.InnerText;
 						bTextFound = true;
 					}
 					else if (sItemName.StartsWith("yposition"))
