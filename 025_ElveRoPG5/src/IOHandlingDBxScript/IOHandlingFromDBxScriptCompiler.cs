@@ -93,7 +93,7 @@ namespace ElveRo.PG5.IOHandlingDBxScript
 						}
 						else
 						{
-							System.Diagnostics.Trace.WriteLineIf(IOToDBx_Global.IOToDBx_Switch.TraceError,
+							System.Diagnostics.Trace.WriteLineIf(IOFromDBx_Global.IOFromDBx_Switch.TraceError,
 																				string.Format(@"Compilation error in '{0}': Line {1}, Col {2}: Error {3} - {4}",
 																									Name, error.Line, error.Column, error.ErrorNumber, error.ErrorText));
 						}
