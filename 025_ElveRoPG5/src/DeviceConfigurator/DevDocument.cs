@@ -2564,7 +2564,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 						XmlNode xNewNode			= xOldNode.Clone();
 						xSlot.ReplaceChild			(xObjectToCopyInNextSlot, xOldNode);
 
-						UpdateObjectProperties		(xDevice, sObjectToCopyInNextSlot, sSlotCategory, sSlotName, sSlotFullPath, xSlot);
+						UpdateObjectProperties		(xDevice, sObjectToCopyInNextSlot, sSlotCategory, sSlotName, sSlotCatFullPath + "." + sSlotName, xSlot);
 
 						// there is a free slot, ok, we can stop
 						if (string.IsNullOrEmpty(sNextObjectSlotName))
