@@ -69,6 +69,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 				specificPrintSettings = pageSetupDlg.SpecificSettings;
 				StoreSpecificSettings();
 			}
+			pageSetupDlg.Dispose();
 		}
 
 		public override void ShowPrintPreview(Form parentForm)
