@@ -661,6 +661,7 @@ namespace ElveRo.PG5.ConfigurationConversion
         catch (Exception exception)
         {
           Trace.WriteLineIf(DBxReaderSwitch.TraceWarning, string.Format("Warning : unable to read transfer definition (source address: flag) ('{0}').", exception.Message));
+          return false;
         }
       }
       else
