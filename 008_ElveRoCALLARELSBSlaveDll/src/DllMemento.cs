@@ -78,7 +78,8 @@ namespace ElveRo.CALLAREL.SBSlaveDll
 					return;
 
 				m_DriverIpAddress = value;
-				m_Configuration.SetSettings(m_Component, this);
+				if(m_Configuration != null)
+					m_Configuration.SetSettings(m_Component, this);
 			}
 		}
 		public ushort DriverPort
@@ -90,7 +91,8 @@ namespace ElveRo.CALLAREL.SBSlaveDll
 					return;
 
 				m_DriverPort = value;
-				m_Configuration.SetSettings(m_Component, this);
+				if(m_Configuration != null)
+					m_Configuration.SetSettings(m_Component, this);
 			}
 		}
 		#endregion
