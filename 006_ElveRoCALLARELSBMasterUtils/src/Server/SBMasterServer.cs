@@ -111,7 +111,14 @@ namespace ElveRo.CALLAREL.SBMasterUtils.Server
                 PcdConnection conn = m_RoutingTable[key];
                 if (conn != null)
                 {
-                    CloseConnection(key, conn);
+                    try
+                    {
+                        CloseConnection(key, conn);
+                    }
+                    catch (Exception ex)
+                    {
+                        Globals.Logger.Log(LogMessageType.Error, "Closing pcdconn={0} failed: {1}", key, ex.Message);
+                    }
                 }
             }
             Globals.Logger.Log(LogMessageType.Info, "Server stopped");
