@@ -192,6 +192,8 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
             // The count field minus 3 gives the number of text bytes, so 4 through 131 maps to 1
             // through 128 characters; for example, a count of 7 means 4 characters.
             byte noOfTexts = (byte)(noOfTextChar - 3);
+            if (iRequest.DataSize < 1 + 1 + 2 + 2 + noOfTexts)
+                return PcdUtils.CreateNakResponse(iRequest);
             byte[] textarr = new byte[noOfTexts];
             
             decoder.pop(ref textarr, 0, noOfTexts);
@@ -203,7 +205,7 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
             {
                 // An exception from the host callback becomes a negative acknowledge; otherwise an
                 // acknowledge with no data is returned.
-                m_OnPcdWrTextChar(textNr, offset, text);
+                m_OnPcdWrTextChar(textNr, (ushort)offset, text);
                 response = PcdUtils.CreateAckResponse( iRequest );
             }
             catch(Exception)

@@ -164,9 +164,8 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
             // callback turns into a reject.
             try
             {
-                // The address is the signed 16-bit wire value widened to int, so a wire address
-                // above 32767 arrives as a negative number.
-                this.OnPcdWrRTC(cType, address, values);
+                // The address is the unsigned 16-bit wire value.
+                this.OnPcdWrRTC(cType, address & 0xFFFF, values);
                 response = PcdUtils.CreateAckResponse(iRequest);
             }
             catch (Exception)
