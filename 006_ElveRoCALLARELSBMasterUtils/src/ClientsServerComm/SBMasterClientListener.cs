@@ -120,14 +120,29 @@ namespace ElveRo.CALLAREL.SBMasterUtils.ClientsServerComm
 
       if (!bError)
       {
-        if (m_OnNewConnection != null)
-          m_OnNewConnection(handler);
-        else //internal connection handling
+        try
         {
-          new SBMasterStubClient(m_ISBMasterServer, handler);
+          if (m_OnNewConnection != null)
+            m_OnNewConnection(handler);
+          else //internal connection handling
+          {
+            new SBMasterStubClient(m_ISBMasterServer, handler);
+          }
+        }
+        catch (Exception)
+        {
+          handler.Close();
         }
 
-        listener.BeginAccept(new AsyncCallback(AcceptEventHandler), listener);
+        try
+        {
+          listener.BeginAccept(new AsyncCallback(AcceptEventHandler), listener);
+        }
+        catch (Exception)
+        {
+          if (m_OnTerminate != null)
+            m_OnTerminate(this);
+        }
       }
       else
       {
