@@ -47,6 +47,7 @@ namespace ElveRo.PG5.Printing
 
 			sf.Alignment = StringAlignment.Far;
 			graphics.DrawString(engine.ReplaceTokens(this.sTextRight), this.printFont, engine.PrintBrush, elementBounds.Right, yPos, sf);
+			sf.Dispose();
 		}
 		#endregion
 	}

@@ -59,7 +59,8 @@ namespace ElveRo.PG5.Printing
 		public void Draw(PrintEngine engine, float yPos, Graphics graphics, RectangleF elementBounds)
 		{
 			// draw single line
-            graphics.DrawString( engine.ReplaceTokens(sText), printFont, engine.PrintBrush, elementBounds.Left, yPos, new StringFormat() );
+            using (StringFormat sf = new StringFormat())
+                graphics.DrawString( engine.ReplaceTokens(sText), printFont, engine.PrintBrush, elementBounds.Left, yPos, sf );
 		}
     }
 }
