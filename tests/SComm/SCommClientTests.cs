@@ -102,6 +102,9 @@ namespace ElveRo.Tests.SComm
             Assert.Equal("BxyE", Encoding.ASCII.GetString(conn.PcdRdTextChar(700, 1, 4)));
             Assert.Equal("EF", Encoding.ASCII.GetString(conn.PcdRdTextChar(700, 4, 10)));
             Assert.Equal(SCommComStatus.PCD_NOTDEF, Assert.Throws<SCommException>(() => conn.PcdRdTextChar(701, 0, 1)).Status);
+            // bytes above 127 in a text come back unchanged
+            conn.PcdWrTextChar(700, 3, new byte[] { 0x41, 0xE9, 0x42 });
+            Assert.Equal(new byte[] { 0x41, 0xE9, 0x42 }, conn.PcdRdTextChar(700, 3, 3));
 
             conn.PcdWrDBItem(700, 1, new[] { 5, -6 });
             Assert.Equal(new[] { 0, 5, -6 }, conn.PcdRdDBItem(700, 0, 3));
@@ -133,6 +136,26 @@ namespace ElveRo.Tests.SComm
             Assert.Equal("HTTP/1.0 200 OK\r\nContent-Length: " + page.Length + "\r\n\r\n" + Encoding.ASCII.GetString(page),
                 Encoding.ASCII.GetString(answer.ToArray()));
             Assert.Equal(SCommComStatus.PCD_BLKSEQ, Assert.Throws<SCommException>(() => conn.PcdWebServer(9, 5, null, out aid, out packN)).Status);
+        }
+    }
+
+    /// <summary>A client of its own: unloading the stand-in's driver closes every connection, so this stays apart from the shared fixture.</summary>
+    public class SCommClientUnloadTests
+    {
+        [Fact]
+        public void UnloadDrv_NextConnectionLoadsTheDriverAgain()
+        {
+            SCommClient client = new SCommClient(AppDomain.CurrentDomain.BaseDirectory, new LoggerProxy());
+            client.UnloadDrv(false);
+            // after an unload the driver is loaded again from the client's own folder, and the connection works
+            SCommConnection conn = client.GetConnection();
+            Assert.NotNull(conn);
+            SCommPcdOpenData od = new SCommPcdOpenData { Channel = "PGU" };
+            conn.PcdConnectChannel(ref od, 0, IntPtr.Zero);
+            Assert.True(od.bConnected);
+            Assert.Equal(SCommPCDStatus.PCD_RUN, conn.PcdRdStatus(0));
+            conn.PcdComClose(0, IntPtr.Zero);
+            client.UnloadDrv(true);
         }
     }
 }
