@@ -217,6 +217,12 @@ namespace ElveRo.Tests.DK3964
             Assert.ThrowsAny<IOException>(() => conn.Open());
             Assert.Empty(opened);
             Assert.False(conn.IsOpen);
+
+            // closing the port that never opened reports the failed close instead of throwing
+            var closed = new List<Tuple<EventType, string>>();
+            conn.CloseEvent += (type, msg) => { closed.Add(Tuple.Create(type, msg)); return true; };
+            conn.Close();
+            Assert.Equal(new[] { Tuple.Create(EventType.Error, "Error closing port") }, closed);
         }
     }
 }

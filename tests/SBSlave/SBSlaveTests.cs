@@ -284,6 +284,9 @@ namespace ElveRo.Tests.SBSlave
             Assert.Equal(NAK, Master.Ask(rig.UdpPort, 10, "04 00"));
             Assert.Equal(NAK, Master.Ask(rig.UdpPort, 10, "06 20 0000"));
             Assert.Equal(NAK, Master.Ask(rig.UdpPort, 10, "21 0F 0000 0000"));
+            // offset and address 0x8000 are past the rig's values, not item or register 0
+            Assert.Equal(NAK, Master.Ask(rig.UdpPort, 10, "96 00 0000 8000"));
+            Assert.Equal(NAK, Master.Ask(rig.UdpPort, 10, "06 00 8000"));
 
             SBSlaveConnection bare = rig.Open(30, false);
             Assert.Equal(NAK, Master.Ask(rig.UdpPort, 30, "04"));
