@@ -28,6 +28,8 @@ namespace ElveRo.Tests.PG5Lib
             Assert.Equal("Delete the modem '{0}'?", languageManager.GetMessage("@Modem_AskDelete"));
             Assert.Equal("Not_A_Message", languageManager.GetMessage("@Not_A_Message"));
             Assert.Equal("plain text", languageManager.GetMessage("plain text"));
+            // a key with no translation in its category comes back whole
+            Assert.Equal("Not_A_Message", languageManager.GetMessage("Messages", "Not_A_Message"));
 
             using (Form form = new Form { Name = "EditModemDialog" })
             {

@@ -44,6 +44,12 @@ namespace ElveRo.Tests.PG5Lib
                 Assert.Equal(new[] { "PCD2.M5540", "Slot 0", "Slot 1" }, Rows(tree));
                 Assert.Null(slot0.ChildNodes[0].Item);
                 Assert.Same(slot1, tree.FocusedNode);
+
+                // a child added to an expanded node gets its row under that node, before the node's next sibling
+                slot0.Expanded = true;
+                slot0.AddChildNode("Input 2");
+                Assert.Equal(new[] { "PCD2.M5540", "Slot 0", "Input 0", "Input 1", "Input 2", "Slot 1" }, Rows(tree));
+                Assert.Same(slot1, tree.GetNextVisibleSiblingNode(slot0));
             }
         }
     }
