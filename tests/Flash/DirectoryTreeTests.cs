@@ -121,6 +121,10 @@ namespace ElveRo.Tests.Flash
             Assert.Null(reopened.Find(renamed.Pathname));
             reopened.SpaceInfo(out total, out used, out free);
             Assert.Equal(usedBefore, used);
+            // the freed space fills to its last block: (free - 1) blocks of data and the end block take all that is free
+            reopened.Add("CONFIG", "all.bin", HostFile("all.bin", (int)((free - 1) * BlockSize), 7), 0, 3, 0);
+            reopened.SpaceInfo(out total, out used, out free);
+            Assert.Equal(0u, free);
         }
 
         [Fact]
@@ -171,6 +175,32 @@ namespace ElveRo.Tests.Flash
             Assert.False(File.Exists(Path.Combine(dst, "WEBPAGES", "F0.BIN")));
             for (int i = 1; i < 15; i++)
                 Assert.Equal(File.ReadAllBytes(Path.Combine(m_dir, "f" + i + ".bin")), File.ReadAllBytes(Path.Combine(dst, "WEBPAGES", "F" + i + ".BIN")));
+        }
+
+        [Fact]
+        public void EofMarksBeyondTheFirstMarkBlockOutlastASecondSaveAndReopen()
+        {
+            string image = Path.Combine(m_dir, "flash.sd");
+            CDirectoryTree tree = FormattedImage(image);
+            // a mark block of 512 bytes holds 50 EOF marks and the link to the next block: a removed file's mark and
+            // 99 files fill two blocks, the second on the removed file's freed blocks, whose old bytes are no marks
+            tree.Add("LOGS", "big.bin", HostFile("big.bin", 32768, 99), 0, 3, 0);
+            for (int i = 0; i < 99; i++)
+            {
+                if (i == 49)
+                    tree.Remove(Path.Combine("LOGS", "BIG.BIN"));
+                tree.Add("LOGS", "f" + i + ".bin", HostFile("f" + i + ".bin", 10 + i, i), 0, 3, 0);
+            }
+            tree.Save();
+            tree = new CDirectoryTree();
+            tree.Open(image);
+            tree.Save();
+
+            CDirectoryTree reopened = new CDirectoryTree();
+            reopened.Open(image);
+            Assert.Equal(string.Empty, reopened.FsStatusReport());
+            for (int i = 0; i < 99; i++)
+                Assert.Equal((uint)(10 + i), reopened.Find(Path.Combine("LOGS", "F" + i + ".BIN")).FileSize);
         }
 
         [Fact]
