@@ -125,6 +125,20 @@ namespace ElveRo.Tests.Core
         }
 
         [Fact]
+        public void StartupThatFailsEndsTheProcess()
+        {
+            using (Runtime rt = new Runtime())
+            {
+                // settings the configuration can't read stop it from starting; the runtime ends instead of waiting forever
+                rt.WriteSettings("<component id=\"ElveRo.CALLAREL.Configuration\">"
+                    + "<configuration_settings autoUnloadTime=\"0\"/><configuration_settings autoUnloadTime=\"0\"/></component>");
+                rt.Start("--configFile=" + rt.SettingsFile + " --httpPort=" + rt.HttpPort);
+                Assert.True(rt.WaitForExit(20000), rt.Output);
+                Assert.Contains("Startup failed", rt.Output);
+            }
+        }
+
+        [Fact]
         public void WebServerRoutesToProvidersAndActionsWork()
         {
             using (Runtime rt = new Runtime())

@@ -309,6 +309,12 @@ namespace ElveRo.Tests.DevConf
                 Assert.Contains("Station=12", File.ReadAllText(settings));
                 Assert.Equal(sourceTime, File.GetLastWriteTimeUtc(source));
                 Assert.Empty(Directory.GetFiles(dc.Folder, "*$"));
+
+                // a source file that can't be replaced makes the save fail: a folder stands in its place, holding
+                // one of the new file's name, since Mono copies a file into a folder given as the target
+                File.Delete(source);
+                Directory.CreateDirectory(Path.Combine(source, "__plc.sr$"));
+                Assert.Equal(1, dc.Run(path, "/create"));
             }
         }
 
