@@ -564,57 +564,65 @@ namespace ElveRo.PG5.DeviceConfigurator
 
 			XmlElement xDeviceNode = GetDeviceElement();
 			CpuFilesGenerator.ControllerCategory cc = CpuFilesGenerator.GetControllerCategory(xDeviceNode);
-			switch(cc)
+			try
 			{
-				case CpuFilesGenerator.ControllerCategory.Classic:
-				case CpuFilesGenerator.ControllerCategory.BuES:
-					if (bGeneratesIni)
-					{
-						// Generate ini file
-						string s5hwFilePath						= LanverexLib.ChangeFileExtension(sDataFilePath, ".5hw");
-						ConfigurationConversion.LanverexXmlToSPM5hw xmlConvert	= new ConfigurationConversion.LanverexXmlToSPM5hw(objectManager);
-						xmlConvert.XmlToIni						(sDataFilePath, s5hwFilePath);
-					}
-					if (bGeneratesSourceFiles)
-					{
-						// Generate SC Source code
-						SourceCodeCreater.ClassicCpuFilesGenerator cg	= new SourceCodeCreater.ClassicCpuFilesGenerator();
-						cg.GenerateFiles								(sDataFilePath, GetDeviceElement(), objectManager);
+				switch(cc)
+				{
+					case CpuFilesGenerator.ControllerCategory.Classic:
+					case CpuFilesGenerator.ControllerCategory.BuES:
+						if (bGeneratesIni)
+						{
+							// Generate ini file
+							string s5hwFilePath						= LanverexLib.ChangeFileExtension(sDataFilePath, ".5hw");
+							ConfigurationConversion.LanverexXmlToSPM5hw xmlConvert	= new ConfigurationConversion.LanverexXmlToSPM5hw(objectManager);
+							xmlConvert.XmlToIni						(sDataFilePath, s5hwFilePath);
+						}
+						if (bGeneratesSourceFiles)
+						{
+							// Generate SC Source code
+							SourceCodeCreater.ClassicCpuFilesGenerator cg	= new SourceCodeCreater.ClassicCpuFilesGenerator();
+							cg.GenerateFiles								(sDataFilePath, GetDeviceElement(), objectManager);
 
-						// re generate all init blocks used some /DEFINE key directive, depends on the plugged modules.
-						SourceCodeCreater.INIFilesGenerator ingen		= new SourceCodeCreater.INIFilesGenerator();
-						ingen.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
-					}
-					break;
-				case CpuFilesGenerator.ControllerCategory.EthernetRIO:
-					if (bGeneratesIni)
-					{
-						// Generate ini file
-						string s5hwFilePath						= LanverexLib.ChangeFileExtension(sDataFilePath, ".5hw");
-						ConfigurationConversion.LanverexXmlToSPM5hw xmlConvert	= new ConfigurationConversion.LanverexXmlToSPM5hw(objectManager);
-						xmlConvert.XmlToIni						(sDataFilePath, s5hwFilePath);
-					}
-					if (bGeneratesSourceFiles)
-					{
-						// Generate SC Source code
-						SourceCodeCreater.EthernetRIOCpuFilesGenerator cg	= new SourceCodeCreater.EthernetRIOCpuFilesGenerator();
-						cg.GenerateFiles									(sDataFilePath, GetDeviceElement(), objectManager);
-					}
-					break;
-				case CpuFilesGenerator.ControllerCategory.XX7:
-					if (bGeneratesSourceFiles)
-					{
-						// Generate SC Source code
-						SourceCodeCreater.XX7CpuFilesGenerator cg	= new SourceCodeCreater.XX7CpuFilesGenerator();
-						cg.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
+							// re generate all init blocks used some /DEFINE key directive, depends on the plugged modules.
+							SourceCodeCreater.INIFilesGenerator ingen		= new SourceCodeCreater.INIFilesGenerator();
+							ingen.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
+						}
+						break;
+					case CpuFilesGenerator.ControllerCategory.EthernetRIO:
+						if (bGeneratesIni)
+						{
+							// Generate ini file
+							string s5hwFilePath						= LanverexLib.ChangeFileExtension(sDataFilePath, ".5hw");
+							ConfigurationConversion.LanverexXmlToSPM5hw xmlConvert	= new ConfigurationConversion.LanverexXmlToSPM5hw(objectManager);
+							xmlConvert.XmlToIni						(sDataFilePath, s5hwFilePath);
+						}
+						if (bGeneratesSourceFiles)
+						{
+							// Generate SC Source code
+							SourceCodeCreater.EthernetRIOCpuFilesGenerator cg	= new SourceCodeCreater.EthernetRIOCpuFilesGenerator();
+							cg.GenerateFiles									(sDataFilePath, GetDeviceElement(), objectManager);
+						}
+						break;
+					case CpuFilesGenerator.ControllerCategory.XX7:
+						if (bGeneratesSourceFiles)
+						{
+							// Generate SC Source code
+							SourceCodeCreater.XX7CpuFilesGenerator cg	= new SourceCodeCreater.XX7CpuFilesGenerator();
+							cg.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
 
-						// re generate all init blocks used some /DEFINE key directive, depends on the plugged modules.
-						SourceCodeCreater.INIFilesGenerator ingen	= new SourceCodeCreater.INIFilesGenerator();
-						ingen.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
-					}
-					break;
-				default:
-					return false;
+							// re generate all init blocks used some /DEFINE key directive, depends on the plugged modules.
+							SourceCodeCreater.INIFilesGenerator ingen	= new SourceCodeCreater.INIFilesGenerator();
+							ingen.GenerateFiles							(sDataFilePath, GetDeviceElement(), objectManager);
+						}
+						break;
+					default:
+						return false;
+				}
+			}
+			catch (Exception err)
+			{
+				Trace.WriteLineIf(DevDocTraceSwitch.TraceError, string.Format("Error: generating the files of '{0}' failed ({1}).", sDataFilePath, err.Message));
+				return false;
 			}
 
 			if (bStorePathProperty)
@@ -888,7 +896,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 					return string.Empty;
 				typeAttr = schemaPropItemNode.Attributes["type"].Value;
 
-				if (typeAttr == "stringlist")
+				if (typeAttr == "stringlist" && desdesNode != null)
 				{
 					query = string.Format("StringItem[@value='{0}']", desdesNode.InnerText);
 					desdesNode = schemaPropItemNode.SelectSingleNode(query);
@@ -1339,7 +1347,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 
 			// Raise the OnCardDeleted event only if the element is an active one, i.e. the slot as an Object node
 			// with at least a PropertyList node in it
-			XmlNode ActiveSlot			= slotNode.SelectSingleNode("//Object[PropertyList]");
+			XmlNode ActiveSlot			= slotNode.SelectSingleNode("Object[PropertyList]");
 			if (ActiveSlot != null)
 				DoDeleteCard(slotNode);
 			
@@ -1507,7 +1515,8 @@ namespace ElveRo.PG5.DeviceConfigurator
 							if (xNextSlot == null)
 							{
 								Trace.WriteLineIf(DevDocTraceSwitch.TraceError, "Error : Next slot is not defined.");
-								continue;
+								bAvailable	= false;
+								break;
 							}
 							XmlNode xNextObjectSlot = xNextSlot.SelectSingleNode("Object");
 							if (xNextObjectSlot == null)
@@ -1784,7 +1793,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 					continue;
 				
 				string sNextSlotPath			= string.Format("{0}.{1}", sExpansionCat, sSlotName);
-				UpdateObjectProperties(xDevice, sObjectName, sSlotFullPath, xSlot);
+				UpdateObjectProperties(xDevice, sObjectName, sNextSlotPath, xSlot);
 
 				// recursive call.
 				if (objectManager.HasSlots(sObjectName))
@@ -1924,7 +1933,8 @@ namespace ElveRo.PG5.DeviceConfigurator
 							if (xNextSlot == null)
 							{
 								Trace.WriteLineIf(DevDocTraceSwitch.TraceError, "Error : Next slot is not defined.");
-								continue;
+								bAvailable	= false;
+								break;
 							}
 							XmlNode xNextObjectSlot = xNextSlot.SelectSingleNode("Object");
 							if (xNextObjectSlot == null)
@@ -2257,7 +2267,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 					XmlNode xOldNode			= DevTool.GetObjectFromSlot(xSlot);
 					XmlNode xNewNode			= xOldNode.Clone();
 					xSlot.ReplaceChild			(xObjectToCopyInNextSlot, xOldNode);
-					UpdateObjectProperties		(xDevice, sObjectToCopyInNextSlot, sSlotCategory, sSlotName, sSlotFullPath, xSlot);
+					UpdateObjectProperties		(xDevice, sObjectToCopyInNextSlot, sSlotCategory, sSlotName, sSlotCatFullPath + "." + sSlotName, xSlot);
 
 					// there is a free slot, ok, we can stop
 					if (string.IsNullOrEmpty(sNextObjectSlotName))
@@ -2554,7 +2564,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 						XmlNode xNewNode			= xOldNode.Clone();
 						xSlot.ReplaceChild			(xObjectToCopyInNextSlot, xOldNode);
 
-						UpdateObjectProperties		(xDevice, sObjectToCopyInNextSlot, sSlotCategory, sSlotName, sSlotFullPath, xSlot);
+						UpdateObjectProperties		(xDevice, sObjectToCopyInNextSlot, sSlotCategory, sSlotName, sSlotCatFullPath + "." + sSlotName, xSlot);
 
 						// there is a free slot, ok, we can stop
 						if (string.IsNullOrEmpty(sNextObjectSlotName))
