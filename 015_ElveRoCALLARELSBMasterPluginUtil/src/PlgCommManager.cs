@@ -367,7 +367,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 				// The serialized exception becomes the answer, and its error code becomes the
 				// status passed on.
 				m_CurrentRequest.Answer = exByte;
-				Answer((ErrorCode) DataException.m_ErrCode);
+				Answer(DataException.m_ErrCode);
 				
 			}
 			catch(Exception ex)
@@ -388,27 +388,27 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 				try
 				{
 					CRequestBuilder builder;
-					IRequest m_iRequest = (IRequest) m_CurrentRequest.iRequest;
+					IRequest request = m_CurrentRequest.iRequest;
 					// The builder is sized to the answer length, or 0 when there is no answer.
-					byte[] buf = (byte[])m_CurrentRequest.Answer;
+					byte[] buf = m_CurrentRequest.Answer;
 					if (buf == null)
 					{
-						builder = new CRequestBuilder((IRequest)m_iRequest , 0);
+						builder = new CRequestBuilder(request , 0);
 					}
 					else
 					{
-						builder = new CRequestBuilder((IRequest)m_iRequest , buf.Length);
+						builder = new CRequestBuilder(request , buf.Length);
 					}
 					Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.CommunicationDetail,"CommManagerRun -> ErrorCode: {0}" , code);
 					// Only code 0 yields an Answer command; every other code yields Error, and all
 					// but Timeout are also logged as major errors.
 					if (code == 0)//success 
 					{
-						m_iRequest.Command = RequestType.Answer;
+						request.Command = RequestType.Answer;
 					}
 					else
 					{
-						m_iRequest.Command = RequestType.Error;
+						request.Command = RequestType.Error;
 						if (code != ErrorCode.Timeout)
 						{
 							Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.CommunicationMajorError,"CommManagerRun -> Status:{0}",code.ToString());    
@@ -423,7 +423,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
                 
 					try
 					{
-						SendResponse(m_iRequest);
+						SendResponse(request);
 					}
 					catch
 					{
