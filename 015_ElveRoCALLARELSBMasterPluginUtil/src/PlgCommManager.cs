@@ -250,7 +250,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 				// Retry-1 (Retry raised to at least 1), any other value starts it at 0. With Retry
 				// 3, value 2 gives one attempt (count 2, then 3, and 3 < 3 ends), while any other
 				// value allows up to three attempts.
-				if(((long)m_CurrentRequest.iRequest.Flags & ~0xF0000000L) != 2)
+				if(((long)m_CurrentRequest.iRequest.Flags & ~(long)RequestFlags.FD_MASK) != (long)RequestFlags.F_NORETRY)
 				{
 					m_RetryCnt = 0;	//1.3.0.0: CLSID_OT initialize number of retries	
 				}
@@ -402,7 +402,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 					Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.CommunicationDetail,"CommManagerRun -> ErrorCode: {0}" , code);
 					// Only code 0 yields an Answer command; every other code yields Error, and all
 					// but Timeout are also logged as major errors.
-					if (code == 0)//success 
+					if (code == ErrorCode.PCD_OK)//success 
 					{
 						request.Command = RequestType.Answer;
 					}

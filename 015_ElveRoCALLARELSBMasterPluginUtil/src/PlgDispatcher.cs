@@ -218,7 +218,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
                     // frame's bytes and CRC would be appended to the previous frame's.
                     m_Crc            = 0;
                     m_RxCrc          = 0;
-                    m_AckNak         = (byte)255;
+                    m_AckNak         = RESPONSE_GOOD_REPLY;
                     m_RxCount        = aRxCount;
                     m_ByteBufferIndex = 0;
                     // The request stays pending until CRCLowByte sets 0 for a matching checksum or
@@ -334,14 +334,14 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
                 m_RxCrc |= b;
                 if(m_RxCrc == m_Crc)
                 {
-                    m_PlgRequest.CommStatus = 0;
+                    m_PlgRequest.CommStatus = PlgRequest.COMMUNICATION_OK;
                 }
                 else   // CRC ERROR
                 {
                     Globals.Logger.Log(LogMessageType.ERROR, "Dispatcher: CRCLowByte -> CRC ERROR!");
                     // Status 2 marks the failed request; the text below lists every buffered byte
                     // in hex without padding, so 0x0A shows as "A".
-                    m_PlgRequest.CommStatus = 2;
+                    m_PlgRequest.CommStatus = PlgRequest.COMMUNICATION_ERROR;
                     // This will make sure that subsequent communication is aborted while still within the readbytes
                     // -> it is important not to respond on the i/f after a CRC error
                     string lByteString = "Frame bytes(" + m_ByteBufferIndex + "): ";
@@ -379,7 +379,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
                 // Any byte after a completed frame is logged as an error and turns the request
                 // status to 2, even when the checksum had matched.
                 Globals.Logger.Log(LogMessageType.ERROR, "Dispatcher: DoneByte -> byte:{0}, received bytes{1}", b, m_ByteBufferIndex);
-                m_PlgRequest.CommStatus = 2;
+                m_PlgRequest.CommStatus = PlgRequest.COMMUNICATION_ERROR;
             }
             catch (Exception lException)
             {

@@ -54,7 +54,7 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 
             // Falls im Flags-Byte das PcdReadStation-Bit gesetzt ist, handelt es sich um einen PcdReadStation-
             // -Befehl und dieser muss anders behandelt werden.
-            m_IsPcdReadStation = (((ulong)m_IRequest.Flags & 0x01) != 0);
+            m_IsPcdReadStation = (((ulong)m_IRequest.Flags & (ulong)RequestFlags.F_RDSTATION) != 0);
 
             // Starts unsignalled, so WaitOne blocks until SetReady is called.
             m_IsReadyEvent = new ManualResetEvent(false);
