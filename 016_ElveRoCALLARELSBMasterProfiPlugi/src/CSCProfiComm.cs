@@ -355,7 +355,7 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
       catch (Exception Ex)
       {
         Globals.Logger.Log(LogMessageType.Error, "FormatTelegram -> Error:{0}", Ex.Message);
-        PcdException PcdEx = new PcdException("FormatTelegram", ErrorCode.UnknownError, "Cannot format the telegram", (System.Exception)Ex);
+        PcdException PcdEx = new PcdException("FormatTelegram", ErrorCode.UnknownError, "Cannot format the telegram", Ex);
         throw PcdEx;
       }
       return Result;
@@ -422,7 +422,7 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
       catch (Exception Ex)
       {
         Globals.Logger.Log(LogMessageType.Error, "Close -> Error:{0}", Ex.Message);
-        PcdException PcdEx = new PcdException("ClosePort", ErrorCode.UnknownError, "Cannot Close the Port", (Exception)Ex);
+        PcdException PcdEx = new PcdException("ClosePort", ErrorCode.UnknownError, "Cannot Close the Port", Ex);
         throw PcdEx;
       }
     }
@@ -439,7 +439,7 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
       catch (Exception Ex)
       {
         Globals.Logger.Log(LogMessageType.Error, "Close -> Error:{0}", Ex.Message);
-        PcdException PcdEx = new PcdException("Unload", ErrorCode.UnknownError, "Cannot Unload the plugin", (Exception)Ex);
+        PcdException PcdEx = new PcdException("Unload", ErrorCode.UnknownError, "Cannot Unload the plugin", Ex);
 
         throw PcdEx;
       }

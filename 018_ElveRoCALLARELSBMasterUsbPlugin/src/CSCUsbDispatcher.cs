@@ -141,7 +141,7 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
 			
 				switch(b)
 				{
-					case (byte)PCD_40M:
+					case PCD_40M:
 						m_Crc = PlgGlobals.SCCrc16(m_Crc, b);
 
 						if (m_RxCount == - 1)	// PCD_EXP variable length
@@ -162,7 +162,7 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
 							m_DispatchPhase = (int)EOldDispatchPhases.DISPOld_40MLoop1;
 						}
 						break;
-					case (byte)PCD_EXP:
+					case PCD_EXP:
 						m_Crc = PlgGlobals.SCCrc16(m_Crc, b);
 						m_DispatchPhase = (int)EOldDispatchPhases.DISPOld_Dev;
 						break;

@@ -153,7 +153,7 @@ namespace ElveRo.CALLAREL.NorviLix
 			for (int i = 0; i < count; i++)
 			{
 				int i1 = BitConverter.ToInt32(d, i * 4);
-				int i2 = (int)System.Net.IPAddress.HostToNetworkOrder(i1);
+				int i2 = System.Net.IPAddress.HostToNetworkOrder(i1);
 				byte[] b = BitConverter.GetBytes(i2);
 				Array.Copy(b, 0, dst, i * 4, 4);
 			}

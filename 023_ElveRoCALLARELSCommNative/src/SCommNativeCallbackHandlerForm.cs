@@ -266,7 +266,7 @@ namespace ElveRo.CALLAREL.SCommNative
 
                 if (c.dwData == (IntPtr)(int)CallbackCode.DRV_CALLBACK)
                 {
-                    PCALLBACKSTRUCT cs = (PCALLBACKSTRUCT)Marshal.PtrToStructure((System.IntPtr)c.lpData,typeof(PCALLBACKSTRUCT));
+                    PCALLBACKSTRUCT cs = (PCALLBACKSTRUCT)Marshal.PtrToStructure(c.lpData,typeof(PCALLBACKSTRUCT));
 
                     // Get the String
                     Int32 size = cs.m_Size - Marshal.SizeOf(typeof(PCALLBACKSTRUCT));
