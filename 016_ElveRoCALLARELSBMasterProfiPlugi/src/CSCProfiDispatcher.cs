@@ -265,7 +265,7 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
                 m_Index = 0;
 
                 // set the phase
-                m_DispatchPhase = 5;    // reuse DataBytes from base function
+                m_DispatchPhase = (int)EDispatchPhases.DISP_DataByte;    // reuse DataBytes from base function
             }
             catch (Exception ex)
             {

@@ -1,3 +1,4 @@
+using ElveRo.CALLAREL.NorviLix;
 using ElveRo.CALLAREL.SBMaster_PluginUtil;
 using ElveRo.CALLAREL.SBMaster_PluginUtil.Interfaces;
 
@@ -12,7 +13,7 @@ namespace ElveRo.CALLAREL.SBMaster_ProfiPlugin
         {
             // Initialize
             m_Name = "Profi-SBus";
-            m_PortID = 0x02;        // 0000_0010: Profi-Bus line
+            m_PortID = (int)PCDPort.PCD_PROFI_SBUS;        // 0000_0010: Profi-Bus line
         }
         #endregion
 

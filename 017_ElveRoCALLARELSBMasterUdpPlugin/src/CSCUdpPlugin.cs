@@ -1,3 +1,4 @@
+using ElveRo.CALLAREL.NorviLix;
 using ElveRo.CALLAREL.SBMaster_PluginUtil;
 using ElveRo.CALLAREL.SBMaster_PluginUtil.Interfaces;
 
@@ -8,7 +9,7 @@ namespace ElveRo.CALLAREL.SBMaster_UdpPlugin
 		public CSCUdpPlugin()
 		{
 			m_Name						= "Ether-SBus";
-			m_PortID					= 1;
+			m_PortID					= (int)PCDPort.PCD_ETHER_SBUS;
 		}
 
 		protected override IComm GetIComm()

@@ -1,3 +1,4 @@
+using ElveRo.CALLAREL.NorviLix;
 using ElveRo.CALLAREL.SBMaster_PluginUtil;
 using ElveRo.CALLAREL.SBMaster_PluginUtil.Interfaces;
 
@@ -11,7 +12,7 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
         public CSCUsbPlugin()
         {
             m_Name = "USB-SBus";
-            m_PortID = 4;        // PCDPort.UsbPort
+            m_PortID = (int)PCDPort.UsbPort;
         }
 
         /// <summary>

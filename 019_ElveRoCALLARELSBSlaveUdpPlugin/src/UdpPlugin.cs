@@ -5,7 +5,7 @@ namespace ElveRo.CALLAREL.SBSlave_UdpPlugin
         public UdpPlugin()
         {
             m_Name = "Ether-SBus";
-            m_PortID = 1;
+            m_PortID = (int)ElveRo.CALLAREL.NorviLix.PCDPort.PCD_ETHER_SBUS;
         }
 
         protected override ElveRo.CALLAREL.SBSlave_PluginUtil.Interfaces.IProtocolAdapter GetProtocolAdapter()
