@@ -181,7 +181,7 @@ namespace ElveRo.CALLAREL.SBSlave_UdpPlugin
             // Check the message integretity...
             // check the length + CRC...
             if (iNBytes != IPAddress.NetworkToHostOrder(BitConverter.ToInt32(iBuffer, cfLength))
-                || (iNBytes - 8 - cfMinData - cfCRCSize) < 0)
+                || (iNBytes - PCDSocketHeader.SIZE - cfMinData - cfCRCSize) < 0)
             {
                 Globals.Logger.Log(LogMessageType.TelegramLevel, "{0} -> telegram of invalid size received", lMethod);
                 return;
@@ -208,7 +208,7 @@ namespace ElveRo.CALLAREL.SBSlave_UdpPlugin
             UdpProtocolData lProtocolData = new UdpProtocolData(m_EndPoint, lHeader.Sequence);
 
             // the data length is
-            int lDatalen = iNBytes - 8 - cfCRCSize - 2;
+            int lDatalen = iNBytes - PCDSocketHeader.SIZE - cfCRCSize - 2;
             byte[] lData = new byte[lDatalen];
             Array.Copy(iBuffer, cfData, lData, 0, lDatalen);
 
@@ -340,7 +340,7 @@ namespace ElveRo.CALLAREL.SBSlave_UdpPlugin
             lHeader.Protocol = 0;
             lHeader.Version = 0;
             lHeader.Sequence = lUdpProtocolData.Sequence;
-            lHeader.dwSize = Globals.SwapDw((UInt32)(8			// Header
+            lHeader.dwSize = Globals.SwapDw((UInt32)(PCDSocketHeader.SIZE			// Header
                                             + cfCRCSize           // CRC
                                             + iResponse.DataSize  // Data Len
                                             + 1));                // PLC Acknowledge (read=0x01 / write = 0x02)
