@@ -578,28 +578,28 @@ namespace ElveRo.CALLAREL.SBSlaveDrv
                     {
                         // Replies with the array returned by GetPlugins; update is called after
                         // the last push.
-                        int[] javads = m_PluginManager.GetPlugins();
+                        int[] pluginIds = m_PluginManager.GetPlugins();
                         response = new CRequest(r, RequestType.ACK);
                         CRequestBuilderEx crb = new CRequestBuilderEx(response);
-                        crb.push(javads);
+                        crb.push(pluginIds);
                         crb.update();
                         break;
                     }
                 case SpecialCommands.PCD_GET_PCD_PRT:
                     {
-                        int javadID = 0;
-                        int[] javadPorts = null;
-                        string[] javadNames = null;
+                        int pluginId = 0;
+                        int[] pluginPorts = null;
+                        string[] pluginPortNames = null;
                         // For the port query a plugin id follows the command code; the reply
                         // echoes that id, then the port array and the name array.
-                        crd.pop(ref javadID);
-                        m_PluginManager.GetPluginPorts(javadID, out javadPorts, out javadNames);
+                        crd.pop(ref pluginId);
+                        m_PluginManager.GetPluginPorts(pluginId, out pluginPorts, out pluginPortNames);
 
                         response = new CRequest(r, RequestType.ACK);
                         CRequestBuilderEx crb = new CRequestBuilderEx(response);
-                        crb.push(javadID);
-                        crb.push(javadPorts);
-                        crb.push(javadNames);
+                        crb.push(pluginId);
+                        crb.push(pluginPorts);
+                        crb.push(pluginPortNames);
                         crb.update();
                         break;
                     }
