@@ -27,7 +27,7 @@ namespace ElveRo.CALLAREL.NorviLix.ClientsServerComm
 			// Searches forward from the last ID handed out for one not in use, wrapping from
 			// int.MaxValue to 1 so IDs stay positive; if the search returns to its start,
 			// EListFull is thrown.
-			int FirstUnused = mTransactionID_Counter;
+			int SearchStart = mTransactionID_Counter;
 			do
 			{
 				mTransactionID_Counter++;
@@ -35,7 +35,7 @@ namespace ElveRo.CALLAREL.NorviLix.ClientsServerComm
 					mTransactionID_Counter = 1;
 				if (!mTransactions.ContainsKey(mTransactionID_Counter))
 					return mTransactionID_Counter;
-			} while (mTransactionID_Counter != FirstUnused);
+			} while (mTransactionID_Counter != SearchStart);
 
 			// The table is full.
 			throw new EListFull();
