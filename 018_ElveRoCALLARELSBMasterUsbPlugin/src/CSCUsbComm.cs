@@ -264,7 +264,7 @@ namespace ElveRo.CALLAREL.SBMaster_UsbPlugin
 
                 //wait for response, send frame and wait for response.
                 //if flags shows that the last command doesn't expect response, then just quit.
-                if (((long)this.m_PlgRequest.iRequest.Flags & 0xF0000000L) != 0x30000000L)
+                if (((long)this.m_PlgRequest.iRequest.Flags & (long)RequestFlags.FD_MASK) != (long)RequestFlags.FD_NORESP)
                         Receive(RX_BUF_SIZE, this.m_PlgRequest.iPcdOpenData.NoResponseTimeout);
                 else
                     Receive(RX_BUF_SIZE, 0);
