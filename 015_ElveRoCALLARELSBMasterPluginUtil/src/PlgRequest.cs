@@ -208,12 +208,9 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 
         public override string ToString()
         {
-            String s = "";
-
             // Reading IsReady here takes the lock on this object, and the returned string ends
             // with a newline.
-            s = String.Format("Status:{0}, RetryCnt:{1}, isReady:{2}, isRdStn:{3}\n",m_CommStatus, RetryCnt,IsReady,IsPcdReadStation);
-            return s;
+            return String.Format("Status:{0}, RetryCnt:{1}, isReady:{2}, isRdStn:{3}\n",m_CommStatus, RetryCnt,IsReady,IsPcdReadStation);
 
         }
     }
