@@ -191,19 +191,19 @@ namespace ElveRo.QuaroLix
 
 			// How many blocks will it need
 			ushort numberOfBlocks = (ushort)((fileInfo.Length + m_fs.BlockSize) / m_fs.BlockSize);
-			ushort firstBlock;
+			ushort lastBlock;
 
 			// Find and allocate the blocks
-			ushort lastBlock = m_fs.BusyList.Insert(numberOfBlocks, out firstBlock);
-			if (lastBlock == ushort.MaxValue) {
+			ushort firstBlock = m_fs.BusyList.Insert(numberOfBlocks, out lastBlock);
+			if (firstBlock == ushort.MaxValue) {
 				string s = string.Format("No space to create file {0}", Path.Combine(sfDirectory, sfFileName));
 				BrariFen.CBrariFen.Instance.TraceError(string.Format("CDirectoryTree:Add {0}\n", s));
 				throw new CError(s);
 			}
 
-			uint dEntryPosition = CreateFile(sfDirectory, sfFileName, lastBlock, firstBlock, (int)fileInfo.Length, access, group);
+			uint dEntryPosition = CreateFile(sfDirectory, sfFileName, firstBlock, lastBlock, (int)fileInfo.Length, access, group);
 			if (dEntryPosition == uint.MaxValue) {
-				m_fs.BusyList.Remove(lastBlock);
+				m_fs.BusyList.Remove(firstBlock);
 				string s = string.Format("Cannot create file {0}", Path.Combine(sfDirectory, sfFileName));
 				BrariFen.CBrariFen.Instance.TraceError(string.Format("CDirectoryTree:Add {0}\n", s));
 				throw new CError(s);
@@ -213,7 +213,7 @@ namespace ElveRo.QuaroLix
 			Exception openError;
 			FileStream fs = File.OpenRead(sPath);
 			FileStream flash = m_fs.OpenWriteStream(out openError);
-			ushort[] blocksArray = m_fs.BusyList.List(lastBlock);
+			ushort[] blocksArray = m_fs.BusyList.List(firstBlock);
 			Exception copyError = null;
 			if (flash != null) {
 				int remainingBytes = (int)fileInfo.Length;
@@ -222,7 +222,7 @@ namespace ElveRo.QuaroLix
 				try {
 					foreach (ushort flashBlockNumber in blocksArray) {
 						if (!FireProgress(sPath, sfFullPath, (int)(fileInfo.Length - remainingBytes), ProgressOp.E_ADD)) {
-							m_fs.BusyList.Remove(lastBlock);
+							m_fs.BusyList.Remove(firstBlock);
 							throw new CUsrAbortException(string.Format("packing {0}", sPath));
 						}
 						int todo = (int)Math.Min(remainingBytes, m_fs.BlockSize);
@@ -517,7 +517,7 @@ namespace ElveRo.QuaroLix
 				// read the header info
 				br = new BinaryReader(fs);
 				byte version = br.ReadByte();
-				uint fileSize = br.ReadUInt32();
+				uint blockSize = br.ReadUInt32();
 				uint count = br.ReadUInt32();
 				string fileName = br.ReadString();
 				string sfPattern = br.ReadString();
@@ -793,11 +793,11 @@ namespace ElveRo.QuaroLix
 
 			// How many blocks will it need
 			ushort numberOfBlocks = (ushort)((dataSize + BlockSize) / BlockSize);
-			ushort firstBlock;
+			ushort lastBlock;
 
 			// Find and allocate the blocks
-			ushort lastBlock = m_fs.BusyList.Insert(numberOfBlocks, out firstBlock);
-			if (lastBlock == ushort.MaxValue) {
+			ushort firstBlock = m_fs.BusyList.Insert(numberOfBlocks, out lastBlock);
+			if (firstBlock == ushort.MaxValue) {
 				string s = string.Format("No space to create file {0}", sfPath);
 				BrariFen.CBrariFen.Instance.TraceError(string.Format("CDirectoryTree:AddFromStream {0}\n", s));
 				throw new CError(s);
@@ -805,9 +805,9 @@ namespace ElveRo.QuaroLix
 
 			string sfDirectory = Path.GetDirectoryName(sfPath);
 			string sfFileName = Path.GetFileName(sfPath);
-			uint dEntryPosition = CreateFile(sfDirectory, sfFileName, lastBlock, firstBlock, (int)dataSize, access, group);
+			uint dEntryPosition = CreateFile(sfDirectory, sfFileName, firstBlock, lastBlock, (int)dataSize, access, group);
 			if (dEntryPosition == uint.MaxValue) {
-				m_fs.BusyList.Remove(lastBlock);
+				m_fs.BusyList.Remove(firstBlock);
 				string s = string.Format("Cannot create file {0}", sfPath);
 				BrariFen.CBrariFen.Instance.TraceError(string.Format("CDirectoryTree:AddFromStream {0}\n", s));
 				throw new CError(s);
@@ -816,7 +816,7 @@ namespace ElveRo.QuaroLix
 			// move the data in FLASH
 			Exception openError;
 			FileStream flash = m_fs.OpenWriteStream(out openError);
-			ushort[] blocksArray = m_fs.BusyList.List(lastBlock);
+			ushort[] blocksArray = m_fs.BusyList.List(firstBlock);
 			Exception copyError = null;
 			if (flash != null) {
 				int remainingBytes = (int)dataSize;
@@ -825,7 +825,7 @@ namespace ElveRo.QuaroLix
 				try {
 					foreach (ushort flashBlockNumber in blocksArray) {
 						if (!FireProgress("Stream", sfPath, (int)(dataSize - remainingBytes), ProgressOp.E_ADD)) {
-							m_fs.BusyList.Remove(lastBlock);
+							m_fs.BusyList.Remove(firstBlock);
 							throw new CUsrAbortException(string.Format("packing {0}", "Stream"));
 						}
 						int todo = (int)Math.Min(remainingBytes, BlockSize);
