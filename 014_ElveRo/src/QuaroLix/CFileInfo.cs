@@ -17,20 +17,20 @@ namespace ElveRo.QuaroLix
     {
         private string m_pathName;
         private CFileAndDirectory m_info;
-        private ProgressEvent m;
+        private ProgressEvent m_onProgress;
 
         internal CFileInfo(string pathName, CDir info)
         {
             m_pathName = pathName;
             m_info = info;
-            m = null;
+            m_onProgress = null;
         }
 
         internal CFileInfo(string pathName, CFile info)
         {
             m_pathName = pathName;
             m_info = info;
-            m = null;
+            m_onProgress = null;
         }
 
 		internal CFileAndDirectory Info { get { return IsFile ? (CFileAndDirectory)(m_info as CFile) : m_info as CDir; } }
@@ -119,14 +119,14 @@ namespace ElveRo.QuaroLix
 				{
 					throw new CUsrAbortException("Abort");
 				}
-				m_info.OnProgress += m;
+				m_info.OnProgress += m_onProgress;
                 try
                 {
                     return (m_info as CFile).Extract(dstFile);
                 }
                 finally
                 {
-                    m_info.OnProgress -= m;
+                    m_info.OnProgress -= m_onProgress;
                 }
             }
             return false;
@@ -141,14 +141,14 @@ namespace ElveRo.QuaroLix
 				{
 					throw new CUsrAbortException("Abort");
 				}
-				m_info.OnProgress += m;
+				m_info.OnProgress += m_onProgress;
                 try
                 {
                     return (m_info as CFile).Extract(fp_writer);
                 }
                 finally
                 {
-                    m_info.OnProgress -= m;
+                    m_info.OnProgress -= m_onProgress;
                 }
             }
             return false;
@@ -169,9 +169,9 @@ namespace ElveRo.QuaroLix
 		public event ProgressEvent OnProgress
 		{
 			[MethodImplAttribute(MethodImplOptions.Synchronized)] 
-			add { this.m += value; }
+			add { this.m_onProgress += value; }
 			[MethodImplAttribute(MethodImplOptions.Synchronized)] 
-			remove { this.m -= value; }
+			remove { this.m_onProgress -= value; }
 		}
 
         /// <summary>
@@ -207,14 +207,14 @@ namespace ElveRo.QuaroLix
 		/// <returns>true to continue process, false to abort</returns>
 		private bool FireProgress(string fromFile, string toFile, int progress, ProgressOp op)
 		{
-			if(m == null)
+			if(m_onProgress == null)
 				return true;
 			
 			ProgressEventArgs e = new ProgressEventArgs(fromFile, toFile, progress, op);
 			CBrariFen.Instance.TraceCallback(string.Format("CFileInfo:FireProgress {0}\n", e.ToString()));
 			try
 			{
-				return m(this, e);
+				return m_onProgress(this, e);
 			}
 			catch (System.Exception)
 			{
