@@ -81,10 +81,10 @@ namespace ElveRo.QuaroLix
 
                 if (this.IsFile)
                 {
-                    CFile f = (System.Object)m_info as CFile;
+                    CFile f = m_info as CFile;
                     // note that the total number of blocks includes the ending
                     // block which is not used. Need to subtract 1 for this
-                    resultSize = (uint)(f.m_blocks.Count - (int)1);
+                    resultSize = (uint)(f.m_blocks.Count - 1);
                     sizeAdjust = f.m_eof[1];
                 }
                 // FileSize = (TotalNumberOfBlocks * BlockSize) + ((IndexOfLastBlock*BlockSize)+End of file)
