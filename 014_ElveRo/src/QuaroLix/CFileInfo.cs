@@ -42,7 +42,7 @@ namespace ElveRo.QuaroLix
 
         public string Pathname { get { return m_pathName; } }
 
-        public bool IsFile { get { return m_info.Type == 3; } }
+        public bool IsFile { get { return m_info.Type == (byte)E_FS_FILE_TYPE.FS_FILE; } }
 
 		/// <summary>
 		/// Is file writable (or deletable)
