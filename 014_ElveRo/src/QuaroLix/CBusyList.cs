@@ -55,7 +55,7 @@ namespace ElveRo.QuaroLix
         {
             get
             {
-                return (ushort)Array.FindAll<ushort>(m_busylistArray, delegate(ushort i) { return i == 0x7fff; }).Length;
+                return (ushort)Array.FindAll<ushort>(m_busylistArray, delegate(ushort i) { return i == FreeEntry; }).Length;
             }
         }
 
@@ -77,7 +77,7 @@ namespace ElveRo.QuaroLix
         public ushort[] List(ushort start)
         {
             var l = new List<ushort>();
-            if (start == 0x7fff || start == 0x3fff)
+            if (start == FreeEntry || start == BusyEntry)
             {
                 CBrariFen.Instance.TraceError(string.Format("CBusyList:List Invalid block number {0:X4}\n", start));
                 return l.ToArray();
@@ -91,7 +91,7 @@ namespace ElveRo.QuaroLix
                 }
                 l.Add(start);
                 start = m_busylistArray[start];
-            } while (start != 0x3fff);
+            } while (start != BusyEntry);
             return l.ToArray();
         }
 
@@ -101,7 +101,7 @@ namespace ElveRo.QuaroLix
         /// <param name="start">start block</param>
         public bool Remove(ushort start)
         {
-            if (start == 0x7fff || start == 0x3fff)
+            if (start == FreeEntry || start == BusyEntry)
             {
                 CBrariFen.Instance.TraceError(string.Format("CBusyList:Remove Invalid block number {0:X4}\n", start));
                 return false;
@@ -119,9 +119,9 @@ namespace ElveRo.QuaroLix
                         return false;
                     }
                     ushort temp = m_busylistArray[next];
-                    m_busylistArray[next] = 0x7fff;
+                    m_busylistArray[next] = FreeEntry;
                     next = temp;
-                } while (next != 0x3fff);
+                } while (next != BusyEntry);
                 return true;
             }
         }
@@ -147,7 +147,7 @@ namespace ElveRo.QuaroLix
             ushort[] listCopy = (ushort[])m_busylistArray.Clone();
             for (; index < m_busylistArray.Length; index++)
             {
-                if (m_busylistArray[index] == 0x7fff)
+                if (m_busylistArray[index] == FreeEntry)
                 {
                     if (first == 0xffff)
                     {
@@ -159,7 +159,7 @@ namespace ElveRo.QuaroLix
                     }
                     if (--count == 0)
                     {
-                        m_busylistArray[index] = 0x3fff;
+                        m_busylistArray[index] = BusyEntry;
                         lastBlock = index;
                         CBrariFen.Instance.TraceTrace(string.Format("CBusyList:Insert {0} from {1} to {2} free={3}\n",
                             realCount, first, lastBlock, FreeSpace));
@@ -186,7 +186,7 @@ namespace ElveRo.QuaroLix
         /// <returns>number of the first of the additional blocks</returns>
         public ushort Expand(ushort start, int count, out ushort lastBlock)
         {
-            if (start == 0x7fff || start == 0x3fff)
+            if (start == FreeEntry || start == BusyEntry)
             {
                 CBrariFen.Instance.TraceError(string.Format("CBusyList:Expand Invalid block number {0:X4}\n", start));
                 lastBlock = 0xffff;
@@ -201,7 +201,7 @@ namespace ElveRo.QuaroLix
                     lastBlock = 0xffff;
                     return 0xffff;
                 }
-                if (m_busylistArray[start] == 0x3fff)
+                if (m_busylistArray[start] == BusyEntry)
                     break;
                 start = m_busylistArray[start];
             }
@@ -266,7 +266,7 @@ namespace ElveRo.QuaroLix
 		/// <returns></returns>
 		public ushort GetNext(ushort number)
         {
-            if (number == 0x7fff || number == 0x3fff)
+            if (number == FreeEntry || number == BusyEntry)
             {
                 CBrariFen.Instance.TraceError(string.Format("CBusyList:GetNext Invalid block number {0:X4}\n", number));
                 return 0xffff;
@@ -291,7 +291,7 @@ namespace ElveRo.QuaroLix
 		/// <returns></returns>
         public bool IsFree(ushort number)
         {
-            return m_busylistArray[number] == 0x7fff;
+            return m_busylistArray[number] == FreeEntry;
         }
 		
 		/// <summary>
@@ -301,7 +301,7 @@ namespace ElveRo.QuaroLix
 		/// <returns></returns>
         public bool IsLast(ushort number)
         {
-            return m_busylistArray[number] == 0x3fff;
+            return m_busylistArray[number] == BusyEntry;
         }
 
 		/// <summary>
@@ -331,7 +331,7 @@ namespace ElveRo.QuaroLix
 		{
 			//set all to free
 			for(int n = 0; n < m_busylistArray.Length; n++)
-				m_busylistArray[n] = 0x7fff;
+				m_busylistArray[n] = FreeEntry;
 		}
     }
 }
