@@ -170,7 +170,7 @@ namespace ElveRo.QuaroLix
             fileEntry.EntryType   = E_ENTRY_TYPE.EMPTY;
             fileEntry.FileAccess  = ( E_FS_ACCESS_TYPE ) 0xFF;
             fileEntry.FileGroup   = E_FS_GROUP_TYPE.PLCG | E_FS_GROUP_TYPE.CONFG | E_FS_GROUP_TYPE.DOWNG | E_FS_GROUP_TYPE.WEBG | E_FS_GROUP_TYPE.USER1G | E_FS_GROUP_TYPE.USER2G | E_FS_GROUP_TYPE.USER3G | E_FS_GROUP_TYPE.USER4G;
-            fileEntry.FileName    = new byte[24];
+            fileEntry.FileName    = new byte[(int)E_MISC.MAX_FILENAME_LEN];
             for( int i = 0; i < fileEntry.FileName.Length; i++ ) fileEntry.FileName[i] = 0xFF;
             fileEntry.FileType    = ( E_FS_FILE_TYPE ) 0xFF;
             fileEntry.FirstDataBlock = 0xFFFF;
@@ -341,7 +341,7 @@ namespace ElveRo.QuaroLix
 
         public void Rename( string name, E_FS_ACCESS_TYPE access, E_FS_GROUP_TYPE group )
         {
-            if( name.Length > 0 ) m_fileEntry.FileName = Utils.StringToAsciiByteArray( name.Substring( name.LastIndexOfAny( new char[] { '\\', '/' } ) + 1 ).ToUpper(), 24 );
+            if( name.Length > 0 ) m_fileEntry.FileName = Utils.StringToAsciiByteArray( name.Substring( name.LastIndexOfAny( new char[] { '\\', '/' } ) + 1 ).ToUpper(), (int)E_MISC.MAX_FILENAME_LEN );
 
             m_fileEntry.FileAccess = access;
             m_fileEntry.FileGroup = group;
@@ -501,7 +501,7 @@ namespace ElveRo.QuaroLix
             else
                 fileEntryTemplate.FileGroup = E_FS_GROUP_TYPE.NO_GROUP;
 
-            fileEntryTemplate.FileName = Utils.StringToAsciiByteArray( name.ToUpper(), 24 );
+            fileEntryTemplate.FileName = Utils.StringToAsciiByteArray( name.ToUpper(), (int)E_MISC.MAX_FILENAME_LEN );
             fileEntryTemplate.EntryPos = Utils.Swap_4( parent );
             fileEntryTemplate.FirstDataBlock = Utils.Swap_2( firstBlock );
             fileEntryTemplate.EntryType = E_ENTRY_TYPE.NONE;

@@ -125,7 +125,7 @@ namespace ElveRo.QuaroLix
 		/// <returns></returns>
 		public static bool IsValidSdPath(string pathName)
 		{
-            if (pathName.Length > 64)
+            if (pathName.Length > (int)E_MISC.MAX_PATH_LEN)
                 return false;
             Regex whiteSpace = new Regex(@"[ \t]+");
             if (whiteSpace.IsMatch(pathName))
@@ -133,7 +133,7 @@ namespace ElveRo.QuaroLix
             var l = CFileInfo.SplitPathname(pathName);
             foreach (string component in l)
             {
-                if (component.Length > 24)
+                if (component.Length > (int)E_MISC.MAX_FILENAME_LEN)
                     return false;
             }
             return true;
@@ -154,16 +154,16 @@ namespace ElveRo.QuaroLix
             int sz = 0;
             foreach (string component in l)
             {
-                if (component.Length > 24)
-                    ps[n] = component.Substring(0, 24);
+                if (component.Length > (int)E_MISC.MAX_FILENAME_LEN)
+                    ps[n] = component.Substring(0, (int)E_MISC.MAX_FILENAME_LEN);
                 else
                     ps[n] = component;
                 sz += ps[n].Length;
                 n++;
             }
             pn = String.Join(Path.DirectorySeparatorChar.ToString(), ps);
-            if (pn.Length > 64)
-                pn = pn.Substring(0, 64);
+            if (pn.Length > (int)E_MISC.MAX_PATH_LEN)
+                pn = pn.Substring(0, (int)E_MISC.MAX_PATH_LEN);
             return pn;
 		}
 
