@@ -68,8 +68,8 @@ namespace ElveRo.PG5.Printing
 		public FormWindowState printPreviewWndState;
 		public FormSettings()
 		{
-			this.printPreviewLocation = new Point(20, 20);
-			this.printPreviewSize = new Size(600, 500);
+			this.printPreviewLocation = new Point(PE_Global.iPrintPreviewX, PE_Global.iPrintPreviewY);
+			this.printPreviewSize = new Size(PE_Global.iPrintPreviewWidth, PE_Global.iPrintPreviewHeight);
 			this.printPreviewWndState = FormWindowState.Normal;
 		}
 	}
