@@ -86,7 +86,7 @@ namespace ElveRo.PG5.MessageWindow
 			if( helpManager == null )
 				return;
 
-			this.helpManager.ShowTopic(this, "TPC_MessageWindow");
+			this.helpManager.ShowTopic(this, MW_Global.sHELPTOPIC);
 
 			hlpevent.Handled = true;
 		}

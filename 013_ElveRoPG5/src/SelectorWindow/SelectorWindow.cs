@@ -280,7 +280,7 @@ namespace ElveRo.PG5.SelectorWindow
 			}
 			else
 			{
-				helpManager.ShowTopic(this, "TPC_SelectorWindow");
+				helpManager.ShowTopic(this, SL_Global.sHELPTOPIC);
 				hlpevent.Handled = true;
 			}
 		}

@@ -203,7 +203,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 		private void propertyGrid_HelpRequested(object sender, System.Windows.Forms.HelpEventArgs hlpevent)
 		{
 			if ( this.helpManager == null ) return;
-			helpManager.ShowTopic(this,"TPC_PropertyWindow");
+			helpManager.ShowTopic(this,XPG_Global.sHELPTOPIC);
 			hlpevent.Handled = true;
 		}
 
