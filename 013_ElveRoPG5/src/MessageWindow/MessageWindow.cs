@@ -52,7 +52,7 @@ namespace ElveRo.PG5.MessageWindow
 		public MessageWindow ()
 		{
 			InitializeComponent ();
-			AddNewMessageList ("Default_view");
+			AddNewMessageList (MW_Global.sDEFAULTVIEW_NAME);
 		}
 
 		
@@ -160,7 +160,7 @@ namespace ElveRo.PG5.MessageWindow
 				{
 					// Switch back to the default view if the current one is being closed
 					if (listview_MsgWnd == lv)
-						SetClientMessageView("Default_view");
+						SetClientMessageView(MW_Global.sDEFAULTVIEW_NAME);
 
 					listViews.Remove(lv);
 					return true;
@@ -257,13 +257,13 @@ namespace ElveRo.PG5.MessageWindow
 
 			lv_New.Tag = sClientName;
 
-			lv_New.Columns.Add ("!", 20, HorizontalAlignment.Left);
-            lv_New.Columns.Add("Code", 80, HorizontalAlignment.Left);
-            lv_New.Columns.Add("Item", 150, HorizontalAlignment.Left);
+			lv_New.Columns.Add (MW_Global.sMSG_IMPORTANCE, MW_Global.iWIDTH_IMPORTANCE, HorizontalAlignment.Left);
+            lv_New.Columns.Add(MW_Global.sMSG_ERRORID, MW_Global.iWIDTH_ERRORID, HorizontalAlignment.Left);
+            lv_New.Columns.Add(MW_Global.sMSG_ITEM, MW_Global.iWIDTH_ITEM, HorizontalAlignment.Left);
 			// The fixed columns take 20+80+150 = 250 pixels, so a control 600 wide starts the
 			// message column at 350; the Layout handler later stretches it.
 			int iMessageWidth = this.Width - 250;
-			lv_New.Columns.Add ("Message", iMessageWidth, HorizontalAlignment.Left);
+			lv_New.Columns.Add (MW_Global.sMSG_MESSAGE, iMessageWidth, HorizontalAlignment.Left);
 		
 			if (listview_MsgWnd != null)
 			{
