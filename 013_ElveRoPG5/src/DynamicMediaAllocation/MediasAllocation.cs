@@ -91,8 +91,8 @@ namespace ElveRo.PG5.DynamicMediaAllocation
                                   String.Format("Warning : media allocation ini string  expressions not valid ('{0}').", sMediaAllocation));
                 return null;
             }
-            newMediasAllocation.timerTimebase.Range.FirstValue = 10;
-            newMediasAllocation.timerTimebase.Range.LastValue = 10000;
+            newMediasAllocation.timerTimebase.Range.FirstValue = MA_Global.iTIMERTIMEBASE_MIN;
+            newMediasAllocation.timerTimebase.Range.LastValue = MA_Global.iTIMERTIMEBASE_MAX;
             newMediasAllocation.texts.ValueNotInRange = 4000;
             newMediasAllocation.dataBlocks.ValueNotInRange = 4000;
             newMediasAllocation.ramTexts.ValueNotInRange = 4000;
