@@ -22,8 +22,8 @@ namespace ElveRo.PG5.LanguageManagement
         {
             dictionaryList = new SortedList();
             IniStructure ini = IniStructure.ReadIni(Application.StartupPath + @"\Basis.saiatext");
-            dictionaryList.Add("Basis", ini);
-            sLanguageName = "en";
+            dictionaryList.Add(LM_Global.sBASISDICTIONARY, ini);
+            sLanguageName = LM_Global.sDEFAULTLANGUAGE;
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace ElveRo.PG5.LanguageManagement
                 dictionaryList.Add(filename, dictionary);
             }
 
-            index = dictionaryList.IndexOfKey("Basis");
+            index = dictionaryList.IndexOfKey(LM_Global.sBASISDICTIONARY);
             if(index >= 0)
             {
                 baseDictionary = (IniStructure)dictionaryList.GetByIndex(index);
@@ -82,7 +82,7 @@ namespace ElveRo.PG5.LanguageManagement
                 dictionaryList.Add(filename, dictionary);
             }
 
-            index = dictionaryList.IndexOfKey("Basis");
+            index = dictionaryList.IndexOfKey(LM_Global.sBASISDICTIONARY);
             if (index >= 0)
             {
                 baseDictionary = (IniStructure)dictionaryList.GetByIndex(index);
@@ -108,7 +108,7 @@ namespace ElveRo.PG5.LanguageManagement
                 return string.Empty;
             }
 
-            return assemblyName + ".saiatext";
+            return assemblyName + LM_Global.sLANGUAGEFILEEXTENSION;
         }
 
         public static string Language
@@ -123,7 +123,7 @@ namespace ElveRo.PG5.LanguageManagement
         /// <param name="filename">language file name</param>
         public void SetControlLanguage(string filename)
         {
-            IniStructure.WriteIni(dictionary, Application.StartupPath + "\\" + filename, "ElveRo Controls  : Language file (do not edit)");
+            IniStructure.WriteIni(dictionary, Application.StartupPath + "\\" + filename, LM_Global.sLANGUAGETEXTHEADER);
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace ElveRo.PG5.LanguageManagement
                 }
 
                 string sFullPath = Application.StartupPath + System.IO.Path.DirectorySeparatorChar + GetLanguageFileName(mainControl);
-                IniStructure.WriteIni(dictionary, sFullPath, "ElveRo Controls  : Language file (do not edit)");
+                IniStructure.WriteIni(dictionary, sFullPath, LM_Global.sLANGUAGETEXTHEADER);
             }
 
         }
@@ -223,7 +223,7 @@ namespace ElveRo.PG5.LanguageManagement
                 //the message has to be obtained from the message table
 				if(sMessage.IndexOf("@B.") == 0)
 				{
-					str = GetLanguageString("Messages", sMessage.Remove(0,3), DictionarySource.Basis);
+					str = GetLanguageString(LM_Global.sCATEGORYMESSAGE, sMessage.Remove(0,3), DictionarySource.Basis);
 					if(str == null)
 					{
 						str = sMessage.Remove(0,3);
@@ -231,7 +231,7 @@ namespace ElveRo.PG5.LanguageManagement
 				}
 				else
 				{
-					str = GetLanguageString("Messages", sMessage.Remove(0,1), DictionarySource.Assembly);
+					str = GetLanguageString(LM_Global.sCATEGORYMESSAGE, sMessage.Remove(0,1), DictionarySource.Assembly);
 					if(str == null)
 					{
 						str = sMessage.Remove(0,1);
@@ -712,7 +712,7 @@ namespace ElveRo.PG5.LanguageManagement
                 ArrayList languageList = new ArrayList();
                 try
                 {
-                    string availableLanguages = baseDictionary.GetValue("Languages", "LanguageList");
+                    string availableLanguages = baseDictionary.GetValue(LM_Global.sCATEGORYLANGUAGE, LM_Global.sKEYLANGUAGESLIST);
                     string[] tempLanguages = availableLanguages.Split(new char[] {','});
 
                     foreach (string sLanguage in tempLanguages)
@@ -729,7 +729,7 @@ namespace ElveRo.PG5.LanguageManagement
                 {
                     if (languageList.Count == 0)
                     {
-					    languageList.Add("en");
+					    languageList.Add(LM_Global.sDEFAULTLANGUAGE);
                     }
                 }
                 return (string[])languageList.ToArray(typeof(string));
@@ -853,7 +853,7 @@ namespace ElveRo.PG5.LanguageManagement
                     item.Text = Localization;
                 }
 
-                Localization = GetLanguageString(sMainControlName, item.ID + "TOOLTIP");
+                Localization = GetLanguageString(sMainControlName, item.ID + LM_Global.sTOOLTIP);
                 if (Localization != null)
                 {
                     item.Tooltip = Localization;
@@ -870,7 +870,7 @@ namespace ElveRo.PG5.LanguageManagement
                 Control dockingControl = enumerator.Current as Control;
                 if(dockingControl != null)
                 {
-                    Localization = GetLanguageString(sMainControlName, dockingControl.Name + "DOCKLABEL");
+                    Localization = GetLanguageString(sMainControlName, dockingControl.Name + LM_Global.sDOCKLABEL);
                     if (Localization != null)
                     {
                         dockingManager.SetDockLabel(dockingControl, Localization);
@@ -893,7 +893,7 @@ namespace ElveRo.PG5.LanguageManagement
 			string key = string.Empty;
 			foreach (MenuItem menuItem in contextMenu.MenuItems)
 			{
-				key = sMainControlName + "_CM_" + menuItem.Index.ToString();
+				key = sMainControlName + LM_Global.sCONTEXTMENU + menuItem.Index.ToString();
 				key = GetLanguageString(sMainControlName, key);
 				if (key != null)
 				{
@@ -1010,7 +1010,7 @@ namespace ElveRo.PG5.LanguageManagement
 				}
 				if(!string.IsNullOrEmpty(item.Tooltip))
 				{
-					SetLanguageString(sMainControlName,item.ID + "TOOLTIP", item.Tooltip);
+					SetLanguageString(sMainControlName,item.ID + LM_Global.sTOOLTIP, item.Tooltip);
 				}
 			}
 		}
@@ -1023,7 +1023,7 @@ namespace ElveRo.PG5.LanguageManagement
 				Control dockingControl = enumerator.Current as Control;
 				if(dockingControl != null)
 				{
-					SetLanguageString(sMainControlName, dockingControl.Name + "DOCKLABEL", dockingManager.GetDockLabel(dockingControl));
+					SetLanguageString(sMainControlName, dockingControl.Name + LM_Global.sDOCKLABEL, dockingManager.GetDockLabel(dockingControl));
 					if(dockingControl.GetType().GetMethod("SetLanguage") != null) 
 					{
 						dockingControl.GetType().GetMethod("SetLanguage").Invoke(dockingControl, null);
@@ -1041,7 +1041,7 @@ namespace ElveRo.PG5.LanguageManagement
 		{
             foreach (MenuItem menuItem in contextMenu.MenuItems)
 			{
-				SetLanguageString(sMainControlName, sMainControlName + "_CM_" + menuItem.Index.ToString(),menuItem.Text);
+				SetLanguageString(sMainControlName, sMainControlName + LM_Global.sCONTEXTMENU + menuItem.Index.ToString(),menuItem.Text);
 			}
 		}
 
