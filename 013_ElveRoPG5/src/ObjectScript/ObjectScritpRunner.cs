@@ -26,7 +26,7 @@ namespace ElveRo.PG5.ObjectScript
 			this.assembly = assembly;
 			try
 			{
-				scriptType = assembly.GetType("Script.ObjectScript");  
+				scriptType = assembly.GetType(OS_Global.sTYPE_SCRIPT);  
 			}
 			catch(Exception e)
 			{
@@ -41,7 +41,7 @@ namespace ElveRo.PG5.ObjectScript
 			{
 				try
 				{
-					object oResult=scriptType.InvokeMember("IsObjectAllowedInSlot", BindingFlags.Static|BindingFlags.Public|BindingFlags.InvokeMethod,null,null,arguments);
+					object oResult=scriptType.InvokeMember(OS_Global.sMETHOD_INSERTION, BindingFlags.Static|BindingFlags.Public|BindingFlags.InvokeMethod,null,null,arguments);
 					if(oResult!=null)
 						return (bool)oResult;
 				}
@@ -61,7 +61,7 @@ namespace ElveRo.PG5.ObjectScript
 			{
 				try
 				{
-					object oResult=scriptType.InvokeMember("ObjectValidation", BindingFlags.Static|BindingFlags.Public|BindingFlags.InvokeMethod,null,null,arguments);
+					object oResult=scriptType.InvokeMember(OS_Global.sMETHOD_VALIDATION, BindingFlags.Static|BindingFlags.Public|BindingFlags.InvokeMethod,null,null,arguments);
 					if(oResult!=null && oResult is MessageList)
 						return (MessageList)oResult;
 					else
@@ -95,7 +95,7 @@ namespace ElveRo.PG5.ObjectScript
 			{
 				try
 				{
-					object oResult=scriptType.InvokeMember("XMLToIniConversion", BindingFlags.Static|BindingFlags.Public|BindingFlags.InvokeMethod,null,null,arguments);
+					object oResult=scriptType.InvokeMember(OS_Global.sMETHOD_XMLTOINICONVERSION, BindingFlags.Static|BindingFlags.Public|BindingFlags.InvokeMethod,null,null,arguments);
 					if(oResult!=null && oResult is bool)
 						return (bool)oResult;
 					else
@@ -123,7 +123,7 @@ namespace ElveRo.PG5.ObjectScript
 			{
 				try
 				{
-					object oResult=scriptType.InvokeMember("IniToXMLConversion", BindingFlags.Static|BindingFlags.Public|BindingFlags.InvokeMethod,null,null,arguments);
+					object oResult=scriptType.InvokeMember(OS_Global.sMETHOD_INITOXMLCONVERSION, BindingFlags.Static|BindingFlags.Public|BindingFlags.InvokeMethod,null,null,arguments);
 					if(oResult!=null && oResult is bool)
 						return (bool)oResult;
 					else
