@@ -21,7 +21,7 @@ namespace ElveRo.PG5.PropertyHandling
 		public PropertyDefUintPair()
 			: base()
 		{
-			uiMinValue =  (uint)0;
+			uiMinValue =  0;
 			uiMaxValue =  uint.MaxValue;
 		}
 		#endregion

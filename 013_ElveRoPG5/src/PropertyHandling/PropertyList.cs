@@ -73,7 +73,7 @@ namespace ElveRo.PG5.PropertyHandling
 				{
 					property = null;
 					// Get type: Can be null
-					XmlAttribute attrib = (XmlAttribute) xChild.Attributes["type"];
+					XmlAttribute attrib = xChild.Attributes["type"];
 					if ( attrib != null )
 					{
 						sType = xChild.Attributes["type"].InnerText;

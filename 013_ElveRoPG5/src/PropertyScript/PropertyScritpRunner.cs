@@ -41,7 +41,7 @@ namespace ElveRo.PG5.PropertyScript {
 				// Assembly.GetType returns null when the type is absent, so a missing script
 				// leaves scriptType null without reaching the catch; a null assembly throws and is
 				// caught there.
-				scriptType = (Type) assembly.GetType(PS_Global.sTYPE_SCRIPT);
+				scriptType = assembly.GetType(PS_Global.sTYPE_SCRIPT);
 			} catch (Exception e) {
 				System.Diagnostics.Trace.WriteLineIf(PS_Global.PS_Switch.TraceError, 
 					String.Format("Error: '{0}' getting the type of the assembly failed ({1}).", sName, e.Message));
@@ -63,7 +63,7 @@ namespace ElveRo.PG5.PropertyScript {
 				try {
 					// The static method is found by name, so its parameters must accept the
 					// elements of arguments in order; a mismatch throws and is reported as false.
-					result = (object) scriptType.InvokeMember(PS_Global.sMETHOD_NOTIFICATION,
+					result = scriptType.InvokeMember(PS_Global.sMETHOD_NOTIFICATION,
 						   System.Reflection.BindingFlags.InvokeMethod |
 						   System.Reflection.BindingFlags.Public |
 						   System.Reflection.BindingFlags.Static, null, null, arguments);
@@ -105,7 +105,7 @@ namespace ElveRo.PG5.PropertyScript {
 				object returnResult = null;
 
 				try {
-					returnResult = (object) scriptType.InvokeMember(PS_Global.sMETHOD_VALIDATION,
+					returnResult = scriptType.InvokeMember(PS_Global.sMETHOD_VALIDATION,
 						   System.Reflection.BindingFlags.InvokeMethod |
 						   System.Reflection.BindingFlags.Public |
 						   System.Reflection.BindingFlags.Static, null, null, arguments);

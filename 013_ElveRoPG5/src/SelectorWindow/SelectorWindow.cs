@@ -153,14 +153,14 @@ namespace ElveRo.PG5.SelectorWindow
         {
             TreeNode tn = treeView1.Nodes.Add(objectData.Name, objectData.Desc);
             int idx = treeView1.Nodes.IndexOfKey(objectData.Name);
-            tn.Tag = (object)objectData;
+            tn.Tag = objectData;
             return tn;
         }
 
 		public void AddObject(TreeNode categoryNode, LanverexObjectData objectData)
 		{
 			TreeNode tn = categoryNode.Nodes.Add(objectData.Name, objectData.Desc);
-			tn.Tag = (object)objectData;
+			tn.Tag = objectData;
 		}
 
         public void Clear()

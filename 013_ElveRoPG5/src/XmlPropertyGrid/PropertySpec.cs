@@ -197,7 +197,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
         public override void RegisterProperty()
         {
             sDotNetType = typeof(string).AssemblyQualifiedName;
-            defaultValue = (string)sDefaultValue;
+            defaultValue = sDefaultValue;
             if (bValueDefined == false)
             {
                 sValue = sDefaultValue; // Assignment of default value
