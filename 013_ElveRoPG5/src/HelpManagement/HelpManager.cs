@@ -89,7 +89,7 @@ namespace ElveRo.PG5.HelpManagement
       if ( IsFileDefined() == false || IsHostHelpFormDefined() == false )
         return;
 
-      Help.ShowHelp( bHelpWindowOnTop ? parent : helpHostForm, sHelpFile, HelpNavigator.Topic, sTopic + ".htm" + sBOOKMARKSTART + sBookmark );
+      Help.ShowHelp( bHelpWindowOnTop ? parent : helpHostForm, sHelpFile, HelpNavigator.Topic, sTopic + sTOPICEXTENSION + sBOOKMARKSTART + sBookmark );
     } // ShowBookmarkInTopic
 
     public void ShowContents()
