@@ -52,13 +52,13 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
         {
             Boolean bErrorMessage;
 
-            String sPasswordEnabled = iniConfig.GetValue("Pcd", "Password");
+            String sPassword = iniConfig.GetValue("Pcd", "Password");
             String sPasswordTimeout = iniConfig.GetValue("Pcd", "PasswordTimeout");
 
-            if (!string.IsNullOrEmpty(sPasswordEnabled) && (sPasswordEnabled != "00000000")) //When password is Enabled it is always 8 chars
+            if (!string.IsNullOrEmpty(sPassword) && (sPassword != "00000000")) //When password is Enabled it is always 8 chars
             {               
                 bErrorMessage = DevTool.SetBoolProperty("this", "this", "password", "passwordenabled", true);
-                bErrorMessage &= DevTool.SetStringProperty("this", "this", "password", "password", sPasswordEnabled);
+                bErrorMessage &= DevTool.SetStringProperty("this", "this", "password", "password", sPassword);
                 bErrorMessage &= DevTool.SetStringProperty("this", "this", "password", "passwordtimeout", sPasswordTimeout);
             }
             else

@@ -19,16 +19,16 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
         public static bool SetPCDPassword()
         {
             string sPassword = "00000000";
-            string sPasswordEnabled = "1";
+            string sPasswordTimeout = "1";
 
             if (DevTool.GetStringProperty("this", "this", "password", "passwordenabled") == "1")
             {
                 sPassword = DevTool.GetStringProperty("this", "this", "password", "password");
-                sPasswordEnabled = DevTool.GetStringProperty("this", "this", "password", "passwordtimeout");
+                sPasswordTimeout = DevTool.GetStringProperty("this", "this", "password", "passwordtimeout");
             }
 
             bool bOk = iniConfig.ModifyValue("Pcd", "Password", sPassword, true);
-            bOk &= iniConfig.ModifyValue("Pcd", "PasswordTimeout", sPasswordEnabled, true);
+            bOk &= iniConfig.ModifyValue("Pcd", "PasswordTimeout", sPasswordTimeout, true);
 
             return bOk;
         }
