@@ -55,7 +55,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
             String sPassword = iniConfig.GetValue("Pcd", "Password");
             String sPasswordTimeout = iniConfig.GetValue("Pcd", "PasswordTimeout");
 
-            if (!string.IsNullOrEmpty(sPassword) && (sPassword != "00000000")) //When password is Enabled it is always 8 chars
+            if (!string.IsNullOrEmpty(sPassword) && (sPassword != DCC_Global.sPASSWORD_EMPTY)) //When password is Enabled it is always 8 chars
             {               
                 bErrorMessage = DevTool.SetBoolProperty("this", "this", "password", "passwordenabled", true);
                 bErrorMessage &= DevTool.SetStringProperty("this", "this", "password", "password", sPassword);

@@ -18,7 +18,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
         /// <returns>True if it goes well.</returns>
         public static bool SetPCDPassword()
         {
-            string sPassword = "00000000";
+            string sPassword = DCC_Global.sPASSWORD_EMPTY;
             string sPasswordTimeout = "1";
 
             if (DevTool.GetStringProperty("this", "this", "password", "passwordenabled") == "1")
@@ -101,7 +101,7 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
         {
             string sMinFirmwareVersion = DevTool.GetStringProperty("this", "this", "firmware", "firmwareversion");
 
-            if (sMinFirmwareVersion == "0.0.0.1")
+            if (sMinFirmwareVersion == DCC_Global.sFIRMWAREVERSION_NOT_DEFINED)
             {
                 sMinFirmwareVersion = string.Empty;
             }
