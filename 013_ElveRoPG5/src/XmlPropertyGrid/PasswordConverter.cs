@@ -14,7 +14,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 			string valueTemp=valueList as string;
 
 			//if value is not modified, return it unchanged
-			if(valueTemp=="*****")
+			if(valueTemp==XPG_Global.sPASSWORD_DEFINED)
 				return valueList;
  
 			// check if letters are lower case or invalid character
@@ -22,7 +22,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 				throw new Exception("Password not valid. Only characters 'A' to 'Z' and '0' to '9' are valid.");
 			// check if string length is not too long
 			int val=((string)valueList).Length;
-			if(val>25)
+			if(val>XPG_Global.iPASSWORD_MAXLENGTH)
 				throw new Exception("Password too long.");
 			// check string length is not empty
 			if(val==0)

@@ -56,8 +56,8 @@ namespace ElveRo.PG5.XmlPropertyGrid
 		///<summary>Constructor</summary>
 		public FileDialogParameters()
 		{
-			sWindowTitle = "Open file";
-			sFilter = "All files (*.*)|*.*";
+			sWindowTitle = XPG_Global.sOPENFILE_TITLE;
+			sFilter = XPG_Global.sOPENFILE_FILTER;
 			// Defaults: a generic title, a filter that lists all files, and the existence check
 			// on.
 			bCheckFileExists = true;

@@ -29,8 +29,8 @@ namespace ElveRo.PG5.XmlPropertyGrid {
             // are empty, both take the built-in font string.
             if (string.IsNullOrEmpty(this.sDefaultValue)) {
                 if (string.IsNullOrEmpty(this.sValue)) {
-                    this.sValue = "Microsoft Sans Serif,9.75";
-                    this.sDefaultValue = "Microsoft Sans Serif,9.75";
+                    this.sValue = XPG_Global.sFONT_DEFAULT;
+                    this.sDefaultValue = XPG_Global.sFONT_DEFAULT;
                 }
                 else {
                     this.sDefaultValue = this.sValue;

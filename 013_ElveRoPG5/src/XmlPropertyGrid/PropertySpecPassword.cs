@@ -20,10 +20,10 @@ namespace ElveRo.PG5.XmlPropertyGrid
 		{
 			sDotNetType=typeof(string).AssemblyQualifiedName;
 			SetDefaultValue(string.Empty);
-			if(GetValue()=="00000000" || string.IsNullOrEmpty(GetValue()))
+			if(GetValue()==XPG_Global.sPASSWORD_DEFAULT || string.IsNullOrEmpty(GetValue()))
 				SetValue(string.Empty);
 			else
-				SetValue("*****");
+				SetValue(XPG_Global.sPASSWORD_DEFINED);
 			
 			// handles the display format
 			ConverterTypeName=typeof(PasswordConverter).AssemblyQualifiedName;

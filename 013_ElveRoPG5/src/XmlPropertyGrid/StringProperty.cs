@@ -194,8 +194,8 @@ namespace ElveRo.PG5.XmlPropertyGrid {
 		/// Sets the minlenth and maxlength default parameter.
 		/// </summary>
 		public StringLength() {
-			this.sMinLength = 0.ToString();
-			this.sMaxLength = 80.ToString();
+			this.sMinLength = XPG_Global.iSTRINGMINLENGTH.ToString();
+			this.sMaxLength = XPG_Global.iSTRINGMAXLENGTH.ToString();
 		}
 		#endregion
 
@@ -241,7 +241,7 @@ namespace ElveRo.PG5.XmlPropertyGrid {
 		}
 
 		public int GetMaxLength() {
-			int i = 80;
+			int i = XPG_Global.iSTRINGMAXLENGTH;
 			try {
 				i = Int32.Parse(this.sMaxLength);
 			}

@@ -1489,7 +1489,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
                     }
                     else if (property is PropertySpecPassword)
                     {
-                        if (Value.ToString() != "*****")
+                        if (Value.ToString() != XPG_Global.sPASSWORD_DEFINED)
                         {
                             nodeValue.InnerXml = LanverexLib.PasswordToUInt32(Value.ToString()).ToString("X8");
                         }

@@ -503,8 +503,8 @@ namespace ElveRo.PG5.XmlPropertyGrid
             // search for editor file and editor type used
             if (String.IsNullOrEmpty(sAssemblyNameofEditor) || String.IsNullOrEmpty(sEditorType))
             {
-                localFileName = LanverexLib.GetLanverexPG5ApplicationDirectory() + "\\SPropEditors52.dll";
-                localType = "ElveRo.PG5.PropertyEditor.PropertyEditor";
+                localFileName = LanverexLib.GetLanverexPG5ApplicationDirectory() + "\\" + XPG_Global.sPROPEDITOR_ASSEMBLYNAME;
+                localType = XPG_Global.sPROPEDITOR_TYPENAME;
             }
             else
             {
@@ -655,8 +655,8 @@ namespace ElveRo.PG5.XmlPropertyGrid
             // search for editor file and editor type used
             if (String.IsNullOrEmpty(sAssemblyNameofEditor) || String.IsNullOrEmpty(sEditorType))
             {
-                localFileName = LanverexLib.GetLanverexPG5ApplicationDirectory() + "\\SPropEditors52.dll";
-                localType = "ElveRo.PG5.PropertyEditor.PropertyEditor";
+                localFileName = LanverexLib.GetLanverexPG5ApplicationDirectory() + "\\" + XPG_Global.sPROPEDITOR_ASSEMBLYNAME;
+                localType = XPG_Global.sPROPEDITOR_TYPENAME;
             }
             else
             {
