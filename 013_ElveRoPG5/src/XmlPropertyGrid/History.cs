@@ -11,7 +11,7 @@ namespace ElveRo.PG5.XmlPropertyGrid
 		private ArrayList redoStack;
 		private int iStackCapacity;
 
-		public History() : this(10)
+		public History() : this(XPG_Global.iHISTORY_DEFAULTCAPACITY)
 		{}
 
 		public History(int iStackCapacity)
