@@ -120,43 +120,43 @@ namespace ElveRo.PG5.SasmAccess
 		/// </summary>
 		private void UpdateUsedMedias(SasmDllAccess.PCDAUTOSEG autoSeg)
 		{
-			for ( int i = 0; i < 22 ; ++i )
+			for ( int i = 0; i < SasmDllAccess.iAUTOSEGRECORDSNUMBER ; ++i )
 			{
 				switch ( autoSeg.pdcAutoSeg[i].Type )
 				{
-					case 18:      // Timer
+					case SasmDllAccess.PCD_TTYPE:      // Timer
 						iUsedTimers = autoSeg.pdcAutoSeg[i].Used;
 						break;
 
-					case 19:      // Counter
+					case SasmDllAccess.PCD_CTYPE:      // Counter
 						iUsedCounters = autoSeg.pdcAutoSeg[i].Used;
 						break;
 
-					case 5:       // Register
+					case SasmDllAccess.PCD_RTYPE:       // Register
 						iUsedRegisters = autoSeg.pdcAutoSeg[i].Used;
 						break;
 
-					case 14:      // Text
+					case SasmDllAccess.PCD_TEXTTYPE:      // Text
 						iUsedTexts = autoSeg.pdcAutoSeg[i].Used;
 						break;
 
-					case 17:      // DB
+					case SasmDllAccess.PCD_DBTYPE:      // DB
 						iUsedDBs = autoSeg.pdcAutoSeg[i].Used;
 						break;
 
-					case 0:       // Flag
+					case SasmDllAccess.PCD_VOLFTYPE:       // Flag
 						iUsedVolatileFlags = autoSeg.pdcAutoSeg[i].Used;
 						break;
 
-					case 1:       // RAM text
+					case SasmDllAccess.PCD_XMEMTEXTTYPE:       // RAM text
 						iUsedRAMTexts = autoSeg.pdcAutoSeg[i].Used;
 						break;
 
-					case 2:       // RAM DB
+					case SasmDllAccess.PCD_XMEMDBTYPE:       // RAM DB
 						iUsedRAMDBs = autoSeg.pdcAutoSeg[i].Used;
 						break;
 
-					case 3:       // Allocation flag
+					case SasmDllAccess.PCD_FTYPE:       // Allocation flag
 						iUsedFlags = autoSeg.pdcAutoSeg[i].Used;
 						break;
 
@@ -171,19 +171,19 @@ namespace ElveRo.PG5.SasmAccess
 		{
 			switch ( iErrorCode )
 			{
-				case -1	   :   return "Can't open PCD file";
-				case -2	   :   return "Invalid PCD file";
-				case -3	   :   return "File read error (disk I/O error)";
-				case -4	   :   return "No symbol data in .PCD file";
-				case -5	   :   return "Symbol not found or end of symbols";
-				case -6	   :   return "Bad checksum on Symbol Table Header";
-				case -7	   :   return "Bad checksum on Module List Record";
-				case -8	   :   return "Bad checksum on Auto Allocation Segment";
-				case -9	   :   return "Bad checksum on public/local symbol segment";
-				case -10   :   return "Out of memory, memory alloc failed";
-				case -11   :   return "Bad hPcdFile handle or invalid parameter";
-				case -12   :   return "Old PCD file version";
-				case -13   :   return "Bad checksum on OBJ file external segment";
+				case SasmDllAccess.iPCDSYM_CANTOPEN	   :   return "Can't open PCD file";
+				case SasmDllAccess.iPCDSYM_BADFILE	   :   return "Invalid PCD file";
+				case SasmDllAccess.iPCDSYM_RDERROR	   :   return "File read error (disk I/O error)";
+				case SasmDllAccess.iPCDSYM_NOSYMBOLS	   :   return "No symbol data in .PCD file";
+				case SasmDllAccess.iPCDSYM_NOTFOUND	   :   return "Symbol not found or end of symbols";
+				case SasmDllAccess.iPCDSYM_BADSTHCS	   :   return "Bad checksum on Symbol Table Header";
+				case SasmDllAccess.iPCDSYM_BADMLRCS	   :   return "Bad checksum on Module List Record";
+				case SasmDllAccess.iPCDSYM_BADAASCS	   :   return "Bad checksum on Auto Allocation Segment";
+				case SasmDllAccess.iPCDSYM_BADSYMCS	   :   return "Bad checksum on public/local symbol segment";
+				case SasmDllAccess.iPCDSYM_OUTOFMEM   :   return "Out of memory, memory alloc failed";
+				case SasmDllAccess.iPCDSYM_BADPARAM   :   return "Bad hPcdFile handle or invalid parameter";
+				case SasmDllAccess.iPCDSYM_BADPCDVERS   :   return "Old PCD file version";
+				case SasmDllAccess.iPCDSYM_BADEXTCS   :   return "Bad checksum on OBJ file external segment";
 				default :   return "Error number not defined";
 			}
 		}
