@@ -650,10 +650,10 @@ public class TreeListView : ListView
 
 				// If the cell is the second cell then indent it from the left
 
-				int inde = 0;
+				int indent = 0;
 				if (e.ColumnIndex == 1) 
 				{
-					inde = offsetA + offsetB * node.NestingLevel + offsetC;
+					indent = offsetA + offsetB * node.NestingLevel + offsetC;
 				}
 
 				// If the cell has an image, draw that
@@ -662,8 +662,8 @@ public class TreeListView : ListView
 					CellImageList != null && 
 					cell.ImageIndex < CellImageList.Images.Count) 
 				{
-					inde += 5;
-					CellImageList.Draw(e.Graphics,e.SubItem.Bounds.X+inde,e.SubItem.Bounds.Y,cell.ImageIndex);
+					indent += 5;
+					CellImageList.Draw(e.Graphics,e.SubItem.Bounds.X+indent,e.SubItem.Bounds.Y,cell.ImageIndex);
 				}
 				else 
 				{
@@ -691,8 +691,8 @@ public class TreeListView : ListView
 							e.SubItem.Bounds.Width - 3,
 							e.SubItem.Bounds.Height - 2);
 					}
-					textRect.X += inde;
-					textRect.Width -= inde;
+					textRect.X += indent;
+					textRect.Width -= indent;
 
 					// Draw the checkbox or button if required
 
@@ -945,17 +945,17 @@ public class TreeListView : ListView
 			Rectangle editRect;
 			ListViewItem item = node.Item;
 			ListViewItem.ListViewSubItem subItem = null;
-			int indenc = 0;
-			if (cellIndex == 1) indenc = offsetA + offsetB * node.NestingLevel + offsetC + 2;
+			int indent = 0;
+			if (cellIndex == 1) indent = offsetA + offsetB * node.NestingLevel + offsetC + 2;
 			if (cellIndex >= node.Cells.Count)
 			{
 				int i = node.Cells.Count - 1;
 				subItem = item.SubItems[i];
 				Rectangle subitemBounds = subItem.Bounds;
 				editRect = new Rectangle(
-					subitemBounds.X + indenc,
+					subitemBounds.X + indent,
 					subItem.Bounds.Y - 1,
-					item.Bounds.Width - subItem.Bounds.X - indenc + 1,
+					item.Bounds.Width - subItem.Bounds.X - indent + 1,
 					subItem.Bounds.Height);
 				return editRect;
 			}
@@ -970,9 +970,9 @@ public class TreeListView : ListView
 			}
 			Rectangle subitemBounds3 = subItem.Bounds;
 			editRect = new Rectangle(
-				subitemBounds3.X + indenc,
+				subitemBounds3.X + indent,
 				subItem.Bounds.Y - 1,
-				width - indenc + 1,
+				width - indent + 1,
 				subItem.Bounds.Height);
 			if (cell.ButtBox != null)
 			{
