@@ -372,12 +372,12 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
         {
             //PCD2M5xx0 combines the two pcd2m570 comms modules into one command module #7500 with slots comm2/3
             String sCommsModule3 = iniConfig.GetValue("Pcd", "CommsModule3");
-            if (sCommsModule3 == 5.ToString())
+            if (sCommsModule3 == DCC_Global.iPCDMODULE_PCD7F75X.ToString())
             {
                 objectManager.SetObjectInSlotNode(DevTool.GetSlotObject("onboardcomms", "socketC"), "pcd7.commsmodule.pcd7f7500");
                 return true;
             }
-            if (sCommsModule3 == 13.ToString())
+            if (sCommsModule3 == DCC_Global.iPCDMODULE_PCD7F74.ToString())
             {
                 objectManager.SetObjectInSlotNode(DevTool.GetSlotObject("onboardcomms", "socketC"), "pcd7.commsmodule.pcd7f7400");
                 return true;

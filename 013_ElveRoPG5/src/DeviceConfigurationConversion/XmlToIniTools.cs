@@ -79,13 +79,13 @@ namespace ElveRo.PG5.DeviceConfigurationConversion
             {
                 case "pcd2.commsmodule.pcd2f520":
                 case "pcd2.commsmodule.pcd2f522":
-                    return (4).ToString();
+                    return DCC_Global.iPCDMODULE_PCD2F5XX.ToString();
                 case "pcd7.commsmodule.pcd7f650":
-                    return (7).ToString();
+                    return DCC_Global.iPCDMODULE_PCD7F65X.ToString();
                 case "pcd7.commsmodule.pcd7f750":
-                    return (5).ToString();
+                    return DCC_Global.iPCDMODULE_PCD7F75X.ToString();
                 default:
-                    return (1).ToString();
+                    return DCC_Global.iPCDMODULE_NONE.ToString();
             }
         }
 
