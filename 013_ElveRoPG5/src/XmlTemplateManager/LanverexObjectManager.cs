@@ -141,26 +141,26 @@ namespace ElveRo.PG5.XmlTemplateManager
                 if (parentNode == null)
                     parentNode = root;
 
-                Node index = null;
+                Node node = null;
 
                 if (parentNode.Nodes == null)
                     parentNode.Nodes = new ArrayList();
                 else
                 {
-                    index = FindNode(parentNode, key);
+                    node = FindNode(parentNode, key);
 
-                    if (index != null)
+                    if (node != null)
                     {
                         // warning ! node already exists, no node is inserted
 
-                        return index;
+                        return node;
                     }
                 }
 
-                index = new Node(key, data);
-                parentNode.Nodes.Add(index);
+                node = new Node(key, data);
+                parentNode.Nodes.Add(node);
 
-                return index;
+                return node;
             }
 
             public Node FindNode(Node parentNode, string key)
@@ -2594,9 +2594,9 @@ namespace ElveRo.PG5.XmlTemplateManager
 
                     // update element '/Object_Prop'/Category/Item/Value
 
-                    XmlElement fhp_node = newDataNode.OwnerDocument.CreateElement("Value");
-                    fhp_node.InnerText = sValue;
-                    itemMetaNode.AppendChild(fhp_node);
+                    XmlElement valueNode = newDataNode.OwnerDocument.CreateElement("Value");
+                    valueNode.InnerText = sValue;
+                    itemMetaNode.AppendChild(valueNode);
                 }
             }
 
