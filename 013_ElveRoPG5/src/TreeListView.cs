@@ -346,8 +346,7 @@ public class TreeListView : ListView
 			if (index >= node.OwnerView.Items.Count) return null;
 			ListViewItem sibItem = node.OwnerView.Items[index];
 			if (sibItem == null) return null;
-			Node sib = sibItem.Tag as Node;
-			return sib;
+			return sibItem.Tag as Node;
 		}
 
 		// ====================================================================== error handling

@@ -999,8 +999,7 @@ namespace ElveRo.PG5.XmlTemplateManager
         public XmlNode GetTemplateNodeFirmwareVersion(string objectName)
         {
             string sfindxpath = String.Format("PropertyList/Category[@name='firmware']");
-            var xvalue = GetTemplateNode(objectName, sfindxpath);
-            return xvalue;
+            return GetTemplateNode(objectName, sfindxpath);
         }
 
         #endregion

@@ -95,9 +95,7 @@ namespace ElveRo.QuaroLix
 		/// <returns>Indicate if all is OK</returns>
 		public virtual bool Remove()
 		{
-			bool bOK = false;
-			bOK = m_fs.EntryDefsTable.Remove(m_position, true);
-			return bOK;
+			return m_fs.EntryDefsTable.Remove(m_position, true);
 		}
 
 		/// <summary>
