@@ -12,7 +12,7 @@ namespace ElveRo.PG5.DBBuilder
     private bool bGeneratesStartEndStatement;
     private uint iNr;
     private string sComment;
-    private int sSlotNumber;
+    private int iSlotNumber;
 
 
     public uint DbNumber
@@ -84,11 +84,11 @@ namespace ElveRo.PG5.DBBuilder
     {
       get 
       { 
-        return sSlotNumber; 
+        return iSlotNumber; 
       }
       set 
       {
-        sSlotNumber = value;
+        iSlotNumber = value;
       }
     } // SlotNumber
 
