@@ -362,7 +362,7 @@ namespace ElveRo.PG5.Printing
 			bool bMorePages = false;
 
 			// --- Draw the header...
-			float fHeaderYPos;
+			float fBodyYPos;
 			// The header height is needed first, because the body area starts below it.
 			float fHeaderHeight = Header.CalculateHeight(this, e.Graphics, e.MarginBounds);
 
@@ -388,11 +388,11 @@ namespace ElveRo.PG5.Printing
 
 			// The body fills what remains. With margin top 100, height 900, header 40 and footer
 			// 30, the body starts at 140 and is 830 high.
-			fHeaderYPos = boundsOfBody.Top;
+			fBodyYPos = boundsOfBody.Top;
 			
 			if (Body != null)
 			{
-				Body.Draw(this, fHeaderYPos, e.Graphics, boundsOfBody);
+				Body.Draw(this, fBodyYPos, e.Graphics, boundsOfBody);
 				// The body alone decides whether printing continues.
 				bMorePages = Body.MorePages;
 			}
