@@ -93,7 +93,7 @@ namespace ElveRo.PG5
 				return true;
 			}
 
-			m_dockPos = (DESKTOPDOCKPOS)(int)SendMessage(m_hWndManager,m_desktopDockingMsg,(IntPtr)1,(IntPtr)m_hWndClient);	
+			m_dockPos = (DESKTOPDOCKPOS)(int)SendMessage(m_hWndManager,m_desktopDockingMsg,(IntPtr)(int)DESKTOPDOCKMSG.SUBSCRIBE,m_hWndClient);	
 			if ((int)m_dockPos == 0) 
 			{
 				m_dockPos = DESKTOPDOCKPOS.NONE;
@@ -115,7 +115,7 @@ namespace ElveRo.PG5
 
 			if (IsWindow(m_hWndManager) && m_desktopDockingMsg != 0)  
 			{
-				SendMessage(m_hWndManager,m_desktopDockingMsg,(IntPtr)2,(IntPtr)m_hWndClient);	
+				SendMessage(m_hWndManager,m_desktopDockingMsg,(IntPtr)(int)DESKTOPDOCKMSG.UNSUBSCRIBE,m_hWndClient);	
 			}
 			m_dockPos = DESKTOPDOCKPOS.NONE;
 			m_hWndClient = IntPtr.Zero;
@@ -245,7 +245,7 @@ namespace ElveRo.PG5
 					return;
 				}
 
-				SendMessage(m_hWndManager,m_desktopDockingMsg,(IntPtr)3,(IntPtr)m_hWndClient);	
+				SendMessage(m_hWndManager,m_desktopDockingMsg,(IntPtr)(int)DESKTOPDOCKMSG.WINDOWPOSCHANGED,m_hWndClient);	
 
 				resizeClientToManager();
 			}
