@@ -53,14 +53,14 @@ namespace ElveRo.PG5.UpDownloadManagement
 			FileInfo dw5FileInfo = new FileInfo(sDownload83Path);
 			if (!dw5FileInfo.Exists)
 			{
-				return -1;
+				return UDL_Global.iSLOAD5_EXEFILENOTFOUND;
 			}
 
 			// Check that the device file exists
 			FileInfo deviceFileInfo = new FileInfo(sDeviceFilePath);
 			if (!deviceFileInfo.Exists)
 			{
-				return -2;
+				return UDL_Global.iSLOAD5_DEVICEFILENOTFOUND;
 			}
 
 			// Create the download command process
@@ -118,7 +118,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 				firmwareVersionString = string.Empty;
 			}
 
-			int iMaxSeconde = 30000;
+			int iMaxSeconde = UDL_Global.iSLOAD5_DELAYEXIT;
 			if (bDownloadSCFG)
 			{
 				if (string.IsNullOrEmpty(firmwareVersionString))
@@ -126,7 +126,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 					// Delete the previous servais configuration
 					downloadArguments.Append(" /DELSCFG=\"*.*\"");
 				}
-				iMaxSeconde = iMaxSeconde + 30000;
+				iMaxSeconde = iMaxSeconde + UDL_Global.iSLOAD5_WITHSCFG_DELAYEXIT;
 			}
 			
 			// Add extra files of the servais configuration to download if required
@@ -168,7 +168,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to start download ({0}).", e.Message));
-				return -3;
+				return UDL_Global.iSLOAD5_ERRORONSTART;
 			}
 			int iReturn;
 			// Wait for eod or return code
@@ -179,7 +179,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : End with WaitForExit ({0}).", e.Message));
-				iReturn = -4;
+				iReturn = UDL_Global.iSLOAD5_ERRORONEXIT;
 			}
 			return iReturn;
 		}
@@ -218,7 +218,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			FileInfo tr5FileInfo = new FileInfo(sCopy83Path);
 			if (!tr5FileInfo.Exists)
 			{
-				return -1;
+				return UDL_Global.iSLOAD5_EXEFILENOTFOUND;
 			}
 
 			// Create the command process
@@ -232,12 +232,12 @@ namespace ElveRo.PG5.UpDownloadManagement
 			copyArguments.Append(" /SILENT");
 			copyArguments.Append(" /PASSWORD=ASK");
 
-			int iMaxSeconde = 30000;
+			int iMaxSeconde = UDL_Global.iSLOAD5_DELAYEXIT;
 			if (sSCFGFilePath != null)
 			{
 				FileInfo scfgFileInfo = new FileInfo(sSCFGFilePath);
 				copyArguments.AppendFormat(" /UPSCFG=\"{0}\",\"{1}\"", scfgFileInfo.Name, scfgFileInfo.DirectoryName);
-				iMaxSeconde = iMaxSeconde + 30000;
+				iMaxSeconde = iMaxSeconde + UDL_Global.iSLOAD5_WITHSCFG_DELAYEXIT;
 			}
 			if (sOnBoardInfoFilePath != null)
 			{
@@ -256,7 +256,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to start DBx upload ({0}).", e.Message));
-				return -3;
+				return UDL_Global.iSLOAD5_ERRORONSTART;
 			}
 			// Wait for eod or return code
 			try
@@ -266,7 +266,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : Wait for exit ({0}).", e.Message));
-				return -4;
+				return UDL_Global.iSLOAD5_ERRORONEXIT;
 			}
 		}
         
@@ -303,13 +303,13 @@ namespace ElveRo.PG5.UpDownloadManagement
                 if (chanTyp.Trim() == "S-Bus Modem")
                 {
                     // 2 min for a slow modem connection
-                    return 120000;
+                    return UDL_Global.iSLOAD5_WITHMODEM_DELAYEXIT;
                 }
             }
             catch
             {
                 // usually device file not found
-                return 120000;
+                return UDL_Global.iSLOAD5_WITHMODEM_DELAYEXIT;
             }
             // 0 for a fast connection
             return 0;
@@ -330,14 +330,14 @@ namespace ElveRo.PG5.UpDownloadManagement
 			FileInfo tr5FileInfo = new FileInfo(sCopy83Path);
 			if (!tr5FileInfo.Exists)
 			{
-				return -1;
+				return UDL_Global.iSLOAD5_EXEFILENOTFOUND;
 			}
 
 			// Check that the file to upload into exists
 			FileInfo deviceFileInfo = new FileInfo(sDeviceFilePath);
 			if (!deviceFileInfo.Exists)
 			{
-				return -2;
+				return UDL_Global.iSLOAD5_DEVICEFILENOTFOUND;
 			}
 
 			// Create the upload command process
@@ -355,18 +355,18 @@ namespace ElveRo.PG5.UpDownloadManagement
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to start upload ({0}).", e.Message));
-				return -3;
+				return UDL_Global.iSLOAD5_ERRORONSTART;
 			}
 
 			// Wait 30 sec for eod or return code
 			try
 			{
-				return WaitForLoader(copyProcess, 30000);
+				return WaitForLoader(copyProcess, UDL_Global.iSLOAD5_DELAYEXIT);
 			}
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : Wait for exit ({0}).", e.Message));
-				return -4;
+				return UDL_Global.iSLOAD5_ERRORONEXIT;
 			}
 		}
         
@@ -389,7 +389,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			FileInfo tr5FileInfo = new FileInfo(sCopy52Path);
 			if (!tr5FileInfo.Exists)
 			{
-				return -1;
+				return UDL_Global.iSLOAD5_EXEFILENOTFOUND;
 			}
 
 			// Create the command process
@@ -411,17 +411,17 @@ namespace ElveRo.PG5.UpDownloadManagement
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to start DBx upload ({0}).", e.Message));
-				return -3;
+				return UDL_Global.iSLOAD5_ERRORONSTART;
 			}
 			// Wait 30 sec for eod or return code
 			try
 			{
-				return WaitForLoader(copyProcess, 30000);
+				return WaitForLoader(copyProcess, UDL_Global.iSLOAD5_DELAYEXIT);
 			}
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : Wait for exit ({0}).", e.Message));
-				return -4;
+				return UDL_Global.iSLOAD5_ERRORONEXIT;
 			}
 		}
 
@@ -441,7 +441,7 @@ namespace ElveRo.PG5.UpDownloadManagement
 			FileInfo tr5FileInfo = new FileInfo(sCopy83Path);
 			if (!tr5FileInfo.Exists)
 			{
-				return -1;
+				return UDL_Global.iSLOAD5_EXEFILENOTFOUND;
 			}
 
 			// Create the upload command process
@@ -463,17 +463,17 @@ namespace ElveRo.PG5.UpDownloadManagement
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : unable to start {0} upload ({1}).", sConfigFileName, e.Message));
-				return -3;
+				return UDL_Global.iSLOAD5_ERRORONSTART;
 			}
 			// Wait 30 sec for eod or return code
 			try
 			{
-				return WaitForLoader(cmdProcess, 30000);
+				return WaitForLoader(cmdProcess, UDL_Global.iSLOAD5_DELAYEXIT);
 			}
 			catch (Exception e)
 			{
 				Trace.WriteLineIf(UDL_Global.UpDownloaderSwitch.TraceError, string.Format("Error : Wait for exit ({0}).", e.Message));
-				return -4;
+				return UDL_Global.iSLOAD5_ERRORONEXIT;
 			}
 		}
 	}
