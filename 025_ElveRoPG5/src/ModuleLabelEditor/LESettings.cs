@@ -27,13 +27,13 @@ namespace ElveRo.PG5.ModuleLabelEditor
 		private Size				mainFormSize						= LE_Global.MAINFORM_SIZE;
 
 		// Print
-		private float	fPrintPageScaleFactor		= 0.8f;
-		private int		iXPrintOffset				= 30;
-		private int		iYPrintOffset				= 31;
-		private int		iXPrintOffsetPCD1Labels		= -64;
-		private int		iYPrintOffsetPCD1Labels		= 13;
-		private int		iYPrintIntervalBetweenPCD1AndFirstPCD2Label		= 132;
-		private int		iXPrintIntervalBetweenColomnsOfPCD1Labels		= 160;
+		private float	fPrintPageScaleFactor		= LE_Global.fPRINT_PAGESCALE;
+		private int		iXPrintOffset				= LE_Global.iPRINT_XOFFSET;
+		private int		iYPrintOffset				= LE_Global.iPRINT_YOFFSET;
+		private int		iXPrintOffsetPCD1Labels		= LE_Global.iPRINTPCD1LABEL_XOFFSET;
+		private int		iYPrintOffsetPCD1Labels		= LE_Global.iPRINTPCD1LABEL_YOFFSET;
+		private int		iYPrintIntervalBetweenPCD1AndFirstPCD2Label		= LE_Global.iPRINTPCD1LABEL_YINTERVALBETWEENPCD1ANDPCD2LABELS;
+		private int		iXPrintIntervalBetweenColomnsOfPCD1Labels		= LE_Global.iPRINTPCD1LABEL_XINTERVALBETWEENCOLUMNS;
 
 
 		internal LESettings()

@@ -66,10 +66,10 @@ namespace ElveRo.PG5.ModuleLabelEditor
 
         public void UpdatePageSettingsMargins(PageSettings pageSettings)
         {
-            pageSettings.Margins.Left = 33;
-            pageSettings.Margins.Top = 32;
-            pageSettings.Margins.Right = 59;
-            pageSettings.Margins.Bottom = 59;
+            pageSettings.Margins.Left = LE_Global.iMARGIN_LEFT;
+            pageSettings.Margins.Top = LE_Global.iMARGIN_TOP;
+            pageSettings.Margins.Right = LE_Global.iMARGIN_RIGHT;
+            pageSettings.Margins.Bottom = LE_Global.iMARGIN_BOTTOM;
         }
     }
 }
