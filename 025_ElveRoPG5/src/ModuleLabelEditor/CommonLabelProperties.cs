@@ -130,7 +130,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
 			{
 				Trace.WriteLineIf(LE_Global.LabelEditorTraceSwitch.TraceWarning, string.Format("Warning : label size not valid ('{0}').", e.Message));
 				// defaults values for dafault label props
-				size = new System.Drawing.Size(98,263);
+				size = new System.Drawing.Size(LE_Global.iLABEL_WIDTH, LE_Global.iLABEL_HEIGTH);
 			}
 
 			//xySpace
@@ -144,7 +144,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
 			{
 				Trace.WriteLineIf(LE_Global.LabelEditorTraceSwitch.TraceWarning, string.Format("Warning : label size not valid ('{0}').", e.Message));
 				// defaults values for dafault label props
-				xySpace = new System.Drawing.Size( 30, 50 );
+				xySpace = new System.Drawing.Size( LE_Global.iDEFAULT_XSPACE, LE_Global.iDEFAULT_YSPACE );
 			}
 
 			//titlewidth
@@ -156,7 +156,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
 			catch(Exception e)
 			{
 				Trace.WriteLineIf(LE_Global.LabelEditorTraceSwitch.TraceWarning, string.Format("Info : title width not found ('{0}').", e.Message));
-				iTitleWidth = 16;
+				iTitleWidth = LE_Global.iLABEL_TITLEWIDTH;
 			}
 		}
 
@@ -188,13 +188,13 @@ namespace ElveRo.PG5.ModuleLabelEditor
 				font = LE_Global.DEFAULT_TEXTFONT;
 
 				//commonwidth
-				fLineWidth = 1.0F;
+				fLineWidth = LE_Global.fDEFAULT_LINEWIDTH;
 
 				//commontextcolor
 				textColor = LE_Global.DEFAULT_TEXTCOLOR;
 
 				//commontextheight
-				iTextHeight = 12;
+				iTextHeight = LE_Global.iDEFAULT_TEXTHEIGHT;
 
 				//commontextalignment
 				textAligment = LE_Global.DEFAULT_TEXTALIGNMENT;
@@ -228,7 +228,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
 			catch
 			{
 				Trace.WriteLineIf(LE_Global.LabelEditorTraceSwitch.TraceInfo,"Info : no default line width defines in common properties.");
-				fLineWidth = 1.0F;
+				fLineWidth = LE_Global.fDEFAULT_LINEWIDTH;
 			}
 
 			//commontextcolor
@@ -274,7 +274,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
 			catch
 			{
 				Trace.WriteLineIf(LE_Global.LabelEditorTraceSwitch.TraceInfo,"Info : no default text height defines in common properties.");
-				iTextHeight = 12;
+				iTextHeight = LE_Global.iDEFAULT_TEXTHEIGHT;
 			}
 
 			//commonlinecolor
