@@ -43,17 +43,17 @@ namespace ElveRo.PG5.ModuleLabelEditor
 			if (bSelected)
 			{
 				//Pen à mettre au niveau de l'application
-				Pen selPen = new Pen(LE_Global.SELECTION_LINECOLOR, 1f);
+				Pen selPen = new Pen(LE_Global.SELECTION_LINECOLOR, LE_Global.fSELECTION_LINEWIDTH);
 
 				selPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
-				graphic.DrawLine(selPen, positionAndSizeManager.RefTopLeft.X - 6, positionAndSizeManager.RefTopLeft.Y - 6,
-												positionAndSizeManager.RefBottomLeft.X - 6, positionAndSizeManager.RefBottomLeft.Y + 6);
-				graphic.DrawLine(selPen, positionAndSizeManager.RefBottomLeft.X - 6, positionAndSizeManager.RefBottomLeft.Y + 6,
-												positionAndSizeManager.RefBottomRight.X + 6, positionAndSizeManager.RefBottomRight.Y + 6);
-				graphic.DrawLine(selPen, positionAndSizeManager.RefBottomRight.X + 6, positionAndSizeManager.RefBottomRight.Y + 6,
-												positionAndSizeManager.RefTopRight.X + 6, positionAndSizeManager.RefTopRight.Y - 6);
-				graphic.DrawLine(selPen, positionAndSizeManager.RefTopRight.X + 6, positionAndSizeManager.RefTopRight.Y - 6,
-												positionAndSizeManager.RefTopLeft.X - 6, positionAndSizeManager.RefTopLeft.Y - 6);
+				graphic.DrawLine(selPen, positionAndSizeManager.RefTopLeft.X - LE_Global.iSELECTEDBORDEROFFSET_WIDTH, positionAndSizeManager.RefTopLeft.Y - LE_Global.iSELECTEDBORDEROFFSET_HEIGHT,
+												positionAndSizeManager.RefBottomLeft.X - LE_Global.iSELECTEDBORDEROFFSET_WIDTH, positionAndSizeManager.RefBottomLeft.Y + LE_Global.iSELECTEDBORDEROFFSET_HEIGHT);
+				graphic.DrawLine(selPen, positionAndSizeManager.RefBottomLeft.X - LE_Global.iSELECTEDBORDEROFFSET_WIDTH, positionAndSizeManager.RefBottomLeft.Y + LE_Global.iSELECTEDBORDEROFFSET_HEIGHT,
+												positionAndSizeManager.RefBottomRight.X + LE_Global.iSELECTEDBORDEROFFSET_WIDTH, positionAndSizeManager.RefBottomRight.Y + LE_Global.iSELECTEDBORDEROFFSET_HEIGHT);
+				graphic.DrawLine(selPen, positionAndSizeManager.RefBottomRight.X + LE_Global.iSELECTEDBORDEROFFSET_WIDTH, positionAndSizeManager.RefBottomRight.Y + LE_Global.iSELECTEDBORDEROFFSET_HEIGHT,
+												positionAndSizeManager.RefTopRight.X + LE_Global.iSELECTEDBORDEROFFSET_WIDTH, positionAndSizeManager.RefTopRight.Y - LE_Global.iSELECTEDBORDEROFFSET_HEIGHT);
+				graphic.DrawLine(selPen, positionAndSizeManager.RefTopRight.X + LE_Global.iSELECTEDBORDEROFFSET_WIDTH, positionAndSizeManager.RefTopRight.Y - LE_Global.iSELECTEDBORDEROFFSET_HEIGHT,
+												positionAndSizeManager.RefTopLeft.X - LE_Global.iSELECTEDBORDEROFFSET_WIDTH, positionAndSizeManager.RefTopLeft.Y - LE_Global.iSELECTEDBORDEROFFSET_HEIGHT);
 				selPen.Dispose();
 			}
 
