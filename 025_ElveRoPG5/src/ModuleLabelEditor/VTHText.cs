@@ -79,7 +79,7 @@ namespace ElveRo.PG5.ModuleLabelEditor
                 // band begins at the label's left edge. With the bottom at 233, iYPosition 10 and
                 // iHeight 15, the top is 233 - 10 - 15 + 2 = 210.
                 rTextRectangle = new Rectangle(positionAndSizeManager.RefTopLeft.X,
-                                               positionAndSizeManager.RefBottomLeft.Y - iYPosition - iHeight + 2,
+                                               positionAndSizeManager.RefBottomLeft.Y - iYPosition - iHeight + LE_Global.iVTHTEXT_OFFSETWHENDRAWINVERTED,
                                                positionAndSizeManager.RefTopRight.X - positionAndSizeManager.RefTopTitleLeft.X,
                                                iHeight);
                 if (textAlignment == Text_Alignment.left)
