@@ -699,8 +699,8 @@ namespace ElveRo.PG5.ModuleLabelEditor
         /// <returns>the label position</returns>
         private Point GetLabelPrintPositionStandard(Label label, int iPositionNumber)
         {
-            int iLine = iPositionNumber / 7;
-            int iColumn = iPositionNumber - iLine * 7;
+            int iLine = iPositionNumber / LE_Global.iPRINT_NUMBEROFLABELSPERLINE;
+            int iColumn = iPositionNumber - iLine * LE_Global.iPRINT_NUMBEROFLABELSPERLINE;
             int iX = mainForm.Settings.XPrintOffset + iColumn * label.Size.Width;
             int iY = mainForm.Settings.YPrintOffset + iLine * label.Size.Height;
             return new Point(iX, iY);
