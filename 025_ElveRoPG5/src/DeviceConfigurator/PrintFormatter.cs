@@ -333,7 +333,7 @@ namespace ElveRo.PG5.DeviceConfigurator
                 {
                     sb.Append("; ");
                     sb.Append(sMediaType);
-                    sb.Append(((int)(iMediaAddress + i)).ToString());
+                    sb.Append((iMediaAddress + i).ToString());
                     sb.Append("; ");
                 }
                 else

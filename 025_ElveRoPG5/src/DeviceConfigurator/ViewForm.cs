@@ -538,8 +538,8 @@ namespace ElveRo.PG5.DeviceConfigurator
 						listViewItem.Tag = new ViewData(slotData, slotNode, slotFullPath);
 
 						listViewItem.Text = document.GetSlotColumnText(objectName, slotNode, slotData,
-							(string)slotColumnData.Contents[0], languageManager.CurrentLanguage);
-						if((slotColumnData.Contents[0] as string).StartsWith("Slot.") && slotNode.Attributes["baseaddress"] != null)
+							slotColumnData.Contents[0], languageManager.CurrentLanguage);
+						if(slotColumnData.Contents[0].StartsWith("Slot.") && slotNode.Attributes["baseaddress"] != null)
 						{
 							MatchCollection mc = Regex.Matches(listViewItem.Text, @"\D*(\d+)\D*$");
 							if(mc.Count > 0)
@@ -555,7 +555,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 						for(int iSlotColumn = 1; iSlotColumn < numberOfColumns; iSlotColumn++)
 						{
 							listViewItem.SubItems[iSlotColumn].Text = document.GetSlotColumnText(objectName,
-								slotNode, slotData, (string)slotColumnData.Contents[iSlotColumn], languageManager.CurrentLanguage);
+								slotNode, slotData, slotColumnData.Contents[iSlotColumn], languageManager.CurrentLanguage);
 						}
 						iSlot++;
 					}
@@ -1720,7 +1720,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			{
 				lvi.SubItems[column].Text =
 					document.GetSlotColumnText(listViewData.Data.Name, slotData.Node, slotData.Data,
-					(string)slotColumnData.Contents[column], languageManager.CurrentLanguage);
+					slotColumnData.Contents[column], languageManager.CurrentLanguage);
 			}
 
 			//
