@@ -300,7 +300,7 @@ namespace ElveRo.PG5.IOSymbolEdition
 			filter.EditOverrides = true;
 			filter.Editable      = !bReadOnly;
 			filter.Name			 = "";
-			symbolGrid1.Filter	 = (ViewFilter)filter;
+			symbolGrid1.Filter	 = filter;
 			symbolGrid1.ListMode = true;
 			symbolGrid1.ReadOnly = bReadOnly;
 			buttonSetDefaults.Enabled = !bReadOnly;
@@ -308,7 +308,7 @@ namespace ElveRo.PG5.IOSymbolEdition
 			ViewProperties properties = new ViewProperties();
 			// Set the columns shown and their widths.
 			properties.Cols = "Name:150:False,Type:68:False,Expression:80:False,Comment:200:False,Address:88:True,Source:30:True,Tags:100:False,ScopeID:56:False,BlockID:30:True,Override:30:True";
-			symbolGrid1.Settings = (ViewProperties)properties;
+			symbolGrid1.Settings = properties;
 		}
 
 
