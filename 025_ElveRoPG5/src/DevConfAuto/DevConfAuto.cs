@@ -367,9 +367,7 @@ namespace ElveRo.PG5.DevConfAuto
         Trace.WriteLineIf(DevConfAutoSwitch.TraceInfo, string.Format("Info : object name not found in slot '{0}'.", sCompleteSlotPath));
         return null;
       }
-      PropertyList propertyList = GetPropertyList(deviceDocument.GetDeviceElement(), xSlotNode, sObjectName, sSlotCategory, sSlot);
-
-      return propertyList;
+      return GetPropertyList(deviceDocument.GetDeviceElement(), xSlotNode, sObjectName, sSlotCategory, sSlot);
     }
 
 
@@ -399,9 +397,7 @@ namespace ElveRo.PG5.DevConfAuto
         Trace.WriteLineIf(DevConfAutoSwitch.TraceInfo, "Info : notification script not successfully terminated !");
       }
 
-      PropertyList propLst = PropertyList.Parse(xMergedPropertyList);
-
-      return propLst;
+      return PropertyList.Parse(xMergedPropertyList);
     }
 
 
@@ -1438,9 +1434,7 @@ namespace ElveRo.PG5.DevConfAuto
     private static string GetIniFilePathFromXmlPath(string sXmlFilePath)
     {
       // Get 5hw file path from PG5 file path
-      string sIniFilePath = LanverexLib.ChangeFileExtension(sXmlFilePath, ".5hw");
-
-      return sIniFilePath;
+      return LanverexLib.ChangeFileExtension(sXmlFilePath, ".5hw");
     }
 
     #endregion

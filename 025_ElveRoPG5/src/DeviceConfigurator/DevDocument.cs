@@ -774,8 +774,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 		public static XmlNode GetSlotCategoryNode(XmlNode objectNode, string slotCategoryName)
 		{
 			string sQuery	= string.Format("SlotList/Category[@name='{0}']", slotCategoryName);
-			XmlNode slotCatNode = objectNode.SelectSingleNode(sQuery);
-			return slotCatNode;
+			return objectNode.SelectSingleNode(sQuery);
 		}
 
 		/// <summary>
@@ -789,8 +788,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 		{
 			string[] names	= slotName.Split('.');
 			string sQuery	= string.Format("Slot[@name='{0}']", names[1]);
-			XmlNode slotNode= slotCategoryNode.SelectSingleNode(sQuery);
-			return slotNode;
+			return slotCategoryNode.SelectSingleNode(sQuery);
 		}
 
 		/// <summary>

@@ -209,8 +209,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 		{
 			document.SendFileModified = new DevDocument.SendFileStatusDelegate(SendFileModifiedToSPM);
 			document.SendFileSaved = new DevDocument.SendFileStatusDelegate(SendFileSavedToSPM);
-			ViewForm view = new ViewForm(this, document, sViewTitle);
-			return view;
+			return new ViewForm(this, document, sViewTitle);
 		}
 
 		private ViewForm FindView(string sFilePath)
