@@ -249,7 +249,7 @@ namespace ElveRo.PG5.SNetConfigFileDlg
             {
                 // remove the last directory
                 string sProjectDir = LanverexLib.GetParentDir(sDeviceFilePath);
-                return sProjectDir = sProjectDir.Remove(sProjectDir.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
+                return sProjectDir.Remove(sProjectDir.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             }
             catch (Exception)
             {
