@@ -57,8 +57,7 @@ namespace ElveRo.PG5.UDPTrace
                                                    FileAccess.Read, 
                                                    FileShare.Read);
 
-                  Object obj = formatter.Deserialize(stream);
-                  return obj;
+                  return formatter.Deserialize(stream);
                 }
                 catch
                 {
