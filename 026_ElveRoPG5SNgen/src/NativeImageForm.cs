@@ -373,18 +373,18 @@ namespace ElveRo.PG5.SNgen
             if (nAction == Actions.Install)
             {
                 // Create a new generator object
-                Generator b = new Generator();
+                Generator generator = new Generator();
 
                 // Install all modules
-                e.Result = b.InstallAll();
+                e.Result = generator.InstallAll();
             }
             else if (nAction == Actions.Uninstall)
             {
                 // Create a new generator object
-                Generator b = new Generator();
+                Generator generator = new Generator();
 
                 // Uninstall all modules
-                e.Result = b.UninstallAll();
+                e.Result = generator.UninstallAll();
             }
 
         }

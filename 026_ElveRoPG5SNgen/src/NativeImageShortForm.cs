@@ -200,18 +200,18 @@ namespace ElveRo.PG5.SNgen
             if (nAction == NativeImageForm.Actions.Install)
             {
                 // Create a new generator object
-                Generator b = new Generator();
+                Generator generator = new Generator();
 
                 // Install all modules
-                e.Result = b.InstallAll();
+                e.Result = generator.InstallAll();
             }
             else if (nAction == NativeImageForm.Actions.Uninstall)
             {
                 // Create a new generator object
-                Generator b = new Generator();
+                Generator generator = new Generator();
 
                 // Uninstall all modules
-                e.Result = b.UninstallAll();
+                e.Result = generator.UninstallAll();
             }
         }
         // Called when backgroundworker's thread has completed
