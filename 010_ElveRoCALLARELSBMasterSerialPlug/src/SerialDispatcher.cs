@@ -334,11 +334,11 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin {
 			Globals.Logger.Log(LogMessageType.DataIn, "DLEByte b={0:X2}", b);
 			try {
 				switch(b) {
-					case (byte)DLE_1:
+					case DLE_1:
 						m_Crc = PlgGlobals.SCCrc16(m_Crc, b);
 						m_ByteBuffer[m_ByteBufferIndex++] = PLG_DLE;
 						break;
-					case (byte)DLE_255:
+					case DLE_255:
 						m_Crc = PlgGlobals.SCCrc16(m_Crc, b);
 						m_ByteBuffer[m_ByteBufferIndex++] = PLG_FS;
 						break;
@@ -458,10 +458,10 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin {
 			Globals.Logger.Log(LogMessageType.DataIn, "CRCLowDleByte b={0:X2}", b);
 			try {
 				switch(b) {
-					case (byte)DLE_1:
+					case DLE_1:
 						b = PLG_DLE;
 						break;
-					case (byte)DLE_255:
+					case DLE_255:
 						b = PLG_FS;
 						break;
 					default:
