@@ -95,7 +95,7 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin
             byte cnt = 0;
             foreach (byte b in iBytes)
             {
-                if (b != 0xc5)
+                if (b != PlgTxDataModeBuffer.DLE)
                 {
                     cnt++;
                 }
@@ -115,7 +115,7 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin
 
                 lTxBuffer = new PlgTxDataModeBuffer();
 
-                lTxBuffer.Push((byte)0xb5);
+                lTxBuffer.Push(PlgTxDataModeBuffer.FS);
                 lTxBuffer.Push((byte)0x00);
                 lTxBuffer.Push((byte)aRequest.iPcdOpenData.SBusStation);
                 lTxBuffer.Push(aRequest.Telegram);
@@ -127,7 +127,7 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin
                 {                                            
                     lTxBuffer = new PlgTxSecureDataModeBuffer();
 
-                    lTxBuffer.Push((byte)0xb5);
+                    lTxBuffer.Push(PlgTxDataModeBuffer.FS);
                     lTxBuffer.Push((byte)0x10);
                     
                     lTxBuffer.Push(CalcSize(Frame));
@@ -155,7 +155,7 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin
             if (bIncrement)
             {
                 m_SbusSequence++;
-                if ((m_SbusSequence == 0xc5) || (m_SbusSequence == 0xb5))
+                if ((m_SbusSequence == PlgTxDataModeBuffer.DLE) || (m_SbusSequence == PlgTxDataModeBuffer.FS))
                 {
                     m_SbusSequence++;
                 }
