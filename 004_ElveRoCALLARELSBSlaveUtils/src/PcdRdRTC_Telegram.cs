@@ -109,13 +109,12 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
           CRequestBuilder inf=new CRequestBuilder(aResponse,nbr*4);
           for(int i=0;i<nbr;++i)
           {
-            inf.push((int)data[i]);
+            inf.push(data[i]);
           }
         }
         else
         {
-					IRequest aNakResponse = PcdUtils.CreateNakResponse(iRequest);//request not supported by application
-					return aNakResponse;
+					return PcdUtils.CreateNakResponse(iRequest);//request not supported by application
         }
       }
       catch(Exception)
