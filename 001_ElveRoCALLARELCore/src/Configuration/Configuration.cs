@@ -221,8 +221,7 @@ namespace ElveRo.CALLAREL.Core.Configuration
 		{
 			get 
 			{ 
-				int val = settings.AutoUnloadTime;
-				return val; 
+				return settings.AutoUnloadTime;
 			}
 			set 
 			{ 

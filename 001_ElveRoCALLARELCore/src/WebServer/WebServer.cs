@@ -140,9 +140,8 @@ namespace ElveRo.CALLAREL.Core.WebServer
         {
             get
             {
-                LogMessageType result = LogMessageType.Fatal | LogMessageType.Error | LogMessageType.Warning | LogMessageType.Info
+                return LogMessageType.Fatal | LogMessageType.Error | LogMessageType.Warning | LogMessageType.Info
                     | LogMessageType.Debug | LogMessageType.Comm | LogMessageType.Timing | LogMessageType.Trace;
-                return result;
             }
         }
 

@@ -32,8 +32,7 @@ namespace ElveRo.CALLAREL.Core.Interfaces.WebConfig
         {
             // The result is negative when x has the lower priority, so x sorts first; for example,
             // priorities 2 and 5 give -3.
-            int retVal = (x.Priority - y.Priority);
-            return retVal;
+            return x.Priority - y.Priority;
         }
     }
 }
