@@ -163,11 +163,11 @@ namespace ElveRo.CALLAREL.Core.WebServer
 
             try
             {
-                var portSetting = (XmlAttribute)doc.DocumentElement.Attributes.GetNamedItem("maxConcurrentRequests");
+                var maxSetting = (XmlAttribute)doc.DocumentElement.Attributes.GetNamedItem("maxConcurrentRequests");
 
-                if (portSetting != null)
+                if (maxSetting != null)
                 {
-                    int max = int.Parse(portSetting.Value);
+                    int max = int.Parse(maxSetting.Value);
 
                     if (max <= 0)
                     {
