@@ -101,17 +101,17 @@ namespace ElveRo.CALLAREL.Core.Logger
         /// </param>
         public void AddToXmlNode(XmlDocument doc, XmlNode node)
         {
-            XmlElement logsource = doc.CreateElement("sink");
-            node.AppendChild(logsource);
+            XmlElement sinkElement = doc.CreateElement("sink");
+            node.AppendChild(sinkElement);
             XmlAttribute sinkId = doc.CreateAttribute("id");
             sinkId.Value = this.Id;
-            logsource.Attributes.Append(sinkId);
+            sinkElement.Attributes.Append(sinkId);
             XmlAttribute enabled = doc.CreateAttribute("enabled");
             enabled.Value = this.Enabled.ToString();
-            logsource.Attributes.Append(enabled);
+            sinkElement.Attributes.Append(enabled);
 
             XmlElement sources = doc.CreateElement("log_sources");
-            logsource.AppendChild(sources);
+            sinkElement.AppendChild(sources);
             foreach (KeyValuePair<string, LogMessageType> et in this.EnabledMessageTypes)
             {
                 XmlElement source = doc.CreateElement("log_source");
@@ -125,7 +125,7 @@ namespace ElveRo.CALLAREL.Core.Logger
             }
 
             XmlElement properties = doc.CreateElement("properties");
-            logsource.AppendChild(properties);
+            sinkElement.AppendChild(properties);
             foreach (object key in this.Properties.Keys)
             {
                 XmlElement el = doc.CreateElement("property");
