@@ -24,17 +24,17 @@ namespace ElveRo.CALLAREL.SBMasterUtils
                 throw new PcdException("PcdRdStatus", ErrorCode.ClntParam, "Invalid cpu number [0-7]", "");
             }
             IRequest request = new CRequest(RequestType.ServerAccess, iISBMasterConnection.PcdConn, rF, new byte[0]);
-            CRequestBuilder rURL = new CRequestBuilder(request, 1);
-            rURL.push((byte)(20 + cpu));
-            rURL.update();
+            CRequestBuilder requestBuilder = new CRequestBuilder(request, 1);
+            requestBuilder.push((byte)(20 + cpu));
+            requestBuilder.update();
             request.RxCount = 1;
             PCDStatus pcdStatusRet = PCDStatus.NotResponding;
             try
             {
                 IRequest iAnswer = iISBMasterConnection.SBMasterClient.SendRequest(iISBMasterConnection, request);
-                CRequestDecoder rP = new CRequestDecoder(iAnswer);
+                CRequestDecoder requestDecoder = new CRequestDecoder(iAnswer);
                 string answer = "";
-                rP.pop(ref answer, 1);
+                requestDecoder.pop(ref answer, 1);
                 switch (answer)
                 {
                 case "S":
@@ -77,9 +77,9 @@ namespace ElveRo.CALLAREL.SBMasterUtils
                 throw new PcdException("PcdRdStatus", ErrorCode.ClntParam, "Invalid cpu number [0-7]", "");
             }
             IRequest request = new CRequest(RequestType.ServerAccess, iISBMasterConnection.PcdConn, rF, new byte[0]);
-            CRequestBuilder rURL = new CRequestBuilder(request, 1);
-            rURL.push((byte)(20 + cpu));
-            rURL.update();
+            CRequestBuilder requestBuilder = new CRequestBuilder(request, 1);
+            requestBuilder.push((byte)(20 + cpu));
+            requestBuilder.update();
             request.RxCount = 1;
 
             return request;
@@ -89,10 +89,10 @@ namespace ElveRo.CALLAREL.SBMasterUtils
             PCDStatus pcdStatusRet = PCDStatus.NotResponding;
             try
             {
-                CRequestDecoder rP = new CRequestDecoder(iRequest);
+                CRequestDecoder requestDecoder = new CRequestDecoder(iRequest);
 
                 string answer = "";
-                rP.pop(ref answer, 1);
+                requestDecoder.pop(ref answer, 1);
                 switch (answer)
                 {
                     case "S":
@@ -132,14 +132,14 @@ namespace ElveRo.CALLAREL.SBMasterUtils
             RequestFlags rF = Globals.m_RF;
             iISBMasterConnection.SBMasterClient.Logger.Log(LogMessageType.Lev7, "{0} pcdconn={1}", "PcdRdVersion", iISBMasterConnection.PcdConn);
             IRequest request = new CRequest(RequestType.ServerAccess, iISBMasterConnection.PcdConn, rF, new byte[0]);
-            CRequestBuilder rURL = new CRequestBuilder(request, 1);
-            rURL.push((byte)(32));
-            rURL.update();
+            CRequestBuilder requestBuilder = new CRequestBuilder(request, 1);
+            requestBuilder.push((byte)(32));
+            requestBuilder.update();
             request.RxCount = 9;
             IRequest iAnswer = iISBMasterConnection.SBMasterClient.SendRequest(iISBMasterConnection, request);
-            CRequestDecoder rP = new CRequestDecoder(iAnswer);
+            CRequestDecoder requestDecoder = new CRequestDecoder(iAnswer);
             string answer = "";
-            rP.pop(ref answer, 9);
+            requestDecoder.pop(ref answer, 9);
             return answer;
         }
         internal static IRequest BuildReq_PcdRdVersion(ISBMasterConnection iISBMasterConnection)
@@ -147,17 +147,17 @@ namespace ElveRo.CALLAREL.SBMasterUtils
             RequestFlags rF = Globals.m_RF;
             iISBMasterConnection.SBMasterClient.Logger.Log(LogMessageType.Lev7, "{0} pcdconn={1}", "PcdRdVersion", iISBMasterConnection.PcdConn);
             IRequest request = new CRequest(RequestType.ServerAccess, iISBMasterConnection.PcdConn, rF, new byte[0]);
-            CRequestBuilder rURL = new CRequestBuilder(request, 1);
-            rURL.push((byte)(32));
-            rURL.update();
+            CRequestBuilder requestBuilder = new CRequestBuilder(request, 1);
+            requestBuilder.push((byte)(32));
+            requestBuilder.update();
             request.RxCount = 9;
             return request;
         }
         internal static string DecodeRsp_PcdRdVersion(ISBMasterConnection iISBMasterConnection, IRequest iRequest)
         {
-            CRequestDecoder rP = new CRequestDecoder(iRequest);
+            CRequestDecoder requestDecoder = new CRequestDecoder(iRequest);
             string answer = "";
-            rP.pop(ref answer, 9);
+            requestDecoder.pop(ref answer, 9);
             return answer;
         }
     }
