@@ -156,13 +156,13 @@ namespace SCommXX7
             IConnectionPoint point;
             // Identifier of the event interface whose connection point is requested; the bytes go
             // unchanged to the Guid constructor.
-            Guid cookie = new Guid(new byte[] { 
+            Guid eventsGuid = new Guid(new byte[] { 
                 0xa3, 0x63, 0x7d, 2, 0xf5, 0x5c, 0xd6, 0x11, 0x93, 0x7d, 0, 0xb0, 0xd0, 0xe2, 0x53, 0xea
              });
             // FindConnectionPoint takes the identifier by ref as the COM signature requires; the
             // list is created only after it returns, so a failed lookup on a fresh provider leaves
             // both fields null.
-            this.m_ConnectionPointContainer.FindConnectionPoint(ref cookie, out point);
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out point);
             this.m_ConnectionPoint = point;
             this.m_aEventSinkHelpers = new ArrayList();
         }
