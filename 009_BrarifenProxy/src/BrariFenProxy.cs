@@ -33,9 +33,9 @@ namespace BrarifenProxy {
         /// Passes old mask, new mask and command through unchanged. With no delegate set, the call
         /// returns silently, so notifications that arrive before assignment are lost.
         /// </summary>
-        public void Notify(int a, int b, int c) {
+        public void Notify(int OldMask, int NewMask, int Command) {
             if ((this.m_NotifyDelegate != null)) {
-                this.m_NotifyDelegate(a, b, c);
+                this.m_NotifyDelegate(OldMask, NewMask, Command);
                 return;
             }
         }
