@@ -6,8 +6,7 @@ namespace ElveRo.CALLAREL.Core.Interfaces.Logging
     /// <remarks>
     /// The canonical names come first. The other folders call these kinds by their own names: those
     /// stand below as aliases of the canonical values, in one block per folder (each name once, in
-    /// the block of the lowest-numbered folder that uses it; taken from the gap list of the core
-    /// group and mapped by name). Add or correct names only inside your folder's block.
+    /// the block of the lowest-numbered folder that uses it).
     /// </remarks>
     [System.Flags]
     public enum LogMessageType
