@@ -98,7 +98,7 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
         {
             get 
             {
-                int[] val; int[] ret;
+                int[] val;
 
                 lock(m_pcdConnList)
                 {
@@ -107,10 +107,9 @@ namespace ElveRo.CALLAREL.SBSlaveUtils
                     // adds or deletes do not change; the order follows the Hashtable, not the
                     // order of insertion.
                     m_pcdConnList.Keys.CopyTo(val, 0);
-                    ret = val;
                 }
 
-                return ret;
+                return val;
             }
         }
 
