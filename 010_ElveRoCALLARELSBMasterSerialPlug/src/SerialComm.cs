@@ -233,10 +233,10 @@ namespace ElveRo.CALLAREL.SBMaster_SerialPlugin
                 m_Dispatcher.InitDispatcher(ref  m_PlgRequest, m_PlgRequest.iRequest.RxCount);
                 if (((ulong)m_PlgRequest.iRequest.Flags & 0xf0000000) != 0x30000000)
                 {
-                    m_CommSerial.Receive(1024, m_PlgRequest.iPcdOpenData.NoResponseTimeout);
+                    m_CommSerial.Receive(m_RxBufferSize, m_PlgRequest.iPcdOpenData.NoResponseTimeout);
                 }
                 else
-                    m_CommSerial.Receive(1024, 0);
+                    m_CommSerial.Receive(m_RxBufferSize, 0);
                 m_PlgRequest.WaitOne();
             }
             catch (Exception ex)
