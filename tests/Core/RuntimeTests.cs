@@ -152,6 +152,8 @@ namespace ElveRo.Tests.Core
                 string[] notFound = rt.Http("GET", "/no/such/page.html");
                 Assert.Equal("404", notFound[0]);
                 Assert.Contains("/no/such/page.html", notFound[1]);
+                // the path is shown as text in the error page, not as markup
+                Assert.Contains("/no/&lt;b&gt;page&lt;/b&gt;.html", rt.Http("GET", "/no/%3Cb%3Epage%3C/b%3E.html")[1]);
                 Assert.StartsWith("0|WebServer port cannot be changed", rt.Http("GET", WEBSERVER + "SetWebServerSettings?port=1")[1]);
                 Assert.Equal("404", rt.Http("GET", WEBSERVER + "NoSuchAction")[0]);
 

@@ -643,7 +643,7 @@ namespace ElveRo.CALLAREL.Core.WebServer
                     }
                     else if (ex.ErrorCode == "404")
                     {
-                        request.Response.SendErrorPage("Not Found", "404", "The requested resource ('" + request.DecodedAbsoluteUri + "') was not found.");                      
+                        request.Response.SendErrorPage("Not Found", "404", "The requested resource ('" + System.Web.HttpUtility.HtmlEncode(request.DecodedAbsoluteUri) + "') was not found.");                      
                     }
                     else
                     {
