@@ -186,7 +186,7 @@ namespace ElveRo.CALLAREL.WebConnect.XX7
 
         private void Wait(int timeout)
         {
-            while (!waitEvent.WaitOne(timeout, false))
+            while (!waitEvent.WaitOne(timeout, false) || errorMsg != null)
             {
                 TimeSpan tsSinceLast = DateTime.Now - lastEvent;
 
@@ -288,6 +288,7 @@ namespace ElveRo.CALLAREL.WebConnect.XX7
                         break;
                     case SCommXX7.TReason_Codes.CONNECTION_TIMEOUT_XX7_CMD:
                     case SCommXX7.TReason_Codes.USER_DISCONNECT_REQUEST_XX7_CMD:
+                        errorMsg = reasonCode.ToString();
                         waitEvent.Set();
                         break;
                     case SCommXX7.TReason_Codes.CONNECTION_ESTABLISHED_XX7_CMD:

@@ -3,7 +3,9 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using ElveRo.CALLAREL.Core.Interfaces.WebServer;
 using ElveRo.CALLAREL.WebConnect;
 using ElveRo.CALLAREL.WebConnect.XX7;
@@ -116,7 +118,7 @@ namespace ElveRo.Tests.XX7
         }
 
         [Fact]
-        public void NoAnswerGivesTheTimeoutError()
+        public void NoAnswerOrALostLineGivesAnError()
         {
             Environment.SetEnvironmentVariable("SCOMMXX7_WEBROOT", Path.Combine(root, "no-station"));
             using (var connection = Connect())
@@ -130,6 +132,14 @@ namespace ElveRo.Tests.XX7
                 Assert.Equal("3", ce.Code);
                 Assert.Contains("No response", ce.Message);
                 Assert.InRange(watch.ElapsedMilliseconds, 2500, 10000);
+
+                // the server drops the line while a request waits for its answer
+                var server = (SCommXX7.COSCommXX7)typeof(XX7SCommConnection).GetField("scommXX7", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connection);
+                int id = (int)typeof(XX7SCommConnection).GetField("xx7conn", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connection);
+                new Thread(() => { Thread.Sleep(500); server.Disconnect(id); }).Start();
+                Assert.Empty(Fetch(connection, "/index.html", out error, out pieces));
+                ce = Assert.IsType<CommException>(error);
+                Assert.Contains("USER_DISCONNECT", ce.Message);
             }
         }
     }
