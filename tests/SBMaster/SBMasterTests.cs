@@ -253,6 +253,8 @@ namespace ElveRo.Tests.SBMaster
                 Assert.Equal(PCDStatus.Halt, conn.PcdRdStatus(0));
                 Assert.Equal("TEST 1.0 ", conn.PcdRdVersion());
                 Assert.Throws<PcdException>(() => conn.PcdRdStatus(8));
+                Assert.Equal(PCDStatus.Halt, conn.EndPcdRdStatus(conn.BeginPcdRdStatus(0, null, null)));
+                Assert.Throws<PcdException>(() => conn.EndPcdRdStatus(conn.BeginPcdRdStatus(8, null, null)));
                 conn.PcdComClose(0);
             }
             finally

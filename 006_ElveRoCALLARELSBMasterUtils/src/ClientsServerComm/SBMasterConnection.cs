@@ -313,8 +313,8 @@ namespace ElveRo.CALLAREL.SBMasterUtils.ClientsServerComm
             using (asyncRes)
             {
                 asyncRes.AsyncWaitHandle.WaitOne();
-                res = (PCDStatus)asyncRes.Result;
                 asyncRes.HandleFailed();
+                res = (PCDStatus)asyncRes.Result;
             }
             return res;
         }
