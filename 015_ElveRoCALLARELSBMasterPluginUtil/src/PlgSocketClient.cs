@@ -160,12 +160,13 @@ namespace ElveRo.CALLAREL.SBMaster_PluginUtil
 				}	// else its not required for UDP connection
 			} catch (PcdException ex) {
 				Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.Error, "Connect -> Communication Error:{0}", ex.Message);
-				// Connection failures reach the caller, while any other error below only closes
-				// the socket and is logged.
+				// Connection failures reach the caller; any other error below, such as a refused
+				// connection, closes the socket first and reaches the caller too.
 				throw ex;
 			} catch (Exception e) {
 				CloseSocket();
 				Globals.Logger.Log(Core.Interfaces.Logging.LogMessageType.Error, "Connect -> Error:{0}", e.Message);
+				throw;
 			}
 		}
 		

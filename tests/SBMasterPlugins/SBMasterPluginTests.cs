@@ -104,7 +104,7 @@ namespace ElveRo.Tests.SBMasterPlugins
         }
 
         [Fact]
-        public void ProfiPluginWithoutGatewayFailsWithNoResponse()
+        public void ProfiPluginWithoutGatewayFailsToConnect()
         {
             SBMasterLocalClient client = rig.Master.Server.GetLocalClient();
             try
@@ -113,7 +113,8 @@ namespace ElveRo.Tests.SBMasterPlugins
                 link.InitFdl("127.0.0.1", Globals.PCD_SOCKET_NETLINK_PORT_NUMBER, 5, 10);
                 SBMasterConnection conn = rig.Open(client, link);
                 PcdException ex = Assert.Throws<PcdException>(() => conn.PcdRdVersion());
-                Assert.Contains("No responses", ex.Message);
+                Assert.Equal("Cannot send the telegram", ex.Message);
+                Assert.Contains("refused", ex.Detail);
                 conn.PcdComClose(0);
             }
             finally
