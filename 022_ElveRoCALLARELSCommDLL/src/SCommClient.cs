@@ -35,6 +35,8 @@ namespace ElveRo.CALLAREL.SCommDLL
                 try
                 {
                     m_SCommNativeClient = GetSCommNativeClient(iSCommDllPath);
+                    if (m_SCommNativeClient == null)
+                        throw new FileNotFoundException("no native client for " + iSCommDllPath);
                 }
                 catch (Exception ex)
                 {

@@ -139,9 +139,17 @@ namespace ElveRo.Tests.SComm
         }
     }
 
-    /// <summary>A client of its own: unloading the stand-in's driver closes every connection, so this stays apart from the shared fixture.</summary>
+    /// <summary>Clients of their own: unloading the stand-in's driver closes every connection, so this stays apart from the shared fixture.</summary>
     public class SCommClientUnloadTests
     {
+        [Fact]
+        public void FolderWithoutTheDriver_ConstructorThrows()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "scomm-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Assert.Throws<SCommException>(() => new SCommClient(folder, new LoggerProxy()));
+        }
+
         [Fact]
         public void UnloadDrv_NextConnectionLoadsTheDriverAgain()
         {
