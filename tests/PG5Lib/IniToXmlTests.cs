@@ -67,5 +67,17 @@ namespace ElveRo.Tests.PG5Lib
             }
             Assert.Null(IniStructure.ReadIni(Path.Combine(PG5.TempDir(), "missing.5hw")));
         }
+
+        [Fact]
+        public void RemoveKeyRemovesThatKeyAlone()
+        {
+            CategoryList categories = new CategoryList();
+            categories.Add("Pcd");
+            categories.AddKeyAndValue("Pcd", "PcdType", "PCD3.M5540");
+            categories.AddKeyAndValue("Pcd", "SystemID", "5");
+            Assert.True(categories.RemoveKey("Pcd", "SystemID"));
+            Assert.Equal(new[] { "PcdType" }, categories.GetKeys("Pcd"));
+            Assert.False(categories.RemoveKey("Pcd", "SystemID"));
+        }
     }
 }

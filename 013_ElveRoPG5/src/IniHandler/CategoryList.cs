@@ -232,8 +232,7 @@ namespace ElveRo.PG5.IniHandler
 				return false;
 			}
 
-			innerList.Remove(category);
-			return true;
+			return category.KeyValueList.Remove(sKey);
 		}
 
 		public bool RenameKey(string sCategoryName, string sKeyName, string sNewKeyName)

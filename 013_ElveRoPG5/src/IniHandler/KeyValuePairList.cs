@@ -225,6 +225,19 @@ namespace ElveRo.PG5.IniHandler
             
 		}
 
+		/// <summary>
+		/// Removes a key and its value from the list.
+		/// </summary>
+		/// <returns>True on success or false if no key found.</returns>
+		public bool Remove(string sKey)
+		{
+			KeyValuePair pair = GetKeyValuePair(sKey);
+			if (pair == null)
+				return false;
+			innerList.Remove(pair);
+			return true;
+		}
+
 		public string[] GetKeys()
 		{
 			string[] keys = new string[innerList.Count];
