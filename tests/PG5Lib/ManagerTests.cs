@@ -42,6 +42,22 @@ namespace ElveRo.Tests.PG5Lib
         }
 
         [Fact]
+        public void ContextMenusOfTwoControlsKeepTheirOwnTexts()
+        {
+            LanguageManager languageManager = new LanguageManager("ContextMenus.saiatext");
+            using (Form form = new Form { Name = "TwoMenusForm" })
+            {
+                form.Controls.Add(new TextBox { Name = "textBox1", ContextMenu = new ContextMenu(new[] { new MenuItem("Cu&t") }) });
+                TextBox second = new TextBox { Name = "textBox2", ContextMenu = new ContextMenu(new[] { new MenuItem("&Open") }) };
+                form.Controls.Add(second);
+                // the first call writes the form's texts into the dictionary, the second reads them back
+                languageManager.SetControlLanguage(form);
+                languageManager.SetControlLanguage(form);
+                Assert.Equal("&Open", second.ContextMenu.MenuItems[0].Text);
+            }
+        }
+
+        [Fact]
         public void HelpManagerFallsBackToTheDefaultLanguageAndShowsNothingWithoutAFile()
         {
             string sDir = PG5.TempDir();

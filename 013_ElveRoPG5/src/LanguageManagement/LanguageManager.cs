@@ -159,7 +159,7 @@ namespace ElveRo.PG5.LanguageManagement
                 }
                 if (contextMenu != null)
                 {
-                    UpdateContextMenuLanguage(contextMenu, mainControl.Name);
+                    UpdateContextMenuLanguage(contextMenu, mainControl.Name, mainControl.Name);
                 }
 
             }
@@ -178,7 +178,7 @@ namespace ElveRo.PG5.LanguageManagement
                 }
                 if (contextMenu != null)
                 {
-                    CreateContextMenuLanguage(contextMenu, mainControl.Name);
+                    CreateContextMenuLanguage(contextMenu, mainControl.Name, mainControl.Name);
                 }
 
                 string sFullPath = Application.StartupPath + System.IO.Path.DirectorySeparatorChar + GetLanguageFileName(mainControl);
@@ -885,15 +885,15 @@ namespace ElveRo.PG5.LanguageManagement
 
         private void UpdateContextMenu(Control mainControl, string sMainControlName)
         {
-			UpdateContextMenuLanguage(mainControl.ContextMenu, sMainControlName);
+			UpdateContextMenuLanguage(mainControl.ContextMenu, sMainControlName, mainControl.Name);
         }
 
-		private void UpdateContextMenuLanguage(ContextMenu contextMenu, string sMainControlName)
+		private void UpdateContextMenuLanguage(ContextMenu contextMenu, string sMainControlName, string sMenuControlName)
 		{
 			string key = string.Empty;
 			foreach (MenuItem menuItem in contextMenu.MenuItems)
 			{
-				key = sMainControlName + LM_Global.sCONTEXTMENU + menuItem.Index.ToString();
+				key = sMenuControlName + LM_Global.sCONTEXTMENU + menuItem.Index.ToString();
 				key = GetLanguageString(sMainControlName, key);
 				if (key != null)
 				{
@@ -1034,14 +1034,14 @@ namespace ElveRo.PG5.LanguageManagement
 
 		private void CreateContextMenuEntries(Control mainControl, string sMainControlName)
 		{
-            CreateContextMenuLanguage(mainControl.ContextMenu, sMainControlName);
+            CreateContextMenuLanguage(mainControl.ContextMenu, sMainControlName, mainControl.Name);
         }
 
-         private void CreateContextMenuLanguage(ContextMenu contextMenu, string sMainControlName)
+         private void CreateContextMenuLanguage(ContextMenu contextMenu, string sMainControlName, string sMenuControlName)
 		{
             foreach (MenuItem menuItem in contextMenu.MenuItems)
 			{
-				SetLanguageString(sMainControlName, sMainControlName + LM_Global.sCONTEXTMENU + menuItem.Index.ToString(),menuItem.Text);
+				SetLanguageString(sMainControlName, sMenuControlName + LM_Global.sCONTEXTMENU + menuItem.Index.ToString(),menuItem.Text);
 			}
 		}
 
