@@ -163,8 +163,8 @@ namespace ElveRo.PG5
 		{
 			get
 			{
-				Attribute att = Attribute.GetCustomAttribute(this.m_assembly, typeof(AssemblyVersionAttribute));
-				if(att != null) return (att as AssemblyVersionAttribute).Version;
+				System.Version version = this.m_assembly.GetName().Version;
+				if(version != null) return version.ToString();
 				return null;
 			}
 		}

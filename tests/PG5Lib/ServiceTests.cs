@@ -1,4 +1,5 @@
 using System.IO;
+using ElveRo.PG5;
 using ElveRo.PG5.DBBuilder;
 using ElveRo.PG5.DBxBinaryReaders;
 using ElveRo.PG5.DynamicMediaAllocation;
@@ -8,9 +9,15 @@ using Xunit;
 
 namespace ElveRo.Tests.PG5Lib
 {
-    /// <summary>DB source text, DBx reading, S-Net configuration and media allocation.</summary>
+    /// <summary>DB source text, DBx reading, S-Net configuration, media allocation and assembly attributes.</summary>
     public class ServiceTests
     {
+        [Fact]
+        public void AssemblyAttributesGiveTheAssemblysVersion()
+        {
+            Assert.Equal(typeof(AssemblyAttributes).Assembly.GetName().Version.ToString(), new AssemblyAttributes(typeof(AssemblyAttributes)).Version);
+        }
+
         [Fact]
         public void DBSourceBuilderWritesTheDBText()
         {
