@@ -213,6 +213,25 @@ namespace ElveRo.Tests.Flash
         }
 
         [Fact]
+        public void AnImageThatCannotBeReadIsReportedAndNotExtracted()
+        {
+            string image = Path.Combine(m_dir, "flash.sd");
+            CDirectoryTree tree = FormattedImage(image);
+            tree.Add("WEBPAGES", "a.bin", HostFile("a.bin", 100, 11), 0, 3, 0);
+            FileSys fs = new FileSys();
+            SdSfError err;
+            Assert.True(fs.Open(image, out err));
+            fs.readEntryDef();
+            // another program holds the image and lets no one read it
+            using (new FileStream(image, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.Contains("CANNOT FIX", string.Join("\n", fs.checkHeaders(true).ToArray()));
+                Assert.False(fs.IsFsOkToUse);
+                Assert.Throws<CError>(() => tree.Extract("WEBPAGES", "A.BIN", Path.Combine(m_dir, "out"), false));
+            }
+        }
+
+        [Fact]
         public void AnImageWithABadHeaderIsRefused()
         {
             string image = Path.Combine(m_dir, "flash.sd");

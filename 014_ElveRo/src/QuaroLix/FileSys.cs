@@ -474,7 +474,8 @@ namespace ElveRo.QuaroLix
 			}
 			finally
 			{
-				m_fp.Close();
+				if (m_fp != null)
+					m_fp.Close();
 			}
 			FileStream fp;
 			Exception exept;

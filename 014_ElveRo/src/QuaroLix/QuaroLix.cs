@@ -737,6 +737,8 @@ namespace ElveRo.QuaroLix
             Exception err;
             string templ;
 
+            if( fp_reader == null )
+                return false;
             if( !string.IsNullOrEmpty( destinationDir ) && !Directory.Exists( destinationDir ) )
             {
                 try
