@@ -204,12 +204,28 @@ namespace ElveRo.Tests.Flash
         }
 
         [Fact]
-        public void CancelFromOnProgressStopsAnAdd()
+        public void CancelFromOnProgressStopsAnAddAndARestoreAndLeavesNoEntryBehind()
         {
-            CDirectoryTree tree = FormattedImage(Path.Combine(m_dir, "flash.sd"));
+            string image = Path.Combine(m_dir, "flash.sd"), backup = Path.Combine(m_dir, "flash.backup");
+            CDirectoryTree tree = FormattedImage(image);
+            tree.Add("WEBPAGES", "b.bin", HostFile("b.bin", 700, 7), 0, 3, 0);
+            tree.Backup(backup);
+            tree.Remove(Path.Combine("WEBPAGES", "B.BIN"));
+            uint total, usedBefore, used, free;
+            tree.SpaceInfo(out total, out usedBefore, out free);
             tree.OnProgress += (sender, e) => false;
-            CError err = Assert.Throws<CError>(() => tree.Add("WEBPAGES", "a.bin", HostFile("a.bin", 100, 6), 0, 3, 0));
+            CError err = Assert.Throws<CError>(() => tree.Add("LOGS", "a.bin", HostFile("a.bin", 100, 6), 0, 3, 0));
             Assert.IsType<CUsrAbortException>(err.InnerException);
+            Assert.Throws<CError>(() => tree.Restore(backup));
+            // the folder the add made is listed; the files are gone with their blocks
+            Assert.NotNull(tree.Find("LOGS"));
+            tree.Save();
+            CDirectoryTree reopened = new CDirectoryTree();
+            reopened.Open(image);
+            Assert.Null(reopened.Find(Path.Combine("LOGS", "A.BIN")));
+            Assert.Null(reopened.Find(Path.Combine("WEBPAGES", "B.BIN")));
+            reopened.SpaceInfo(out total, out used, out free);
+            Assert.Equal(usedBefore, used);
         }
 
         [Fact]

@@ -222,7 +222,6 @@ namespace ElveRo.QuaroLix
 				try {
 					foreach (ushort flashBlockNumber in blocksArray) {
 						if (!FireProgress(sPath, sfFullPath, (int)(fileInfo.Length - remainingBytes), ProgressOp.E_ADD)) {
-							m_fs.BusyList.Remove(firstBlock);
 							throw new CUsrAbortException(string.Format("packing {0}", sPath));
 						}
 						int todo = (int)Math.Min(remainingBytes, m_fs.BlockSize);
@@ -251,6 +250,9 @@ namespace ElveRo.QuaroLix
 				}
 			}
 			if (copyError != null) {
+				// the entry goes, with its blocks, and the list shows it
+				m_fs.EntryDefsTable.Remove(dEntryPosition, true);
+				ScanEntryDefs();
 				throw new CError("Failed to copy the data", copyError);
 			}
 
@@ -825,7 +827,6 @@ namespace ElveRo.QuaroLix
 				try {
 					foreach (ushort flashBlockNumber in blocksArray) {
 						if (!FireProgress("Stream", sfPath, (int)(dataSize - remainingBytes), ProgressOp.E_ADD)) {
-							m_fs.BusyList.Remove(firstBlock);
 							throw new CUsrAbortException(string.Format("packing {0}", "Stream"));
 						}
 						int todo = (int)Math.Min(remainingBytes, BlockSize);
@@ -853,6 +854,9 @@ namespace ElveRo.QuaroLix
 				}
 			}
 			if (copyError != null) {
+				// the entry goes, with its blocks, and the list shows it
+				m_fs.EntryDefsTable.Remove(dEntryPosition, true);
+				ScanEntryDefs();
 				throw new CError("Failed to copy the data", copyError);
 			}
 
