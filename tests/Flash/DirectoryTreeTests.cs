@@ -229,6 +229,20 @@ namespace ElveRo.Tests.Flash
         }
 
         [Fact]
+        public void AnAddThatCannotWriteTheImageFails()
+        {
+            string image = Path.Combine(m_dir, "flash.sd");
+            CDirectoryTree tree = FormattedImage(image);
+            string a = HostFile("a.bin", 100, 8);
+            // another program reads the image and lets no one write it
+            using (new FileStream(image, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Throws<CError>(() => tree.Add("WEBPAGES", "a.bin", a, 0, 3, 0));
+            }
+            Assert.Null(tree.Find(Path.Combine("WEBPAGES", "A.BIN")));
+        }
+
+        [Fact]
         public void AnImageThatCannotBeReadIsReportedAndNotExtracted()
         {
             string image = Path.Combine(m_dir, "flash.sd");

@@ -214,7 +214,7 @@ namespace ElveRo.QuaroLix
 			FileStream fs = File.OpenRead(sPath);
 			FileStream flash = m_fs.OpenWriteStream(out openError);
 			ushort[] blocksArray = m_fs.BusyList.List(firstBlock);
-			Exception copyError = null;
+			Exception copyError = openError;
 			if (flash != null) {
 				int remainingBytes = (int)fileInfo.Length;
 				byte[] buffer = new byte[m_fs.BlockSize];
