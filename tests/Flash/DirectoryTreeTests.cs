@@ -243,6 +243,21 @@ namespace ElveRo.Tests.Flash
         }
 
         [Fact]
+        public void ARestoreThatCannotWriteTheImageFailsAtItsFirstFile()
+        {
+            string image = Path.Combine(m_dir, "flash.sd"), backup = Path.Combine(m_dir, "flash.backup");
+            CDirectoryTree tree = FormattedImage(image);
+            tree.Add("WEBPAGES", "a.bin", HostFile("a.bin", 2000, 9), 0, 3, 0);
+            tree.Add("WEBPAGES", "b.bin", HostFile("b.bin", 700, 10), 0, 3, 0);
+            tree.Backup(backup);
+            using (new FileStream(image, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                CError err = Assert.Throws<CError>(() => tree.Restore(backup));
+                Assert.Contains("Failed to copy the data", err.Message);
+            }
+        }
+
+        [Fact]
         public void AnImageThatCannotBeReadIsReportedAndNotExtracted()
         {
             string image = Path.Combine(m_dir, "flash.sd");

@@ -819,7 +819,7 @@ namespace ElveRo.QuaroLix
 			Exception openError;
 			FileStream flash = m_fs.OpenWriteStream(out openError);
 			ushort[] blocksArray = m_fs.BusyList.List(firstBlock);
-			Exception copyError = null;
+			Exception copyError = openError;
 			if (flash != null) {
 				int remainingBytes = (int)dataSize;
 				byte[] buffer = new byte[BlockSize];
