@@ -258,6 +258,22 @@ namespace ElveRo.Tests.Flash
         }
 
         [Fact]
+        public void ARestoreFromABackupCutShortFailsAndListsWhatCameBack()
+        {
+            string backup = Path.Combine(m_dir, "flash.backup");
+            CDirectoryTree tree = FormattedImage(Path.Combine(m_dir, "flash.sd"));
+            tree.MkDir("LOGS", "", 3, 0);
+            tree.Backup(backup);
+            // the backup without its end mark
+            byte[] bytes = File.ReadAllBytes(backup);
+            Array.Resize(ref bytes, bytes.Length - 1);
+            File.WriteAllBytes(backup, bytes);
+            CDirectoryTree other = FormattedImage(Path.Combine(m_dir, "other.sd"));
+            Assert.Throws<CError>(() => other.Restore(backup));
+            Assert.NotNull(other.Find("LOGS"));
+        }
+
+        [Fact]
         public void AnImageThatCannotBeReadIsReportedAndNotExtracted()
         {
             string image = Path.Combine(m_dir, "flash.sd");

@@ -556,8 +556,12 @@ namespace ElveRo.QuaroLix
 				ScanEntryDefs();
 
 			}
-			catch (EndOfStreamException) {
-				// Do nothing
+			catch (EndOfStreamException ex) {
+				// a backup cut short: list what came back, and fail
+				ScanEntryDefs();
+				string s = string.Format("Read error from {0} : {1}\n", backupFileName, ex.Message);
+				BrariFen.CBrariFen.Instance.TraceError(s);
+				throw new CError(s);
 			}
 			catch (CUsrAbortException) {
 				// specical trap from AddFromStream
