@@ -339,5 +339,47 @@ namespace ElveRo.Tests.DevConf
                 Assert.Equal(M5540, converter.GetPCDType(ini, null, null));
             }
         }
+
+        [Fact]
+        public void ADoubleClickOnAControllerOfTheDeviceSelectionChoosesIt()
+        {
+            // the choice of the controller when several have the PCD type of a settings file
+            var manager = new LanverexObjectManager();
+            manager.LoadIndex("en");
+            DialogResult result = DialogResult.None;
+            string chosen = null;
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    using (var form = new DeviceSelectionForm(manager, new System.Collections.Generic.List<string> { M5540, M3330 }) { DeviceName = M5540 })
+                    {
+                        form.Shown += (s, e) => form.BeginInvoke((Action)(() =>
+                        {
+                            var selector = (ElveRo.PG5.SelectorWindow.SelectorWindow)form.Controls.Find("selectorWindow2", true)[0];
+                            Assert.True(selector.SelectObject(M3330));
+                            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                                .Invoke(selector.Controls.Find("treeView1", true)[0], new object[] { EventArgs.Empty });
+                            if (form.DialogResult == DialogResult.None)
+                                form.Close();
+                        }));
+                        result = form.ShowDialog();
+                        chosen = form.DeviceName;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            Assert.True(thread.Join(30000), "the device selection did not close");
+            Assert.Null(failure);
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal(M3330, chosen);
+        }
     }
 }

@@ -323,6 +323,7 @@ namespace ElveRo.PG5.ConfigurationConversion
             this.selectorWindow2.Padding = new System.Windows.Forms.Padding(5);
             this.selectorWindow2.Size = new System.Drawing.Size(234, 184);
             this.selectorWindow2.TabIndex = 7;
+            this.selectorWindow2.DoubleClickEvent += new ElveRo.PG5.SelectorWindow.SelectorWindow.SelectorDoubleClickEvent(this.selectorWindow2_DoubleClickEvent);
             this.selectorWindow2.SelectorHelpRequestEvent += new ElveRo.PG5.SelectorWindow.SelectorWindow.SelectorHelpRequest_Event(this.selectorWindow2_HelpRequested);
             // 
             // DeviceSelectionForm
