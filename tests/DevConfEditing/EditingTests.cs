@@ -280,6 +280,28 @@ namespace ElveRo.Tests.DevConfEditing
         }
     
         [Fact]
+        public void ATwoSlotModuleFromTheSelectorFillsTheLastSlotsOfTheList()
+        {
+            const string E110 = "pcd3.io.pcd3e110";
+            ui.Run(Device(M5540),
+                () =>
+                {
+                    // the card taken as a module two slots wide, put into the slot before the last one
+                    ((XmlElement)ui.Main.objectManager.GetTemplateNode(E110, null)).SetAttribute("slots", "2");
+                    ui.Select("onboardslots.slot2");
+                    return true;
+                },
+                () => { ui.SelectorDoubleClick(E110); return true; },
+                () =>
+                {
+                    Assert.Equal(E110, ui.Module("onboardslots", "slot2"));
+                    Assert.Equal("reserved", ui.Module("onboardslots", "slot3"));
+                    return true;
+                });
+            Assert.Empty(ui.Boxes);
+        }
+
+        [Fact]
         public void PropertyChangedInTheGridMarksTheDeviceAndTheScriptReportsAWrongValue()
         {
             PropertyGrid grid = null;

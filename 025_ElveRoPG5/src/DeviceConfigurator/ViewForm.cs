@@ -2304,7 +2304,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 				putObjectInSlot(slotData.Node, objectData, null, null, null, false, null, sObjectID);
 
 				//
-				// Select next slot not belonging to the object
+				// Select next slot not belonging to the object (the last slot when the object reaches the end of the list)
 				//
 				int slotsOffset = 0;
 				string objectNamePut = string.Empty;
@@ -2316,7 +2316,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 					bFreeSlotBelow = !document.GetSlotContents(nextSlotData.Node, out objectNamePut,
 						out dataPropNode, out dataSlotNode, out dataLabelNode);
 				}
-				while(objectNamePut == sOBJECT_RESERVED && lvi.Index + slotsOffset < listView.Items.Count);
+				while(objectNamePut == sOBJECT_RESERVED && lvi.Index + slotsOffset + 1 < listView.Items.Count);
 				selectSlot(listView.Items[lvi.Index + slotsOffset]);
 				showProperties((ViewData)listView.Items[lvi.Index + slotsOffset].Tag);
 				HighligthObjectsInSelector((ViewData)listView.Items[lvi.Index + slotsOffset].Tag);
