@@ -302,6 +302,22 @@ namespace ElveRo.Tests.DevConfEditing
         }
 
         [Fact]
+        public void TheContextMenuOpensAgainWhileTheCheckOfItsMovesRuns()
+        {
+            var popup = typeof(System.Windows.Forms.ContextMenu).GetMethod("OnPopup", BindingFlags.Instance | BindingFlags.NonPublic);
+            ui.Run(Device(M5540, "onboardslots.slot0=pcd3.io.pcd3e110"),
+                () => { ui.Select("onboardslots.slot0"); return true; },
+                () =>
+                {
+                    // opened, closed and opened again at once: the check of the first opening still runs
+                    popup.Invoke(((Control)ui.View.ActiveControl).ContextMenu, new object[] { EventArgs.Empty });
+                    ui.ContextMenu("MoveDown");
+                    return true;
+                },
+                () => ui.Module("onboardslots", "slot1") == "pcd3.io.pcd3e110");
+        }
+
+        [Fact]
         public void PropertyChangedInTheGridMarksTheDeviceAndTheScriptReportsAWrongValue()
         {
             PropertyGrid grid = null;

@@ -3433,7 +3433,10 @@ namespace ElveRo.PG5.DeviceConfigurator
 
 		private void MoveUp_Enabled(string sSlotFullPath, string sSlotCategory)
 		{
-			backgroundWorkerCanMoveUp.RunWorkerAsync(new object[] { sSlotFullPath, sSlotCategory });
+			if(!backgroundWorkerCanMoveUp.IsBusy)
+			{
+				backgroundWorkerCanMoveUp.RunWorkerAsync(new object[] { sSlotFullPath, sSlotCategory });
+			}
 		}
 
 		private void backgroundWorkerCanMoveUp_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
@@ -3511,7 +3514,10 @@ namespace ElveRo.PG5.DeviceConfigurator
 		}
 		private void MoveDown_Enabled(string sSlotFullPath, string sSlotCategory)
 		{
-			backgroundWorkerCanMoveDown.RunWorkerAsync(new object[] { sSlotFullPath, sSlotCategory });
+			if(!backgroundWorkerCanMoveDown.IsBusy)
+			{
+				backgroundWorkerCanMoveDown.RunWorkerAsync(new object[] { sSlotFullPath, sSlotCategory });
+			}
 		}
 
 		private void backgroundWorkerCanMoveDown_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
