@@ -318,6 +318,22 @@ namespace ElveRo.Tests.DevConfEditing
         }
 
         [Fact]
+        public void AMoveAndItsUndoLeaveTheViewTakingTheMessagesOnce()
+        {
+            int iHandlers = 0;
+            ui.Run(Device(M5540, "onboardslots.slot0=pcd3.io.pcd3e110"),
+                () => { ui.Select("onboardslots.slot0"); ui.ContextMenu("MoveDown"); return true; },
+                () => { ui.Menu("Undo"); return true; },
+                () =>
+                {
+                    var handlers = (Delegate)typeof(ElveRo.PG5.MessageWindow.MessageWindow).GetField("MWMessageSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui.Main.messageWindow1);
+                    iHandlers = handlers.GetInvocationList().Count(h => h.Target == ui.View);
+                    return true;
+                });
+            Assert.Equal(1, iHandlers);
+        }
+
+        [Fact]
         public void PropertyChangedInTheGridMarksTheDeviceAndTheScriptReportsAWrongValue()
         {
             PropertyGrid grid = null;

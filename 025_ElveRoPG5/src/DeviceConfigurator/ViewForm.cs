@@ -1405,6 +1405,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			// Message handling
 			//
 			parentForm.messageWindow1.SetClientMessageView(Handle.ToString());
+			parentForm.messageWindow1.MWMessageSelected -= new MessageWindow.MessageWindow.DelegateMessageSelected(this.On_MWMessageSelected);
 			parentForm.messageWindow1.MWMessageSelected += new MessageWindow.MessageWindow.DelegateMessageSelected(this.On_MWMessageSelected);
 
 			contextMenu1_Popup(null, null);
