@@ -280,7 +280,7 @@ namespace ElveRo.Tests.DevConfEditing
         }
     
         [Fact]
-        public void ATwoSlotModuleFromTheSelectorFillsTheLastSlotsOfTheList()
+        public void ATwoSlotModuleFromTheSelectorFillsTheLastSlotsOfTheListAndLeavesThemAgain()
         {
             const string E110 = "pcd3.io.pcd3e110";
             ui.Run(Device(M5540),
@@ -296,9 +296,15 @@ namespace ElveRo.Tests.DevConfEditing
                 {
                     Assert.Equal(E110, ui.Module("onboardslots", "slot2"));
                     Assert.Equal("reserved", ui.Module("onboardslots", "slot3"));
+                    ui.Select("onboardslots.slot2");
+                    ui.Menu("Delete");
                     return true;
-                });
-            Assert.Empty(ui.Boxes);
+                },
+                // put into the last slot, its reserved slot past the end of the list, and deleted again
+                () => { ui.Select("onboardslots.slot3"); ui.SelectorDoubleClick(E110); return true; },
+                () => { Assert.Equal(E110, ui.Module("onboardslots", "slot3")); ui.Select("onboardslots.slot3"); ui.Menu("Delete"); return true; },
+                () => ui.Module("onboardslots", "slot3") == null);
+            Assert.Equal(Enumerable.Repeat(ui.Box("@Device_Delete", "@Device_DeleteContents"), 2), ui.Boxes);
         }
 
         [Fact]

@@ -1925,7 +1925,7 @@ namespace ElveRo.PG5.DeviceConfigurator
 			if(slotNumber > 1)
 			{
 				XmlNode currentSlotNode = slotData.Node;
-				for(int i = 1; i < slotNumber; i++)
+				for(int i = 1; i < slotNumber && lvi.Index + i < listView.Items.Count; i++)
 				{
 					ListViewItem lvItemSub = listView.Items[lvi.Index + i];
 					for(int column = 1; column < lvItemSub.SubItems.Count; column++)
